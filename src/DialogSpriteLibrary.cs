@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class DialogSpriteLibrary : ScriptableObject {
+	public string[] spriteNames;
+	public Sprite[] sprites;
+}
