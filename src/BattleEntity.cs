@@ -211,7 +211,7 @@ public abstract class BattleEntity : MonoBehaviour {
 			bool flip = targetTile.gridPos.x < gridPos.x;
 			// Flipping is inverted for non-player entities because their art faces the opposite
 			// way.
-			flip = entityType == Level.Entity.Type.Player ? flip : !flip;
+			flip = entityType == Level.Entity.Type.Character ? flip : !flip;
 
 			flipX = flip;
 		}

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Level;
+using static Level;
 using UnityEngine;
 
 /// <summary>
@@ -37,7 +37,11 @@ public class BattleEntityStatus
         StuckImmune,
 
         TotemDamageReduce=300,
-        DamageImmuneNotAlone=301
+        DamageImmuneNotAlone=301,
+
+        // a status icon up to here; no reaction from Statup on (BattleEnemy.StatusEffectChanged)
+        LowLuckPowerHealthManaPoison=Charm,
+        Statup=RedbeardFrenzy+1
     }
 
     public static readonly Dictionary<Effect, string> STATUS_TEXT_LOOKUP = new Dictionary<Effect, string>

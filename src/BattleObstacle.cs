@@ -1,4 +1,4 @@
-using Level;
+using static Level;
 using UnityEngine;
 
 /// <summary>

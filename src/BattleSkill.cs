@@ -142,7 +142,7 @@ public class BattleSkill: MonoBehaviour {
 
 
 		if ( spec.special == BattleSkillSpecial.RedbeardFrenzy ) {
-			owner.status.Apply( BattleEntityStatus.Effect.RedbeardFrenzy, new StatusEffectParams( BattleEntity.Type.None, spec.SpecialIntDurationParam ) );
+			owner.status.Apply( BattleEntityStatus.Effect.RedbeardFrenzy, new StatusEffectParams( Level.Entity.Type.None, spec.SpecialIntDurationParam ) );
 			yield return new WaitForSeconds( spec.animationDelay );
 		}
 		else if ( spec.special == BattleSkillSpecial.RedbeardVanish ) {
@@ -160,7 +160,7 @@ public class BattleSkill: MonoBehaviour {
 				bool flip = sourceTile.gridPos.x > targetPos.x;
 				// The facing derived from position is inverted for non-characters, which implies
 				// their art faces the opposite way by default.
-				flip = ( owner.entityType == BattleEntity.Type.Character ? flip: !flip );
+				flip = ( owner.entityType == Level.Entity.Type.Character ? flip: !flip );
 				owner.flipX = flip;
 			}
 
@@ -204,7 +204,7 @@ public class BattleSkill: MonoBehaviour {
 
 
 		if ( spec.IsAoE ) {
-			Coord[] hitList = spec.GetHits( sourceTile.gridPos, targetTile.gridPos );
+			List<Coord> hitList = spec.GetHits( sourceTile.gridPos, targetTile.gridPos );
 			foreach( Coord pos in hitList ) {
 				BattleTile hitTile = BattleManager.I.GetTile( pos );
 				bool hit = false;
@@ -565,7 +565,7 @@ public class BattleSkill: MonoBehaviour {
 
 
 	void DoSpecialShield( BattleTile sourceTile, BattleTile shieldTile ) {
-		StatusEffectParams effectParams = new StatusEffectParams( BattleEntity.Type.None, spec.SpecialIntDurationParam );
+		StatusEffectParams effectParams = new StatusEffectParams( Level.Entity.Type.None, spec.SpecialIntDurationParam );
 		effectParams.intParam = spec.SpecialIntEffectParam;
 		effectParams.effectMarker = (GameObject)GameObject.Instantiate( spec.specialStatusEffect );
 		effectParams.effectExpiredSound = spec.specialExpireSound;
@@ -633,7 +633,7 @@ public class BattleSkill: MonoBehaviour {
 
 		if ( spec.upgradeType == BattleSkillUpgrade.TeleportDecoy && spec.Upgraded ) {
 			BattleManager.I.SpawnEntity( spec.specialStringParam, sourceTile );
-			StatusEffectParams decoyParams = new StatusEffectParams( BattleEntity.Type.None, spec.SpecialIntDurationParam );
+			StatusEffectParams decoyParams = new StatusEffectParams( Level.Entity.Type.None, spec.SpecialIntDurationParam );
 			decoyParams.effectExpiredSound = spec.specialExpireSound;
 			// sourceTile.currentEntity is now the spawned decoy, because the owner has already
 			// moved away. The decoy expires after the duration.
@@ -657,7 +657,7 @@ public class BattleSkill: MonoBehaviour {
 
 		// temp place ourself offgrid
 		billyBones.transform.position = Vector3.right * 2.22f * 20f;
-		billyBones.status.Apply( BattleEntityStatus.Effect.Paused, new StatusEffectParams( BattleEntity.Type.None ) );
+		billyBones.status.Apply( BattleEntityStatus.Effect.Paused, new StatusEffectParams( Level.Entity.Type.None ) );
 		BattleManager.I.RemoveEntity( billyBones, true );
 
 		billyBones.gridPos = reappearTile.gridPos;

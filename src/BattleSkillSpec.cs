@@ -22,6 +22,18 @@ public enum BattleSkillSpecial
 
 	SpecialTileEffect,
     Push,
+    Knockback,
+    Stun,
+    Poison,
+    DamageTrap,
+    StuckTrap,
+    Lure,
+    Charm,
+    Teleport,
+    Split,
+    BillyBonesVanish,
+    RedbeardFrenzy,
+    RedbeardVanish,
 };
 
 public enum BattleSkillUpgrade
@@ -33,21 +45,33 @@ public enum BattleSkillUpgrade
     SpecialDuration,
 
     BaitAndTackleRange,
-    BlunderBassRange
+    BlunderBassRange,
+    Power,
+    LureSteal,
+    KnockbackEnable,
+    PoisonEnable,
+    TeleportDecoy
 };
 
 public enum BattleSkillAoEType
 {
 	Hit,
 	Special,
-	Both
+	Both,
+	Simultaneous,
+	LeftToRight,
+	RightToLeft,
+	Centered
 };
 
 public enum BattleTargetType
 {
 	Local,
 	Remote,
-    LocalDir
+    LocalDir,
+	Entity,
+	Tile,
+	Self
 };
 
 public enum BattleTilePattern
@@ -60,7 +84,25 @@ public enum BattleTilePattern
     HorizontalConeThree,
     HorizontalConeFour,
 	HorizontalConeInf,
-    ColumnAbove
+    ColumnAbove,
+	Stationary,
+	Global,
+	StarOne,
+	StarTwo,
+	StarThree,
+	SquareOne,
+	SquareTwo,
+	SquareThree,
+	HorizontalInf,
+	VerticalInf,
+	PlusTwo,
+	PlusInf,
+	DiagonalTwo,
+	DiagonalInf,
+	HorizontalThreeInf,
+	HorizontalTwo,
+	CrabZillaSlam,
+	CrabzillaCharge
 };
 
 public enum BattleHitEffectType
@@ -71,6 +113,13 @@ public enum BattleHitEffectType
 	Particle,
 	ProjectileFlying,
     ProjectileAppearInPlace,
+	None,
+	Animation,
+	PrefabOnTile,
+	PrefabOnEntity,
+	PrefabOnSrcTile,
+	PrefabOnSrcAndHitTile,
+	PrefabProjectile,
 };
 
 [System.Serializable]

@@ -40,6 +40,9 @@ public class BattleUI : MonoBehaviour {
         _skillDetailUI.rectTransform.anchoredPosition = new Vector2(0f, 155f);
         _skillDetailUI.Hide();
         EndTurnInteractable = false;
+        _flashTween = DOTween.Sequence().Append(flashImage.DOFade(1f, 0.1f)).Append(flashImage.DOFade(0f, 0.3f)).SetAutoKill(false).Pause();
+        _gemPulseTween = resultBG.transform.DOScale(1.2f, 0.1f).SetAutoKill(false).Pause();
+        apIconWorldPos = Camera.main.ScreenToWorldPoint(resultBG.transform.position);
     }
 
     public void ShowBanner(string bannerMessage) {

@@ -219,5 +219,5 @@ public class Level {
 
 	#endregion Sub Classes
 	
-	public enum Type {Battle, BossBattle, PuzzlePlatforms, PuzzleAvoid, PuzzleBarrels, PuzzleTotems, PuzzleIslands, PuzzleCrabs}
+	public enum Type {Battle, BossBattle, PuzzlePlatforms, PuzzleAvoid, PuzzleBarrels, PuzzleTotems, PuzzleIslands, PuzzleCrabs, Any}
 }
