@@ -29,8 +29,13 @@ public class BattleManager : MonoBehaviour {
 
 	public Level Lvl { get; private set; }
 
+	/// <summary>
+	/// AP that map cards add to each turn's dice in the battles of the current board.
+	/// </summary>
+	public static int mapCardAPBonus;
+
 	public static void ClearMapCardBonuses() {
-		throw new NotImplementedException("issue 4: Battle");
+		mapCardAPBonus = 0;
 	}
 
 	public BattleTile GetTile(Coord pos) {

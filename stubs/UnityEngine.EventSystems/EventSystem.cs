@@ -1,0 +1,306 @@
+// Stand-in for UnityEngine.EventSystems' EventSystem and input module (Unity is not on this machine). The host
+// says which GameObject the mouse is over (it does no raycasting) and the static calls below send the pointer
+// events to it as Unity's EventSystem would: enter/exit along the hierarchy, down/up/click and drags to the
+// nearest object (the target or a parent) with an active handler.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.EventSystems
+{
+    public class EventSystem : UIBehaviour
+    {
+        static PointerEventData _pointer = new PointerEventData();
+        static bool _pressed;
+
+        public static EventSystem current { get; set; }
+
+        public int pixelDragThreshold = 10;
+
+        public void OnEnable()
+        {
+            if (current == null)
+            {
+                current = this;
+            }
+        }
+
+        public void OnDisable()
+        {
+            if (current == this)
+            {
+                current = null;
+            }
+        }
+
+        // True while the pointer is over a UI object that takes pointer events.
+        public bool IsPointerOverGameObject()
+        {
+            return _pointer.pointerEnter != null;
+        }
+
+        // The pointer's state, for reading (e.g. by tests).
+        public static PointerEventData Pointer
+        {
+            get { return _pointer; }
+        }
+
+        // Forgets hover, press and drag without sending events (after a scene load or between tests).
+        public static void ResetPointer()
+        {
+            _pointer = new PointerEventData();
+            _pressed = false;
+        }
+
+        // Whether pointer events reach go: active, and no CanvasGroup above it turns raycasts off.
+        public static bool IsRaycastTarget(GameObject go)
+        {
+            if (go == null || !go.activeInHierarchy)
+            {
+                return false;
+            }
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                bool stop = false;
+                foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
+                {
+                    if (!group.enabled)
+                    {
+                        continue;
+                    }
+                    if (!group.blocksRaycasts)
+                    {
+                        return false;
+                    }
+                    stop |= group.ignoreParentGroups;
+                }
+                if (stop)
+                {
+                    break;
+                }
+            }
+            return true;
+        }
+
+        // The pointer moves to screenPos over go (null = over nothing): exit/enter, then begin-drag/drag while pressed.
+        public static void Move(GameObject go, Vector2 screenPos)
+        {
+            if (go != null && !IsRaycastTarget(go))
+            {
+                go = null;
+            }
+            _pointer.delta = screenPos - _pointer.position;
+            _pointer.position = screenPos;
+            HandleEnterExit(go);
+            if (!_pressed || _pointer.pointerDrag == null)
+            {
+                return;
+            }
+            if (!_pointer.dragging)
+            {
+                float threshold = current != null ? current.pixelDragThreshold : 10f;
+                if ((_pointer.pressPosition - _pointer.position).sqrMagnitude < threshold * threshold)
+                {
+                    return;
+                }
+                Execute<IBeginDragHandler>(_pointer.pointerDrag, h => h.OnBeginDrag(_pointer));
+                _pointer.dragging = true;
+            }
+            // Once a drag starts, the pressed object (if another one) is released and no click follows.
+            if (_pointer.pointerPress != _pointer.pointerDrag)
+            {
+                Execute<IPointerUpHandler>(_pointer.pointerPress, h => h.OnPointerUp(_pointer));
+                _pointer.eligibleForClick = false;
+                _pointer.pointerPress = null;
+                _pointer.rawPointerPress = null;
+            }
+            Execute<IDragHandler>(_pointer.pointerDrag, h => h.OnDrag(_pointer));
+        }
+
+        // The button goes down at screenPos over go. Returns false when go does not take pointer events.
+        public static bool Press(GameObject go, Vector2 screenPos)
+        {
+            Move(go, screenPos);
+            if (_pressed)
+            {
+                Release(go, screenPos);
+            }
+            _pressed = true;
+            GameObject over = _pointer.pointerEnter;
+            _pointer.pressPosition = screenPos;
+            _pointer.delta = Vector2.zero;
+            _pointer.eligibleForClick = true;
+            _pointer.dragging = false;
+            GameObject pressed = ExecuteHierarchy<IPointerDownHandler>(over, h => h.OnPointerDown(_pointer));
+            if (pressed == null)
+            {
+                pressed = GetEventHandler<IPointerClickHandler>(over);
+            }
+            _pointer.pointerPress = pressed;
+            _pointer.rawPointerPress = over;
+            _pointer.pointerDrag = GetEventHandler<IDragHandler>(over) ?? GetEventHandler<IBeginDragHandler>(over) ?? GetEventHandler<IEndDragHandler>(over);
+            return over != null;
+        }
+
+        // The button comes up at screenPos over go: up to the pressed object, then a click if it is still over
+        // that object, or drop and end-drag after a drag.
+        public static void Release(GameObject go, Vector2 screenPos)
+        {
+            if (!_pressed)
+            {
+                Move(go, screenPos);
+                return;
+            }
+            // As in Unity, the release is handled before the move's exit/enter (and no drag step follows it).
+            GameObject over = IsRaycastTarget(go) ? go : null;
+            _pointer.delta = screenPos - _pointer.position;
+            _pointer.position = screenPos;
+            _pressed = false;
+            Execute<IPointerUpHandler>(_pointer.pointerPress, h => h.OnPointerUp(_pointer));
+            GameObject clickHandler = GetEventHandler<IPointerClickHandler>(over);
+            if (_pointer.pointerPress != null && _pointer.pointerPress == clickHandler && _pointer.eligibleForClick)
+            {
+                Execute<IPointerClickHandler>(_pointer.pointerPress, h => h.OnPointerClick(_pointer));
+            }
+            else if (_pointer.pointerDrag != null && _pointer.dragging)
+            {
+                ExecuteHierarchy<IDropHandler>(over, h => h.OnDrop(_pointer));
+            }
+            _pointer.eligibleForClick = false;
+            _pointer.pointerPress = null;
+            _pointer.rawPointerPress = null;
+            if (_pointer.pointerDrag != null && _pointer.dragging)
+            {
+                Execute<IEndDragHandler>(_pointer.pointerDrag, h => h.OnEndDrag(_pointer));
+            }
+            _pointer.dragging = false;
+            _pointer.pointerDrag = null;
+            HandleEnterExit(over);
+        }
+
+        // Moves to go, presses and releases there: a Button's onClick fires. Returns false when go does not
+        // take pointer events (inactive, or under a CanvasGroup that does not block raycasts).
+        public static bool Click(GameObject go, Vector2 screenPos)
+        {
+            bool hit = Press(go, screenPos);
+            Release(go, screenPos);
+            return hit;
+        }
+
+        public static bool Click(GameObject go)
+        {
+            return Click(go, go != null ? (Vector2)go.transform.position : _pointer.position);
+        }
+
+        // Calls the named public method (or sets the named property) on go or, failing that, on its first
+        // component that has it, with the argument converted to the parameter type: what an EventTrigger or
+        // Button entry set in the Inspector does. Returns false when nothing by that name fits.
+        public static bool Send(GameObject go, string method, string argument = null)
+        {
+            return go != null && PersistentCall.Call(go, method, argument);
+        }
+
+        // Enter goes to each object from the new target up to the first ancestor shared with the old one;
+        // exit to each old object up to it.
+        static void HandleEnterExit(GameObject target)
+        {
+            GameObject old = _pointer.pointerEnter;
+            if (old == target && (old == null || _pointer.hovered.Contains(old)))
+            {
+                return;
+            }
+            Transform common = null;
+            if (old != null && target != null)
+            {
+                for (Transform t = old.transform; t != null && common == null; t = t.parent)
+                {
+                    if (target.transform == t || target.transform.IsChildOf(t))
+                    {
+                        common = t;
+                    }
+                }
+            }
+            var kept = new List<GameObject>();
+            foreach (GameObject h in _pointer.hovered)
+            {
+                if (h == null)
+                {
+                    continue;
+                }
+                if (common != null && (h.transform == common || common.IsChildOf(h.transform)))
+                {
+                    kept.Add(h);
+                }
+                else
+                {
+                    Execute<IPointerExitHandler>(h, x => x.OnPointerExit(_pointer));
+                }
+            }
+            _pointer.hovered = kept;
+            _pointer.pointerEnter = target;
+            if (target == null)
+            {
+                return;
+            }
+            for (Transform t = target.transform; t != null && t != common; t = t.parent)
+            {
+                Execute<IPointerEnterHandler>(t.gameObject, x => x.OnPointerEnter(_pointer));
+                _pointer.hovered.Add(t.gameObject);
+            }
+        }
+
+        // Sends the event to every active handler on go; true if there was one.
+        static bool Execute<T>(GameObject go, Action<T> send) where T : class, IEventSystemHandler
+        {
+            if (go == null)
+            {
+                return false;
+            }
+            List<T> handlers = Handlers<T>(go);
+            foreach (T handler in handlers)
+            {
+                send(handler);
+            }
+            return handlers.Count > 0;
+        }
+
+        static GameObject ExecuteHierarchy<T>(GameObject go, Action<T> send) where T : class, IEventSystemHandler
+        {
+            GameObject target = GetEventHandler<T>(go);
+            Execute(target, send);
+            return target;
+        }
+
+        // The nearest object, go or a parent, with an active handler of T.
+        public static GameObject GetEventHandler<T>(GameObject go) where T : class, IEventSystemHandler
+        {
+            for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
+            {
+                if (Handlers<T>(t.gameObject).Count > 0)
+                {
+                    return t.gameObject;
+                }
+            }
+            return null;
+        }
+
+        static List<T> Handlers<T>(GameObject go) where T : class, IEventSystemHandler
+        {
+            var list = new List<T>();
+            if (go == null || !go.activeInHierarchy)
+            {
+                return list;
+            }
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                T handler = c as T;
+                Behaviour b = c as Behaviour;
+                if (handler != null && (b == null || b.isActiveAndEnabled))
+                {
+                    list.Add(handler);
+                }
+            }
+            return list;
+        }
+    }
+}

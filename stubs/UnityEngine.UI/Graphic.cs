@@ -1,0 +1,33 @@
+// Stand-in for UnityEngine.UI's Graphic and MaskableGraphic (Unity is not on this machine): a UI element's colour;
+// nothing is drawn.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        [SerializeField] Color _color = Color.white;
+        [SerializeField] bool _raycastTarget = true;
+
+        public virtual Color color
+        {
+            get { return _color; }
+            set { _color = value; }
+        }
+
+        public virtual bool raycastTarget
+        {
+            get { return _raycastTarget; }
+            set { _raycastTarget = value; }
+        }
+
+        public RectTransform rectTransform
+        {
+            get { return transform as RectTransform; }
+        }
+    }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+    }
+}

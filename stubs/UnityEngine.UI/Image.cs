@@ -1,0 +1,14 @@
+// Stand-in for UnityEngine.UI's Image (Unity is not on this machine): the sprite a UI element shows and its colour.
+namespace UnityEngine.UI
+{
+    public class Image : MaskableGraphic
+    {
+        [SerializeField] Sprite _sprite;
+
+        public Sprite sprite
+        {
+            get { return _sprite; }
+            set { _sprite = value; }
+        }
+    }
+}

@@ -1,0 +1,98 @@
+// Stand-in for UnityEngine.UI's LayoutGroup and VerticalLayoutGroup (Unity is not on this machine): a column of
+// the active children, top to bottom, with padding and spacing; minHeight is what the column needs.
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class LayoutGroup : UIBehaviour
+    {
+        [SerializeField] RectOffset _padding = new RectOffset();
+
+        public RectOffset padding
+        {
+            get { return _padding ?? (_padding = new RectOffset()); }
+            set { _padding = value; }
+        }
+
+        // The children that take part in the layout: active, without LayoutElement.ignoreLayout.
+        protected List<RectTransform> LayoutChildren()
+        {
+            var list = new List<RectTransform>();
+            foreach (Transform child in transform)
+            {
+                RectTransform rt = child as RectTransform;
+                if (rt == null || !child.gameObject.activeInHierarchy)
+                {
+                    continue;
+                }
+                LayoutElement element = child.GetComponent<LayoutElement>();
+                if (element != null && element.enabled && element.ignoreLayout)
+                {
+                    continue;
+                }
+                list.Add(rt);
+            }
+            return list;
+        }
+
+        protected static LayoutElement Element(RectTransform child)
+        {
+            LayoutElement element = child.GetComponent<LayoutElement>();
+            return element != null && element.enabled ? element : null;
+        }
+    }
+
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    {
+        [SerializeField] float _spacing;
+
+        public float spacing
+        {
+            get { return _spacing; }
+            set { _spacing = value; }
+        }
+    }
+
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+        // Padding, the children's minimum heights (LayoutElement.minHeight, else 0) and the spacing between them.
+        public float minHeight
+        {
+            get
+            {
+                List<RectTransform> children = LayoutChildren();
+                float h = padding.top + padding.bottom + spacing * Mathf.Max(0, children.Count - 1);
+                foreach (RectTransform child in children)
+                {
+                    LayoutElement element = Element(child);
+                    h += element != null && element.minHeight >= 0f ? element.minHeight : 0f;
+                }
+                return h;
+            }
+        }
+
+        // Stacks the children from the top edge down; each takes its LayoutElement's preferred (or min) height,
+        // else its own height. x is left as it is.
+        public void LateUpdate()
+        {
+            RectTransform rt = transform as RectTransform;
+            if (rt == null)
+            {
+                return;
+            }
+            float top = rt.rect.yMax - padding.top;
+            foreach (RectTransform child in LayoutChildren())
+            {
+                float h = child.rect.height;
+                LayoutElement element = Element(child);
+                if (element != null)
+                {
+                    h = element.preferredHeight >= 0f ? element.preferredHeight : Mathf.Max(h, element.minHeight);
+                }
+                child.anchoredPosition = new Vector2(child.anchoredPosition.x, top - h * (1f - child.pivot.y));
+                top -= h + spacing;
+            }
+        }
+    }
+}
