@@ -1,0 +1,188 @@
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// The host: starts the player on a scene, then runs the commands of a script (or standard input),
+/// one a line, as the README describes.
+/// Usage: Example [SCENE] [SCRIPT] [--prefs FILE]   (PlayerPrefs file also from GAME_PREFS)
+/// </summary>
+public static class Program
+{
+    // A pointer event for the next frame's Update, where Unity's EventSystem sends them.
+    static Action _uiEvent;
+
+    static Program()
+    {
+        PlayerLoop.UpdateHooks += () => {
+            Action send = _uiEvent;
+            _uiEvent = null;
+            send?.Invoke();
+        };
+    }
+
+    public static int Main(string[] args)
+    {
+        string scene = null, script = null;
+        string prefs = Environment.GetEnvironmentVariable("GAME_PREFS");
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--prefs" && i + 1 < args.Length) prefs = args[++i];
+            else if (scene == null) scene = args[i];
+            else script = args[i];
+        }
+        Application.isPlaying = true;
+        Screen.width = (int)Scenes.UI_WIDTH;
+        Screen.height = (int)Scenes.UI_HEIGHT;
+        PlayerPrefs.FilePath = prefs ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game-example", "PlayerPrefs.json");
+        Application.LevelLoaded += (name, index) => Console.WriteLine("[scene " + name + "]");
+        Scenes.Register();
+        Application.LoadLevel(scene ?? "Title");
+        PlayerLoop.RunFrame();
+        using (TextReader input = script == null ? Console.In : new StreamReader(script))
+        {
+            string line;
+            while ((line = input.ReadLine()) != null && Command(line)) { }
+        }
+        PlayerLoop.ApplicationQuit();
+        return 0;
+    }
+
+    /// <summary>
+    /// Runs one command and at least one frame; false for quit.
+    /// </summary>
+    public static bool Command(string line)
+    {
+        string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (w.Length == 0 || w[0].StartsWith("#")) return true;
+        string rest = line.Trim().Substring(w[0].Length).Trim();
+        try
+        {
+            switch (w[0])
+            {
+                case "wait": PlayerLoop.RunSeconds(float.Parse(rest, CultureInfo.InvariantCulture)); return true;
+                case "click": Click(Find(rest)); break;
+                case "send":
+                    GameObject target = Find(w[1]);
+                    if (target == null) break;
+                    string arg = w.Length > 3 ? w[3] : null;
+                    _uiEvent = () => {
+                        if (!EventSystem.Send(target, w[2], arg)) Console.WriteLine("send: no " + w[2] + " on " + w[1]);
+                    };
+                    break;
+                case "mouse":
+                    Vector3 pos = new Vector3(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture));
+                    Input.SetMouse(pos);
+                    _uiEvent = () => EventSystem.Move(null, pos);
+                    break;
+                case "down":
+                case "up":
+                    Input.SetMouseButton(0, w[0] == "down");
+                    _uiEvent = () => {
+                        if (w[0] == "down") EventSystem.Press(EventSystem.Pointer.pointerEnter, Input.mousePosition);
+                        else EventSystem.Release(EventSystem.Pointer.pointerEnter, Input.mousePosition);
+                    };
+                    break;
+                case "key":
+                    Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
+                    PlayerLoop.RunFrame();
+                    break;
+                case "show": Show(); break;
+                case "load": Application.LoadLevel(rest); break;
+                case "save": Save(); break;
+                case "pause": PlayerLoop.ApplicationPause(true); break;
+                case "resume": PlayerLoop.ApplicationPause(false); break;
+                case "quit": return false;
+                default: Console.WriteLine("unknown command: " + line); return true;
+            }
+        }
+        catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+        {
+            Console.WriteLine("bad command: " + line + " (" + e.Message + ")");
+        }
+        PlayerLoop.RunFrame();
+        return true;
+    }
+
+    /// <summary>
+    /// The active object of that name, else the active button with that label.
+    /// </summary>
+    public static GameObject Find(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        if (go != null) return go;
+        foreach (Button b in UnityEngine.Object.FindObjectsOfType<Button>())
+        {
+            Text label = b.GetComponentInChildren<Text>();
+            if (label != null && label.text == name) return b.gameObject;
+        }
+        Console.WriteLine("no active object " + name);
+        return null;
+    }
+
+    // Press in one frame and release in the next, with the mouse there: a Button's onClick fires on release.
+    static void Click(GameObject go)
+    {
+        if (go == null) return;
+        Vector3 pos = ScreenPos(go.transform);
+        Input.SetMouse(pos);
+        Input.SetMouseButton(0, true);
+        _uiEvent = () => {
+            if (!EventSystem.Press(go, pos)) Console.WriteLine("click: " + go.name + " takes no pointer events");
+        };
+        PlayerLoop.RunFrame();
+        Input.SetMouseButton(0, false);
+        _uiEvent = () => EventSystem.Release(go, pos);
+    }
+
+    // UI is laid out in screen pixels; anything else is seen through the main camera.
+    static Vector3 ScreenPos(Transform t)
+    {
+        Camera cam = Camera.main;
+        if (t is RectTransform || t.GetComponent<Graphic>() != null || cam == null) return t.position;
+        Vector3 v = cam.WorldToViewportPoint(t.position);
+        return new Vector3(v.x * Screen.width, v.y * Screen.height);
+    }
+
+    // Each active object that draws something visible: kind, name, screen position, what it shows.
+    static void Show()
+    {
+        Console.WriteLine("-- " + Application.loadedLevelName + " at " + Time.timeSinceLevelLoad.ToString("0.00", CultureInfo.InvariantCulture) + "s");
+        foreach (Behaviour b in UnityEngine.Object.FindObjectsOfType<Behaviour>())
+        {
+            string what = b is Text ? "\"" + ((Text)b).text + "\""
+                : b is Image && ((Image)b).sprite != null ? ((Image)b).sprite.name
+                : b is tk2dBaseSprite ? ((tk2dBaseSprite)b).spriteName
+                : b is SkeletonAnimation ? ((SkeletonAnimation)b).AnimationName : null;
+            if (what == null || !b.enabled || !Visible(b.transform)) continue;
+            Transform t = b.transform;
+            Vector3 p = ScreenPos(t);
+            string name = (t.parent != null ? t.parent.name + "/" : "") + t.name;
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0,-17} {1,-26} ({2:0},{3:0}) {4}", b.GetType().Name, name, p.x, p.y, what));
+        }
+    }
+
+    // The saved progress: gold, unlocked and completed boards.
+    static void Save()
+    {
+        string boards = "";
+        for (int i = 0; i < GM.BOARDS.Length; i++)
+        {
+            if (GM.SG.BoardUnlocked(i)) boards += " " + GM.BOARDS[i] + (GM.SG.BoardCompleted(i) ? "(completed)" : "");
+        }
+        Console.WriteLine("-- save: gold " + GM.SG.gold + ", boards" + boards);
+    }
+
+    static bool Visible(Transform t)
+    {
+        for (; t != null; t = t.parent)
+        {
+            CanvasGroup group = t.GetComponent<CanvasGroup>();
+            if (group != null && group.enabled && group.alpha <= 0f) return false;
+        }
+        return true;
+    }
+}
