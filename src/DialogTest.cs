@@ -184,10 +184,9 @@ public class Dialog {
 
                 case "AnimationLeft":
                 case "AnimationRight":
-                    // The element's side is not copied into the line, so it keeps side 0 and the
-                    // shake targets the left character.
                     Line lineAnimation = new Line(Line.Type.Animation){
-                        content = childNode.Attributes["type"].Value
+                        content = childNode.Attributes["type"].Value,
+                        side = side
                     };
 
                     this.lines.Add(lineAnimation);
