@@ -82,7 +82,7 @@ public class StartTests : IClassFixture<TestHost>, IDisposable
         Assert.False(StatusUI.I.characterStatusGroup.gameObject.activeSelf);
     }
 
-    [Fact(Skip = "needs the Battle scene with its PauseUI (issue 4)")]
+    [Fact]
     public void HomeInBattleAsksFirst()
     {
         Load("Battle");

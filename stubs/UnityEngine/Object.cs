@@ -36,7 +36,8 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             var o = other as Object;
-            if (o == null && other != null)
+            // As Unity's: a destroyed object still equals itself (List.Remove of a destroyed child needs it).
+            if (ReferenceEquals(o, null) && other != null)
                 return false;
             return this == o;
         }

@@ -355,7 +355,9 @@ namespace UnityEngine
             if (e.ValueKind == JsonValueKind.Object && e.TryGetProperty("class", out cls))
                 concrete = TypeFinder.Find(cls.GetString(), t) ?? t;
             // A colour left without "a" is opaque.
-            object value = concrete == typeof(Color) ? new Color(0f, 0f, 0f, 1f) : Activator.CreateInstance(concrete, true);
+            // Like Unity's serializer, a class without a parameterless constructor is made without running one.
+            object value = concrete == typeof(Color) ? new Color(0f, 0f, 0f, 1f) : concrete.IsValueType || concrete.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(concrete, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(concrete);
             if (e.ValueKind == JsonValueKind.Array)
             {
                 // A struct written as [x, y, z]: its serialized fields in declaration order.
