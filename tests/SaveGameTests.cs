@@ -14,6 +14,7 @@ public class SaveGameTests : IClassFixture<TestHost>
     {
         SaveGame sg = GM.SG;
         sg.gold = 120;
+        sg.mapCards.Clear();
         sg.mapCards.Add("Cards/Rats/Move2");
         sg.mapUnresolvedCard = "Cards/Rats/Sharks";
         sg.mapBoard = 2;

@@ -1,5 +1,6 @@
 // Stand-in for DOTween's Sequence (DOTween is not on this machine): a timeline of nested tweens and
 // callbacks that it owns and runs (they no longer run on their own).
+using System;
 using System.Collections.Generic;
 
 namespace DG.Tweening
@@ -127,6 +128,8 @@ namespace DG.Tweening
             }
             float len = t.SeqLength;
             float local = time - item.Start;
+            if (forward && time >= _duration)
+                local = Math.Max(local, len);   // the sequence's end is every tween's end, whatever the float sums say
             if (!t._started && (local < 0f || (local == 0f && !forward)))
                 return;
             bool atEnd = len > 0f ? local >= len : (forward ? local >= 0f : local > 0f);
