@@ -153,11 +153,12 @@ public static class Program
         Console.WriteLine("-- " + Application.loadedLevelName + " at " + Time.timeSinceLevelLoad.ToString("0.00", CultureInfo.InvariantCulture) + "s");
         foreach (Behaviour b in UnityEngine.Object.FindObjectsOfType<Behaviour>())
         {
-            string what = b is Text ? "\"" + ((Text)b).text + "\""
+            string what = b is Text ? (((Text)b).text == "" ? null : "\"" + ((Text)b).text + "\"")
                 : b is Image && ((Image)b).sprite != null ? ((Image)b).sprite.name
                 : b is tk2dBaseSprite ? ((tk2dBaseSprite)b).spriteName
                 : b is SkeletonAnimation ? ((SkeletonAnimation)b).AnimationName : null;
-            if (what == null || !b.enabled || !Visible(b.transform)) continue;
+            Color color = b is Graphic ? ((Graphic)b).color : b is tk2dBaseSprite ? ((tk2dBaseSprite)b).color : Color.white;
+            if (what == null || !b.enabled || color.a < 0.01f || !Visible(b.transform)) continue;
             Transform t = b.transform;
             Vector3 p = ScreenPos(t);
             string name = (t.parent != null ? t.parent.name + "/" : "") + t.name;
@@ -165,7 +166,7 @@ public static class Program
         }
     }
 
-    // The saved progress: gold, unlocked and completed boards.
+    // The saved progress: gold, the last battle's result, unlocked and completed boards.
     static void Save()
     {
         string boards = "";
@@ -173,7 +174,7 @@ public static class Program
         {
             if (GM.SG.BoardUnlocked(i)) boards += " " + GM.BOARDS[i] + (GM.SG.BoardCompleted(i) ? "(completed)" : "");
         }
-        Console.WriteLine("-- save: gold " + GM.SG.gold + ", boards" + boards);
+        Console.WriteLine("-- save: gold " + GM.SG.gold + ", battle " + GM.SG.battleState + ", boards" + boards);
     }
 
     static bool Visible(Transform t)
