@@ -1,14 +1,26 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// The Map scene's builder: the map camera and the boat camera, the UI, then MapGen, which grows the
-/// route in its Awake and wakes MapManager with it.
+/// route in its Awake and wakes MapManager with it. MAP_SEED (an int) seeds UnityEngine.Random (dice,
+/// card draws) and, for a board not yet begun, the map, for a repeatable voyage.
 /// </summary>
 public static class MapScene
 {
     public static void Build()
     {
+        string seed = Environment.GetEnvironmentVariable("MAP_SEED");
+        if (!string.IsNullOrEmpty(seed))
+        {
+            UnityEngine.Random.seed = int.Parse(seed);
+            if (GM.SG.mapSeed == 0)
+            {
+                GM.SG.mapSeed = int.Parse(seed);
+            }
+        }
+
         var water = new GameObject("WaterBG").transform;
         GameObject cam = Scenes.Instantiate("Map/MapCamera", null, false);
         var follow = cam.GetComponent<MapCameraFollow>();
@@ -20,13 +32,13 @@ public static class MapScene
         boatCam.transform.position = new Vector3(0f, 0f, -10f);
         boatCam.AddComponent<Camera>();
 
-        DiceManager dice = Resources.Load<GameObject>("DiceManager") != null ? Scenes.Instantiate("DiceManager").GetComponent<DiceManager>() : null; // TEMP
+        DiceManager dice = Scenes.Instantiate("DiceManager").GetComponent<DiceManager>();
 
         Transform canvas = Scenes.Canvas();
         var mapUI = Scenes.Instantiate("Map/MapUI", canvas).GetComponent<MapUI>();
         mapUI.transform.Find("Zoom").GetComponent<Button>().onClick.AddListener(follow.ZoomToggle);
         var cardCanvas = Scenes.Instantiate("Map/CardCanvas", canvas).GetComponent<CardCanvas>();
-        if (Resources.Load<GameObject>("LevelUpUI") != null) Scenes.Instantiate("LevelUpUI", canvas); // TEMP
+        Scenes.Instantiate("LevelUpUI", canvas);
         Scenes.AddCommonUI(canvas, Scenes.UI.Status | Scenes.UI.Tutorial | Scenes.UI.Pause | Scenes.UI.Debug);
         var music = Scenes.Instantiate("MusicPlayer", null, false).GetComponent<MusicPlayer>();
 

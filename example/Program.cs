@@ -20,7 +20,8 @@ public static class Program
         PlayerLoop.UpdateHooks += () => {
             Action send = _uiEvent;
             _uiEvent = null;
-            send?.Invoke();
+            try { send?.Invoke(); }
+            catch (Exception e) when (!PlayerLoop.RethrowExceptions) { Debug.LogException(e); }
         };
     }
 

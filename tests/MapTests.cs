@@ -1,0 +1,238 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The voyage: the Map scene as the example builds it, sailed by the dice and by cards.
+/// </summary>
+public class MapTests : IClassFixture<TestHost>
+{
+    const int SEED = 4242;
+
+    static MapManager MM { get { return MapManager.I; } }
+
+    // A saved voyage on the board, its intro seen, then the Map scene until the first turn.
+    static void LoadMap(int pos = 0, Action<SaveGame> setup = null, params string[] cards)
+    {
+        Assert.NotNull(GM.AM);
+        GM.SG.Reset();
+        GM.SG.mapSeed = SEED;
+        GM.SG.mapPos = pos;
+        GM.SG.mapCards.AddRange(cards);
+        for (int b = 0; b < GM.NUM_BOARDS; b++)
+        {
+            GM.SG.SetEvent("Dialog." + GM.BOARDS[b] + "_Intro", true);
+        }
+        setup?.Invoke(GM.SG);
+        TutorialUI.DEBUG_SKIPTUTORIALS = true;
+        UnityEngine.Random.InitState(7);
+        Reload();
+    }
+
+    static void Reload()
+    {
+        Scenes.Register();
+        Application.LoadLevel("Map");
+        TestHost.RunUntil(() => MM != null && (MM.TurnReady || MM.pendingCard != null), 10f);
+    }
+
+    static void SetAllSpaces(MapNode.Type type)
+    {
+        foreach (MapNode node in MM.nodes.Take(MM.nodes.Count - 1))
+        {
+            node.AssignType(type);
+        }
+    }
+
+    // Rolls the map dice as the player does, then sails until the next turn.
+    static int Roll()
+    {
+        GM.SG.mapTurnsSinceBattle = 0;
+        Program.Command("click Dice1");
+        TestHost.RunUntil(() => MM.TurnReady, 15f);
+        return int.Parse(MM.mapUI.diceResultText.text);
+    }
+
+    [Fact]
+    public void TheDiceSailTheShipTheMappedSumAndTheSpaceActs()
+    {
+        LoadMap(pos: 3);
+        SetAllSpaces(MapNode.Type.Treasure);
+
+        int rolled = Roll();
+
+        Assert.InRange(rolled, 2, 6);
+        Assert.Equal(3 + rolled, GM.SG.mapPos);
+        Assert.Equal(-1, GM.SG.mapTargetPos);
+        Assert.Equal(25, GM.SG.gold);
+        Vector3 space = MM.nodes[GM.SG.mapPos].transform.position;
+        Assert.True(Vector2.Distance(MM.ship.transform.position, space) < 0.1f);
+        Assert.Equal(1, GM.SG.mapTurnsSinceBattle);
+    }
+
+    [Fact]
+    public void ANewBoardStartsAfreshAndPlaysItsIntroFirst()
+    {
+        GM.SG.Reset();
+        GM.SG.mapCards.Add("Map/Cards/FullSail");
+        GM.SG.mapPos = 7;
+        Scenes.Register();
+        Application.LoadLevel("Map");
+        TestHost.RunUntil(() => Application.loadedLevelName == "Dialog", 5f);
+
+        Assert.Equal(0, GM.SG.mapPos);
+        Assert.Empty(GM.SG.mapCards);
+    }
+
+    [Fact]
+    public void TheSameSeedGivesTheSameSpaces()
+    {
+        LoadMap();
+        var first = MM.nodes.Select(n => (n.type, n.onLand, n.transform.position)).ToList();
+
+        Reload();
+
+        Assert.Equal(first, MM.nodes.Select(n => (n.type, n.onLand, n.transform.position)).ToList());
+        Assert.Equal(MapNode.Type.Boss, first.Last().type);
+        Assert.Single(first, s => s.type == MapNode.Type.Shop);
+    }
+
+    [Fact]
+    public void AMovementCardDraggedOntoTheSeaMovesAndIsSpent()
+    {
+        LoadMap(pos: 2, cards: "Map/Cards/FullSail");
+        SetAllSpaces(MapNode.Type.Normal);
+        PlayerLoop.RunSeconds(0.7f);
+
+        foreach (string command in new[] { "mouse 768 100", "send FullSail_UI BeginDragDetect", "mouse 768 1200", "wait 0.2", "send FullSail_UI Drag", "send FullSail_UI EndDrag" })
+        {
+            Program.Command(command);
+        }
+        TestHost.RunUntil(() => GM.SG.mapPos == 6 && MM.TurnReady, 10f);
+
+        Assert.Empty(MM.hand);
+        Assert.Empty(GM.SG.mapCards);
+    }
+
+    [Fact]
+    public void MovementCardsSailBackUnderSirensAndAreRefusedUnderManOverboard()
+    {
+        LoadMap(pos: 10, cards: new[] { "Map/Cards/FullSail", "Map/Cards/FairWinds" });
+        SetAllSpaces(MapNode.Type.Normal);
+        GM.SG.SetSkillItem(GM.MAP_STATUSITEM_MOVECARDSREVERSED, 2);
+
+        MM.UseCard(MM.hand[0]);
+        TestHost.RunUntil(() => MM.TurnReady, 10f);
+
+        Assert.Equal(6, GM.SG.mapPos);
+        Assert.Equal(1, GM.SG.GetSkillItem(GM.MAP_STATUSITEM_MOVECARDSREVERSED));
+
+        GM.SG.SetSkillItem(GM.MAP_STATUSITEM_CARDSDISABLED, 1);
+        MM.UseCard(MM.hand[0]);
+        PlayerLoop.RunSeconds(1f);
+
+        Assert.Equal((6, 1), (GM.SG.mapPos, MM.hand.Count));
+        Assert.True(MM.TurnReady);
+    }
+
+    [Fact]
+    public void AResponseCardCancelsTheDrawnEventAndASkipLetsItAct()
+    {
+        LoadMap(setup: sg => sg.mapUnresolvedCard = "Map/Cards/FloatingChest", cards: "Map/Cards/Parley");
+        Assert.Equal("FloatingChest", MM.pendingCard.spec.name);
+
+        MM.UseCard(MM.hand[0]);
+        PlayerLoop.RunFrame();
+
+        Assert.Equal((0, 0), (GM.SG.gold, MM.hand.Count));
+        Assert.Null(MM.pendingCard);
+        Assert.Equal(string.Empty, GM.SG.mapUnresolvedCard);
+        Assert.True(MM.TurnReady);
+
+        // A drawn card waits again after a reload, and the skip lets it act.
+        GM.SG.mapCards.Add("Map/Cards/Parley");
+        GM.SG.mapUnresolvedCard = "Map/Cards/FloatingChest";
+        Reload();
+        TestHost.RunUntil(() => MM.mapUI.skipButton.activeSelf, 5f);
+        Program.Command("click Skip");
+
+        Assert.Equal((30, 1), (GM.SG.gold, MM.hand.Count));
+    }
+
+    [Fact]
+    public void SharksAndRepairsKeepTheHullWithinItsBoundsAndNoHullStartsTheBoardOver()
+    {
+        LoadMap(pos: 1);
+        SetAllSpaces(MapNode.Type.Repair);
+        Roll();
+        Assert.Equal(GM.ITEM_MAX[GM.ITEM_HULL], GM.SG.GetSkillItem(GM.ITEM_HULL));
+
+        SetAllSpaces(MapNode.Type.Shark);
+        GM.SG.SetSkillItem(GM.ITEM_HULL, 2);
+        Roll();
+        Assert.Equal(1, GM.SG.GetSkillItem(GM.ITEM_HULL));
+
+        GM.SG.mapTurnsSinceBattle = 0;
+        Program.Command("click Dice1");
+        TestHost.RunUntil(() => GM.SG.mapSeed == 0, 10f);
+        Assert.Equal((0, 4), (GM.SG.mapPos, GM.SG.GetSkillItem(GM.ITEM_HULL)));
+        TestHost.RunUntil(() => MM != null && MM.TurnReady, 10f);
+    }
+
+    [Fact]
+    public void BuyingACardNeedsTheGold()
+    {
+        LoadMap();
+        GM.SG.gold = GM.CARD_COST - 1;
+        MM.BuyCard();
+        Assert.Empty(MM.hand);
+
+        GM.SG.gold = GM.CARD_COST;
+        MM.BuyCard();
+        Assert.Equal(0, GM.SG.gold);
+        Assert.True(MM.hand.Single().spec.IsActionCard);
+        Assert.Equal(MM.hand[0].spec.path, GM.SG.mapCards.Single());
+    }
+
+    [Fact]
+    public void TheHandAndPositionSurviveQuittingAndStartingAgain()
+    {
+        LoadMap(pos: 5, cards: new[] { "Map/Cards/FullSail", "Map/Cards/Parley" });
+        MM.UseCard(MM.hand[0]);
+        PlayerLoop.RunSeconds(0.1f);
+        PlayerLoop.ApplicationQuit();
+
+        var saved = (SaveGame)Activator.CreateInstance(typeof(SaveGame), nonPublic: true);
+        Assert.Equal(new[] { "Map/Cards/Parley" }, saved.mapCards);
+        Assert.Equal((9, SEED), (saved.mapTargetPos, saved.mapSeed));
+
+        // Started again: the ship sails on to where it was going.
+        Scenes.Register();
+        Application.LoadLevel("Map");
+        TestHost.RunUntil(() => MM != null && MM.hand.Count > 0, 5f);
+        Assert.Equal("Parley", MM.hand.Single().spec.name);
+        TestHost.RunUntil(() => GM.SG.mapPos == 9, 10f);
+    }
+
+    [Fact]
+    public void ABossLossSendsTheShipBackAndAWinCompletesTheBoard()
+    {
+        LoadMap(20, sg => sg.battleState = SaveGame.BattleState.BossBattleLost);
+        Assert.Equal((20 + GM.BOSS_LOSE_DISTANCE_PENALTY, SaveGame.BattleState.None), (GM.SG.mapPos, GM.SG.battleState));
+
+        LoadMap(20, sg => sg.battleState = SaveGame.BattleState.BossBattleWon);
+
+        Assert.True(GM.SG.BoardCompleted(0));
+        Assert.True(GM.SG.BoardUnlocked(1));
+        Assert.Equal((1, 0, SaveGame.BattleState.None), (GM.SG.mapBoard, GM.SG.mapPos, GM.SG.battleState));
+        Assert.NotEqual(SEED, GM.SG.mapSeed);
+
+        // After the last board the credits roll.
+        GM.SG.mapBoard = GM.NUM_BOARDS - 1;
+        GM.SG.battleState = SaveGame.BattleState.BossBattleWon;
+        Application.LoadLevel("Map");
+        TestHost.RunUntil(() => Application.loadedLevelName == "Credits", 10f);
+        Assert.True(GM.SG.BoardCompleted(GM.NUM_BOARDS - 1));
+    }
+}
