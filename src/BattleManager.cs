@@ -115,11 +115,26 @@ public class BattleManager : MonoBehaviour {
 		foreach( Coord pos in Lvl.objectives ) {
 			BattleTile tile = GetTile(pos);
 			tile.SetObjective();
-			_objectives.Add(tile);
+			if( Lvl.type == Level.Type.PuzzleCrabs ) {
+				// The crabs' objectives are traps that stick a crab for good
+				tile.status.Apply(BattleTileStatus.Effect.CrabTrap, new StatusEffectParams(Level.Entity.Type.None));
+			} else {
+				_objectives.Add(tile);
+			}
 		}
 
 		switch( Lvl.type ) {
 		case Level.Type.PuzzleAvoid:
+			// The puzzle checks each hero's first AoE skill, unlocked or not
+			foreach( BattleCharacter character in _characters.Values ) {
+				BattleSkillSpec aoe = Array.Find(character.charSpec.skills, spec => spec.IsAoE);
+				if( aoe != null && !character.skills.Exists(skill => skill.spec.IsAoE) ) {
+					BattleSkill skill = character.gameObject.AddComponent<BattleSkill>();
+					skill.owner = character;
+					skill.spec = aoe;
+					character.skills.Add(skill);
+				}
+			}
 			_ai = gameObject.AddComponent<PuzzleAvoidAI>();
 			break;
 		case Level.Type.PuzzleBarrels:
@@ -169,6 +184,9 @@ public class BattleManager : MonoBehaviour {
 			Debug.LogWarning("BattleManager - no level " + battleParams.levelId);
 		}
 		Level.Type type = battleParams.isExplore ? battleParams.levelType : Level.Type.Battle;
+		if( type == Level.Type.Any ) {
+			type = (Level.Type)UnityEngine.Random.Range((int)Level.Type.PuzzlePlatforms, (int)Level.Type.Any);
+		}
 		Level level = levelDatabase.LoadRandomOfType(type);
 		if( level == null ) {
 			Debug.LogWarning("BattleManager - no level of type " + type + ", playing a battle");
@@ -407,6 +425,9 @@ public class BattleManager : MonoBehaviour {
 				BattleTile objective = GetTile(entity.gridPos);
 				if( _objectives.Remove(objective) ) {
 					objective.CompleteObjective();
+					if( Lvl.type == Level.Type.PuzzleIslands ) {
+						objective.status.Apply(BattleTileStatus.Effect.IslandsVisited, new StatusEffectParams(Level.Entity.Type.None));
+					}
 				}
 			}
 		}
@@ -515,6 +536,9 @@ public class BattleManager : MonoBehaviour {
 	/// Stepping twice on an island starts the walk again: the level is played anew.
 	/// </summary>
 	public void IslandsRestart() {
+		if( _state == State.Over ) {
+			return;
+		}
 		_state = State.Over;
 		GM.AM.ReloadLevel();
 	}
@@ -906,7 +930,7 @@ public class BattleManager : MonoBehaviour {
 		if( _state == State.Over ) {
 			return true;
 		}
-		if( _ai.CheckWin() && _away.Count == 0 ) {
+		if( IsWon() && _away.Count == 0 ) {
 			StartCoroutine(Win());
 			return true;
 		}
@@ -915,6 +939,22 @@ public class BattleManager : MonoBehaviour {
 			return true;
 		}
 		return false;
+	}
+
+	/// <summary>
+	/// The AI's win, except for the kinds it doesn't decide: every objective reached or island
+	/// marked, every crab left stuck in a trap.
+	/// </summary>
+	bool IsWon() {
+		switch( Lvl.type ) {
+		case Level.Type.PuzzlePlatforms:
+		case Level.Type.PuzzleIslands:
+			return _objectives.Count == 0;
+		case Level.Type.PuzzleCrabs:
+			return _enemies.Values.All(enemy => enemy.status.Has(BattleEntityStatus.Effect.Stuck) && GetTile(enemy.gridPos).status.Has(BattleTileStatus.Effect.CrabTrap));
+		default:
+			return _ai.CheckWin();
+		}
 	}
 
 	SaveGame.BattleState LostState {

@@ -231,14 +231,14 @@ public class BattleTile : MonoBehaviour
 						{
 							Coord posOffset = (checkRow ? new Coord(i, rightAngleOffset[j]) : new Coord(rightAngleOffset[j], i));
 							pos = gridPos + posOffset;
-							if (BattleTileUtils.IsValidPos(pos) && Lvl.IsWalkable(pos))
+							if (BattleTileUtils.IsValidPos(pos) && Lvl.IsWalkable(pos, false))
 								foundPos = true;
 						}
 						for (int j = 0; j < rightAngleOffset.Length && !foundPos; j++)
 						{
 							Coord posOffset = (checkRow ? new Coord(-i, rightAngleOffset[j]) : new Coord(rightAngleOffset[j], -i));
 							pos = gridPos + posOffset;
-							if (BattleTileUtils.IsValidPos(pos) && Lvl.IsWalkable(pos))
+							if (BattleTileUtils.IsValidPos(pos) && Lvl.IsWalkable(pos, false))
 								foundPos = true;
 						}
 					}
@@ -251,7 +251,7 @@ public class BattleTile : MonoBehaviour
 							for (int i = 0; i < 5 && !foundPos; i++)
 							{
 								pos = gridPos + new Coord(j, i);
-								if (Lvl.IsWalkable(pos))
+								if (BattleTileUtils.IsValidPos(pos) && Lvl.IsWalkable(pos, false))
 									foundPos = true;
 							}
 						}
