@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static BattleHost;
 
 /// <summary>
 /// The Battle scene as the example builds it, played through the example's commands on the tutorial
@@ -11,21 +12,12 @@ public class BattleTests : IClassFixture<TestHost>
 {
     public BattleTests()
     {
-        GM.SG.Reset();
-        GM.paused = false;
-        Time.timeScale = 1f;
-        TutorialUI.DEBUG_SKIPTUTORIALS = true;
-        PlayerPrefs.SetInt("DebugUI", 0);
-        BattleManager.battleParams = new BattleManager.BattleParams { levelId = "battle_tutorial" };
-        BattleManager.mapCardAPBonus = 0;
-        UnityEngine.Random.InitState(7);
+        BattleHost.Prepare();
     }
 
     static void Load()
     {
-        Scenes.Register();
-        Application.LoadLevel("Battle");
-        PlayerLoop.RunFrame();
+        BattleHost.Load(new BattleManager.BattleParams { levelId = "battle_tutorial" });
     }
 
     static void Run(params string[] commands)
@@ -36,41 +28,13 @@ public class BattleTests : IClassFixture<TestHost>
         }
     }
 
-    static BattleManager BM { get { return BattleManager.I; } }
-
     static int AP { get { return int.Parse(BM.battleUI.resultText.text); } }
-
-    static T Entity<T>(string name) where T : BattleEntity
-    {
-        return GameObject.Find(name).GetComponent<T>();
-    }
-
-    static BattleTile Tile(int x, int y)
-    {
-        return BM.GetTile(new Coord(x, y));
-    }
-
-    // The dice are clicked and every AP gem has landed.
-    static void Roll()
-    {
-        TestHost.RunUntil(() => BM.battleUI.diceUI.d1.gameObject.activeSelf, 5);
-        Run("click Dice1");
-        TestHost.RunUntil(() => BM.battleUI.EndTurnInteractable, 10);
-    }
 
     // Selects the hero and walks it to the tile, back in the player's hands.
     static void Move(string hero, int x, int y)
     {
         Run("click " + hero, "click Tile_" + x + "_" + y);
         TestHost.RunUntil(() => Entity<BattleCharacter>(hero).gridPos == new Coord(x, y) && BM.battleUI.skillGrid.childCount > 0, 5);
-    }
-
-    static void RunUntilLeaving()
-    {
-        TestHost.RunUntil(() => Application.loadedLevelName == "Transition", 30);
-        Assert.Equal("Map", TransitionScene.SceneToLoad);
-        // The Map stays unloaded: other tests start from no scene.
-        UnityEngine.Object.DestroyImmediate(UnityEngine.Object.FindObjectOfType<TransitionScene>().gameObject);
     }
 
     static SaveGame SavedGame()
@@ -96,7 +60,7 @@ public class BattleTests : IClassFixture<TestHost>
         Assert.True(crab.isDead);
         Assert.Equal(ap - 3, AP);
 
-        RunUntilLeaving();
+        RunUntilLeavingFor("Map");
         Assert.Equal(SaveGame.BattleState.BattleWon, SavedGame().battleState);
         Assert.Equal(GM.BASE_GOLD_PER_ENEMY, GM.SG.gold);
         Assert.All(GM.CHARACTERS, c => Assert.Equal(2, SavedGame().characters[c].xp));
@@ -192,7 +156,7 @@ public class BattleTests : IClassFixture<TestHost>
 
         Run("click Kill Char", "click Kill Char", "click Kill Char");
 
-        RunUntilLeaving();
+        RunUntilLeavingFor("Map");
         Assert.Equal(SaveGame.BattleState.BattleLost, SavedGame().battleState);
     }
 
@@ -209,7 +173,7 @@ public class BattleTests : IClassFixture<TestHost>
         Assert.Equal(GM.L._("Skill.Clarence_Basic"), LevelUpUI.I.upgradeSelectionGrid.GetChild(0).GetComponentInChildren<Text>().text);
         UnityEngine.EventSystems.EventSystem.Click(LevelUpUI.I.upgradeSelectionGrid.GetChild(0).gameObject);
 
-        RunUntilLeaving();
+        RunUntilLeavingFor("Map");
         SaveGame saved = SavedGame();
         Assert.Equal(2, saved.characters["Clarence"].level);
         Assert.Equal(1, saved.GetSkillItem("Clarence_Basic"));

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static BattleHost;
 using EntityEffect = BattleEntityStatus.Effect;
 using TileEffect = BattleTileStatus.Effect;
 
@@ -11,41 +12,13 @@ public class BossPuzzleTests : IClassFixture<TestHost>
 {
     public BossPuzzleTests()
     {
-        GM.SG.Reset();
-        GM.paused = false;
-        Time.timeScale = 1f;
-        TutorialUI.DEBUG_SKIPTUTORIALS = true;
-        PlayerPrefs.SetInt("DebugUI", 0);
-        BattleManager.mapCardAPBonus = 0;
-        UnityEngine.Random.InitState(7);
+        BattleHost.Prepare();
     }
-
-    static BattleManager BM { get { return BattleManager.I; } }
 
     // A boss level by its id, an explore level by its kind (as the debug panel's buttons choose them).
     static void Load(string levelId, Level.Type type = Level.Type.Battle)
     {
-        BattleManager.battleParams = new BattleManager.BattleParams { levelId = levelId, isExplore = levelId == "", levelType = type };
-        Scenes.Register();
-        Application.LoadLevel("Battle");
-        TestHost.RunUntil(() => BM != null && BM.Lvl != null, 5);
-    }
-
-    static T Find<T>(string name) where T : BattleEntity
-    {
-        return GameObject.Find(name).GetComponent<T>();
-    }
-
-    static BattleTile Tile(int x, int y)
-    {
-        return BM.GetTile(new Coord(x, y));
-    }
-
-    static void Roll()
-    {
-        TestHost.RunUntil(() => BM.battleUI.diceUI.d1.gameObject.activeSelf, 10);
-        Program.Command("click Dice1");
-        TestHost.RunUntil(() => BM.battleUI.EndTurnInteractable, 10);
+        BattleHost.Load(new BattleManager.BattleParams { levelId = levelId, isExplore = levelId == "", levelType = type });
     }
 
     // Ends the turn and plays the enemy's, back to the next roll.
@@ -59,7 +32,7 @@ public class BossPuzzleTests : IClassFixture<TestHost>
     {
         Program.Command("click " + hero);
         Program.Command("click Tile_" + x + "_" + y);
-        TestHost.RunUntil(() => Find<BattleCharacter>(hero).gridPos == new Coord(x, y) && !Find<BattleCharacter>(hero).isWalking, 5);
+        TestHost.RunUntil(() => Entity<BattleCharacter>(hero).gridPos == new Coord(x, y) && !Entity<BattleCharacter>(hero).isWalking, 5);
         PlayerLoop.RunSeconds(0.2f);
     }
 
@@ -68,18 +41,11 @@ public class BossPuzzleTests : IClassFixture<TestHost>
         TestHost.RunUntil(() => GM.SG.battleState == state, 15);
     }
 
-    static void RunUntilLeavingFor(string scene)
-    {
-        TestHost.RunUntil(() => Application.loadedLevelName == "Transition", 30);
-        Assert.Equal(scene, TransitionScene.SceneToLoad);
-        Object.DestroyImmediate(Object.FindObjectOfType<TransitionScene>().gameObject);
-    }
-
     [Fact]
     public void CrabzillaShiftsARowForAllEyesThenSlamsHeroesOffItsRows()
     {
         Load("boss_crabzilla");
-        BattleEnemy crabzilla = Find<BattleEnemy>("Boss_Crabzilla");
+        BattleEnemy crabzilla = Entity<BattleEnemy>("Boss_Crabzilla");
         Roll();
         EndTurn();
         // All Eyes could hit no one from rows 1-2, so it first moved a row toward the middle.
@@ -88,8 +54,8 @@ public class BossPuzzleTests : IClassFixture<TestHost>
         Roll();
         EndTurn();
         // The slam swept rows 2-3 leftward: Sumo was shoved down off them; Jeff, boxed in, was hit and stopped it.
-        Assert.Equal(new Coord(0, 4), Find<BattleCharacter>("Sumo").gridPos);
-        BattleCharacter jeff = Find<BattleCharacter>("Jeff");
+        Assert.Equal(new Coord(0, 4), Entity<BattleCharacter>("Sumo").gridPos);
+        BattleCharacter jeff = Entity<BattleCharacter>("Jeff");
         Assert.True(jeff.health < jeff.charSpec.ScaledHealth);
         Assert.Equal(new Coord(1, 2), crabzilla.gridPos);
         Assert.Same(crabzilla, Tile(4, 3).currentEntity);
@@ -99,7 +65,7 @@ public class BossPuzzleTests : IClassFixture<TestHost>
     public void BillyBonesVanishesLeavingMrSpooksAndComesBackOnHisTile()
     {
         Load("boss_billybones");
-        BattleEnemy billy = Find<BattleEnemy>("Boss_BillyBones");
+        BattleEnemy billy = Entity<BattleEnemy>("Boss_BillyBones");
         Coord start = billy.gridPos;
         Roll();
         billy.skills[0].cooldownLeft = 0;
@@ -120,7 +86,7 @@ public class BossPuzzleTests : IClassFixture<TestHost>
     public void RedbeardsFrenzyLaysChargeLinesThatHurtingHimClears()
     {
         Load("boss_redbeard");
-        BattleEnemy redbeard = Find<BattleEnemy>("Boss_Redbeard");
+        BattleEnemy redbeard = Entity<BattleEnemy>("Boss_Redbeard");
         Roll();
         redbeard.status.Apply(EntityEffect.Stuck, new StatusEffectParams(Level.Entity.Type.None, 2));
         redbeard.skills[0].cooldownLeft = 0;
@@ -130,7 +96,7 @@ public class BossPuzzleTests : IClassFixture<TestHost>
         Assert.True(Tile(3, 2).status.Has(TileEffect.RedbeardFrenzyUnwalkable));
         Assert.False(BM.IsTileWalkable(new Coord(3, 2)));
         // Jeff was hit and shoved off the line, onto a free tile (Sumo keeps his).
-        BattleCharacter jeff = Find<BattleCharacter>("Jeff"), sumo = Find<BattleCharacter>("Sumo");
+        BattleCharacter jeff = Entity<BattleCharacter>("Jeff"), sumo = Entity<BattleCharacter>("Sumo");
         Assert.NotEqual(2, jeff.gridPos.y);
         Assert.Same(jeff, BM.GetTile(jeff.gridPos).currentEntity);
         Assert.Same(sumo, BM.GetTile(sumo.gridPos).currentEntity);
@@ -145,7 +111,7 @@ public class BossPuzzleTests : IClassFixture<TestHost>
     public void TheKrakenIsImmuneUntilItsTentaclesAreGone()
     {
         Load("boss_dougkraken");
-        BattleEnemy kraken = Find<BattleEnemy>("Boss_DougKraken");
+        BattleEnemy kraken = Entity<BattleEnemy>("Boss_DougKraken");
         BattleEnemy[] tentacles = Object.FindObjectsOfType<BattleEnemy>().Where(e => e.entityName == "Boss_DougKraken_Tentacle").ToArray();
         Assert.Equal(3, tentacles.Length);
         Assert.All(tentacles, t => Assert.Equal("spawn", t.GetComponent<SkeletonAnimation>().AnimationName));
@@ -179,7 +145,7 @@ public class BossPuzzleTests : IClassFixture<TestHost>
 
         Assert.Equal(SaveGame.BattleState.BossBattleWon, GM.SG.battleState);
         PlayerLoop.RunSeconds(2.5f);
-        BattleEnemy doug = Find<BattleEnemy>("Boss_Doug");
+        BattleEnemy doug = Entity<BattleEnemy>("Boss_Doug");
         Assert.Equal("defeated_idle", doug.GetComponent<SkeletonAnimation>().AnimationName);
     }
 
@@ -232,7 +198,7 @@ public class BossPuzzleTests : IClassFixture<TestHost>
     public void ATotemLosesOneLevelPerHitAndFallenTotemsWin()
     {
         Load("", Level.Type.PuzzleTotems);
-        BattleEnemy_Totem totem = Find<BattleEnemy_Totem>("Enemy_Totem3");
+        BattleEnemy_Totem totem = Entity<BattleEnemy_Totem>("Enemy_Totem3");
         Roll();
         totem.Damage(5, false);
         Assert.Equal(2, totem.health);
@@ -289,7 +255,7 @@ public class BossPuzzleTests : IClassFixture<TestHost>
         int y = 0;
         foreach (string hero in GM.CHARACTERS)
         {
-            BM.MoveEntity(Find<BattleCharacter>(hero), new Coord(4, y), BattleManager.MoveType.Instant);
+            BM.MoveEntity(Entity<BattleCharacter>(hero), new Coord(4, y), BattleManager.MoveType.Instant);
             y += 2;
         }
         Program.Command("click EndTurn");
