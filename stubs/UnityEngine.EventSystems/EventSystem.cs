@@ -34,11 +34,6 @@ namespace UnityEngine.EventSystems
         }
 
         // True while the pointer is over a UI object that takes pointer events.
-        public bool IsPointerOverGameObject()
-        {
-            return _pointer.pointerEnter != null;
-        }
-
         // The pointer's state, for reading (e.g. by tests).
         public static PointerEventData Pointer
         {
@@ -46,12 +41,6 @@ namespace UnityEngine.EventSystems
         }
 
         // Forgets hover, press and drag without sending events (after a scene load or between tests).
-        public static void ResetPointer()
-        {
-            _pointer = new PointerEventData();
-            _pressed = false;
-        }
-
         // Whether pointer events reach go: active, and no CanvasGroup above it turns raycasts off.
         public static bool IsRaycastTarget(GameObject go)
         {

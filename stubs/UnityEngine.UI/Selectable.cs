@@ -16,12 +16,6 @@ namespace UnityEngine.UI
             set { _interactable = value; }
         }
 
-        public Graphic targetGraphic
-        {
-            get { return _targetGraphic; }
-            set { _targetGraphic = value; }
-        }
-
         // The Image it tints: the target graphic, or else the Image on the same object.
         public Image image
         {

@@ -14,7 +14,6 @@ namespace UnityEngine
         public static string loadedLevelName { get; private set; } = "";
         public static bool isPlaying { get; set; } = true;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static bool QuitRequested { get; private set; }
 
         // Raised after each load, with the scene's name and index (the host prints it).
         public static event Action<string, int> LevelLoaded;
@@ -29,11 +28,6 @@ namespace UnityEngine
                 _scenes[i] = new KeyValuePair<string, Action>(name, build);
             else
                 _scenes.Add(new KeyValuePair<string, Action>(name, build));
-        }
-
-        public static void ClearScenes()
-        {
-            _scenes.Clear();
         }
 
         // --- game side ---
@@ -62,12 +56,6 @@ namespace UnityEngine
                 ProcessPendingLoad();
         }
 
-        public static void Quit()
-        {
-            QuitRequested = true;
-            PlayerLoop.ApplicationQuit();
-        }
-
         internal static void ProcessPendingLoad()
         {
             while (_pendingLoad >= 0)
@@ -93,7 +81,6 @@ namespace UnityEngine
             _pendingLoad = -1;
             loadedLevel = -1;
             loadedLevelName = "";
-            QuitRequested = false;
         }
     }
 

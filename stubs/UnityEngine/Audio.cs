@@ -13,7 +13,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
         bool _playing;
         bool _paused;

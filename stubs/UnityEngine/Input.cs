@@ -41,11 +41,6 @@ namespace UnityEngine
             _releaseAfterFrame.Add(key);
         }
 
-        public static void SetTouchCount(int count)
-        {
-            touchCount = count;
-        }
-
         internal static void EndFrame()
         {
             _down.Clear();

@@ -22,11 +22,6 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
         static readonly List<Object> _pendingDestroy = new List<Object>();
 
-        public static int FrameCount
-        {
-            get { return Time.frameCount; }
-        }
-
         public static bool InFrame { get; private set; }
 
         public static void RunFrame()
@@ -350,11 +345,6 @@ namespace UnityEngine
                 }
             }
             RefreshTree(root);
-        }
-
-        internal static List<MonoBehaviour> LiveBehaviours()
-        {
-            return _behaviours.FindAll(mb => Object.IsAlive(mb));
         }
     }
 

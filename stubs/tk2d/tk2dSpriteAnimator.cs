@@ -35,10 +35,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
     [NonSerialized] int _frame;
     [NonSerialized] bool _playing;
 
-    public tk2dSpriteAnimationClip CurrentClip { get { return _clip; } }
     public float ClipFps { get; set; }
-    public bool Playing { get { return _playing; } }
-    public int CurrentFrame { get { return _frame; } }
 
     public void Start()
     {
