@@ -3,12 +3,15 @@ using UnityEngine;
 
 /// <summary>
 /// The Battle scene's builder. BATTLE_SEED (an int) seeds UnityEngine.Random and BATTLE_LEVEL names
-/// the level to play (else BattleManager.battleParams choose it), for a repeatable battle.
+/// the first level to play (else BattleManager.battleParams choose it), for a repeatable battle.
 /// </summary>
 public static class BattleScene
 {
     // The board (8 tiles of 2.22 units) fills the screen's width; the battle UI sits above and below it.
     const float CAMERA_SIZE = 12f;
+
+    // BATTLE_LEVEL picks the first battle's level; later ones are the game's (the debug panel's) choice.
+    static bool _levelChosen;
 
     public static void Build()
     {
@@ -18,9 +21,10 @@ public static class BattleScene
             UnityEngine.Random.seed = int.Parse(seed);
         }
         string level = Environment.GetEnvironmentVariable("BATTLE_LEVEL");
-        if (!string.IsNullOrEmpty(level))
+        if (!string.IsNullOrEmpty(level) && !_levelChosen)
         {
             BattleManager.battleParams.levelId = level;
+            _levelChosen = true;
         }
 
         Scenes.MainCamera().orthographicSize = CAMERA_SIZE;
