@@ -40,7 +40,6 @@ namespace UnityEngine.EventSystems
             get { return _pointer; }
         }
 
-        // Forgets hover, press and drag without sending events (after a scene load or between tests).
         // Whether pointer events reach go: active, and no CanvasGroup above it turns raycasts off.
         public static bool IsRaycastTarget(GameObject go)
         {
@@ -48,27 +47,7 @@ namespace UnityEngine.EventSystems
             {
                 return false;
             }
-            for (Transform t = go.transform; t != null; t = t.parent)
-            {
-                bool stop = false;
-                foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
-                {
-                    if (!group.enabled)
-                    {
-                        continue;
-                    }
-                    if (!group.blocksRaycasts)
-                    {
-                        return false;
-                    }
-                    stop |= group.ignoreParentGroups;
-                }
-                if (stop)
-                {
-                    break;
-                }
-            }
-            return true;
+            return CanvasGroup.Allows(go.transform, group => group.blocksRaycasts);
         }
 
         // The pointer moves to screenPos over go (null = over nothing): exit/enter, then begin-drag/drag while pressed.

@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine's CanvasGroup (Unity is not on this machine): alpha, interactable and raycast blocking
 // for a UI subtree (Selectable.IsInteractable and EventSystem.IsRaycastTarget read them).
+using System;
+
 namespace UnityEngine
 {
     public class CanvasGroup : Behaviour
@@ -31,6 +33,32 @@ namespace UnityEngine
         {
             get { return _ignoreParentGroups; }
             set { _ignoreParentGroups = value; }
+        }
+
+        // Whether every enabled group from t up allows it, stopping above a group that ignores its parents.
+        internal static bool Allows(Transform t, Func<CanvasGroup, bool> allows)
+        {
+            for (; t != null; t = t.parent)
+            {
+                bool stop = false;
+                foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
+                {
+                    if (!group.enabled)
+                    {
+                        continue;
+                    }
+                    if (!allows(group))
+                    {
+                        return false;
+                    }
+                    stop |= group.ignoreParentGroups;
+                }
+                if (stop)
+                {
+                    return true;
+                }
+            }
+            return true;
         }
     }
 }

@@ -29,27 +29,7 @@ namespace UnityEngine.UI
             {
                 return false;
             }
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                bool stop = false;
-                foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
-                {
-                    if (!group.enabled)
-                    {
-                        continue;
-                    }
-                    if (!group.interactable)
-                    {
-                        return false;
-                    }
-                    stop |= group.ignoreParentGroups;
-                }
-                if (stop)
-                {
-                    break;
-                }
-            }
-            return true;
+            return CanvasGroup.Allows(transform, group => group.interactable);
         }
 
         public virtual void OnPointerDown(PointerEventData eventData)
