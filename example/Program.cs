@@ -148,7 +148,8 @@ public static class Program
         return new Vector3(v.x * Screen.width, v.y * Screen.height);
     }
 
-    // Each active object that draws something visible: kind, name, screen position, what it shows.
+    // Each active object that draws something visible: kind, name, screen position, what it shows
+    // (a control that takes no clicks shows greyed in Unity: here "(disabled)").
     static void Show()
     {
         Console.WriteLine("-- " + Application.loadedLevelName + " at " + Time.timeSinceLevelLoad.ToString("0.00", CultureInfo.InvariantCulture) + "s");
@@ -160,6 +161,8 @@ public static class Program
                 : b is SkeletonAnimation ? ((SkeletonAnimation)b).AnimationName : null;
             Color color = b is Graphic ? ((Graphic)b).color : b is tk2dBaseSprite ? ((tk2dBaseSprite)b).color : Color.white;
             if (what == null || !b.enabled || color.a < 0.01f || !Visible(b.transform)) continue;
+            Selectable control = b.GetComponent<Selectable>();
+            if (b is Graphic && control != null && !control.IsInteractable()) what += " (disabled)";
             Transform t = b.transform;
             Vector3 p = ScreenPos(t);
             string name = (t.parent != null ? t.parent.name + "/" : "") + t.name;

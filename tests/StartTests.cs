@@ -129,7 +129,24 @@ public class StartTests : IClassFixture<TestHost>, IDisposable
 
         Run("wait 1", "key BackQuote", "wait 0.1");
         Assert.False(DebugUI.DEBUG);
-        Assert.Empty(UnityEngine.Object.FindObjectsOfType<Button>());
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Text>(), text => text.text == "Unlock Boards");
+    }
+
+    [Fact]
+    public void ALockedBoardDoesNothingAndAnotherBoardStartsFromItsBeginning()
+    {
+        GM.SG.Reset();
+        GM.SG.mapPos = 12;
+        GM.SG.UnlockBoard(2);
+        Load("Title");
+
+        Run("click CursedCoast", "click ForbiddenIsles");
+
+        Assert.Equal(new[] { "Transition" }, _loads);
+        Assert.Equal("Map", TransitionScene.SceneToLoad);
+        UnityEngine.Object.DestroyImmediate(UnityEngine.Object.FindObjectOfType<TransitionScene>().gameObject);
+        SaveGame saved = SavedGame();
+        Assert.Equal((2, 0), (saved.mapBoard, saved.mapPos));
     }
 
     [Fact]
