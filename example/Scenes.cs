@@ -49,7 +49,9 @@ public static class Scenes
     public static void BuildShop()
     {
         MainCamera();
-        AddCommonUI(Canvas(), UI.Status | UI.Pause | UI.Debug);
+        Transform canvas = Canvas();
+        Instantiate("Shop/ShopUI", canvas);
+        AddCommonUI(canvas, UI.Status | UI.Tutorial | UI.Pause | UI.Debug);
     }
 
     public static void BuildTransition()

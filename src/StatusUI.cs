@@ -89,10 +89,14 @@ public class StatusUI : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Shows the saved gold; the flag is for a shopkeeper, which no scene has.
+	/// Shows the saved gold and, when asked, tells the shop (in the Shop scene), which then lists
+	/// what the gold buys.
 	/// </summary>
 	public void UpdateGold(bool tellShopkeeper) {
 		goldText.text = GM.SG.gold.ToString();
+		if (tellShopkeeper && ShopUI.I != null) {
+			ShopUI.I.ListItems();
+		}
 	}
 
 	/// <summary>

@@ -28,10 +28,12 @@ public class StartTests : IClassFixture<TestHost>, IDisposable
         _loads.Add(name);
     }
 
-    // AppManager is up before the scene loads, as after the game's first scene.
-    void Load(string scene)
+    // AppManager is up before the scene loads, as after the game's first scene. The Shop's
+    // tutorial was seen.
+    void Load(string scene, bool shopIntroSeen = true)
     {
         Assert.NotNull(GM.AM);
+        GM.SG.SetEvent("Shop.Intro", shopIntroSeen);
         Scenes.Register();
         Application.LoadLevel(scene);
         PlayerLoop.RunFrame();
@@ -186,25 +188,22 @@ public class StartTests : IClassFixture<TestHost>, IDisposable
     [Fact]
     public void ATutorialShowsOnceAndPausesUntilClosed()
     {
-        Load("Shop");
-        Scenes.AddCommonUI(GameObject.Find("Canvas").transform, Scenes.UI.Tutorial);
-        GM.SG.SetEvent("Battle.LevelUp", false);
+        Load("Shop", shopIntroSeen: false);
 
-        Assert.True(TutorialUI.I.Show("Battle.LevelUp"));
+        Assert.True(TutorialUI.I.gameObject.activeSelf);
         Assert.True(GM.paused);
-        Assert.Equal(GM.L._("Tutorial.Battle.LevelUp"), TutorialUI.I.tutorialText.text);
+        Assert.Equal(GM.L._("Tutorial.Shop.Intro"), TutorialUI.I.tutorialText.text);
 
         Run("click Close");
         Assert.False(GM.paused);
         Assert.False(TutorialUI.I.gameObject.activeSelf);
-        Assert.False(TutorialUI.I.Show("Battle.LevelUp"));
+        Assert.False(TutorialUI.I.Show("Shop.Intro"));
     }
 
     [Fact]
     public void ATutorialWaitingForAnActionClosesWhenTheActionUnpauses()
     {
         Load("Shop");
-        Scenes.AddCommonUI(GameObject.Find("Canvas").transform, Scenes.UI.Tutorial);
         GM.SG.SetEvent("Map.RollDice", false);
 
         Assert.True(TutorialUI.I.Show("Map.RollDice"));
