@@ -154,7 +154,7 @@ public class BattleManager : MonoBehaviour {
 			_state = State.EnemyTurn;
 			StartCoroutine(_ai.StartTurn(true));
 		} else {
-			StartCoroutine(PlayerTurn());
+			PlayerTurn();
 		}
 	}
 
@@ -601,12 +601,8 @@ public class BattleManager : MonoBehaviour {
 
 	#region Player turn
 
-	IEnumerator PlayerTurn() {
+	void PlayerTurn() {
 		_state = State.Rolling;
-		// The enemy's last banner is read out first
-		while( battleUI.bannerUI.bannerCanvas.alpha > 0.01f ) {
-			yield return 0;
-		}
 		_ap = 0;
 		battleUI.UpdateAP(_ap, false);
 		battleUI.EndTurnInteractable = false;
@@ -917,13 +913,21 @@ public class BattleManager : MonoBehaviour {
 	}
 
 	public void EndEnemyTurn() {
+		StartCoroutine(AfterEnemyTurn());
+	}
+
+	IEnumerator AfterEnemyTurn() {
+		// The enemy's last banner, which may have been shown this frame and not faded in yet, is read out first
+		do {
+			yield return 0;
+		} while( battleUI.bannerUI.bannerCanvas.alpha > 0.01f );
 		// The skipped first turn only sets the puzzle up
 		bool skipped = _skippedTurn;
 		_skippedTurn = false;
 		if( !skipped && CheckEnd() ) {
-			return;
+			yield break;
 		}
-		StartCoroutine(PlayerTurn());
+		PlayerTurn();
 	}
 
 	bool CheckEnd() {

@@ -170,6 +170,15 @@ public class BossPuzzleTests : IClassFixture<TestHost>
     }
 
     [Fact]
+    public void AvoidShowsTheTurnsLeftBeforeYourTurn()
+    {
+        Load("", Level.Type.PuzzleAvoid);
+        BannerUI banner = BM.battleUI.bannerUI;
+        TestHost.RunUntil(() => banner.bannerCanvas.alpha == 1f, 15);
+        Assert.Equal(GM.L._("Battle.TurnsLeftU") + 3, banner.bannerText.text);
+    }
+
+    [Fact]
     public void AvoidIsWonWhenNoHeroStandsInAnothersArea()
     {
         Load("", Level.Type.PuzzleAvoid);
