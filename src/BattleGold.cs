@@ -22,12 +22,12 @@ public class BattleGold : MonoBehaviour
         _sp = GetComponent<tk2dSprite>();
         _spAnim = GetComponent<tk2dSpriteAnimator>();
         // The object destroys itself when its sprite animation finishes. The coin coroutine runs
-        // on this object.
+        // on the pool, which outlives it.
         _spAnim.AnimationCompleted = AnimFinished;
 
         _sp.SortingOrder = SortingOrder;
         GM.S.PlayEffectOnce(goldSpawnSound);
-        StartCoroutine(SpawnCoins(transform.position + goldSpawnPos, GoldValue));
+        GoldCoinPool.I.StartCoroutine(SpawnCoins(transform.position + goldSpawnPos, GoldValue));
     }
 
     private void AnimFinished(tk2dSpriteAnimator anim, tk2dSpriteAnimationClip clip)

@@ -150,6 +150,16 @@ public class BossPuzzleTests : IClassFixture<TestHost>
     }
 
     [Fact]
+    public void ABossDropPaysEveryCoin()
+    {
+        Load("boss_crabzilla");
+        Roll();
+        BM.DebugKillRandEnemy();
+        PlayerLoop.RunSeconds(4);
+        Assert.Equal(GM.ENEMY_NUM_FOR_BOSS * GM.BASE_GOLD_PER_ENEMY, GM.SG.gold);
+    }
+
+    [Fact]
     public void ALostBossBattleIsSavedAsSuch()
     {
         Load("boss_yugamusa");
