@@ -62,7 +62,9 @@ public class BattleCharacter : BattleEntity {
 			statusUI.Damage(dmg, crit, poison);
 		}
 		statusUI.SetHealth(health, charSpec.ScaledHealth, true);
-		StatusUI.I.SetHealth(charSpec.name, health, charSpec.ScaledHealth);
+		if( name == charSpec.name ) {
+			StatusUI.I.SetHealth(charSpec.name, health, charSpec.ScaledHealth);
+		}
 		justDamaged = true;
 
 		if( health <= 0 && !isDead ) {
@@ -78,7 +80,9 @@ public class BattleCharacter : BattleEntity {
 		UpdateStatusUIDamageTextPos();
 		statusUI.Heal(health - healthBefore);
 		statusUI.SetHealth(health, charSpec.ScaledHealth, true);
-		StatusUI.I.SetHealth(charSpec.name, health, charSpec.ScaledHealth);
+		if( name == charSpec.name ) {
+			StatusUI.I.SetHealth(charSpec.name, health, charSpec.ScaledHealth);
+		}
 	}
 
 	public override void Die() {
