@@ -450,7 +450,7 @@ public class MapManager : MonoBehaviour {
 			}
 		}
 
-		if (!hand.Exists(c => CanRespond(c, pendingCard))) {
+		if (!CanPlayMoveCards() || !hand.Exists(c => CanRespond(c, pendingCard))) {
 			Resolve(TakePending());
 			yield break;
 		}

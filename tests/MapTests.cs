@@ -161,6 +161,14 @@ public class MapTests : IClassFixture<TestHost>
     }
 
     [Fact]
+    public void UnderManOverboardNoResponseCardAnswersTheDrawnEvent()
+    {
+        LoadMap(setup: sg => { sg.mapUnresolvedCard = "Map/Cards/FloatingChest"; sg.SetSkillItem(GM.MAP_STATUSITEM_CARDSDISABLED, 1); }, cards: "Map/Cards/Parley");
+
+        Assert.Equal((30, 1), (GM.SG.gold, MM.hand.Count));
+    }
+
+    [Fact]
     public void SharksAndRepairsKeepTheHullWithinItsBoundsAndNoHullStartsTheBoardOver()
     {
         LoadMap(pos: 1);
