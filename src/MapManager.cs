@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using DG.Tweening;
 
 /// <summary>
 /// The Map scene's controller; MapGen hands it the route and activates it. Lays the spaces along the
@@ -615,8 +616,10 @@ public class MapManager : MonoBehaviour {
 		GM.SG.SaveToDisk();
 
 		if (cardCanvas != null) {
-			// The canvas shows the bought card; the card keeps its hand UI.
+			// The canvas shows the bought card, turning it face up as it rises; the card keeps its hand UI.
 			MapCardUI handUI = card.ui;
+			cardCanvas.cardTransform.rotation = Quaternion.identity;
+			cardCanvas.cardTransform.DORotate(new Vector3(0f, 180f, 0f), 0.4f);
 			cardCanvas.DrawAnim(card, cardCanvas.Fade);
 			card.ui = handUI;
 		}
