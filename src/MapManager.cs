@@ -128,6 +128,8 @@ public class MapManager : MonoBehaviour {
 
 		string introId = GM.BOARDS[GM.SG.mapBoard] + "_Intro";
 		if (!DialogUI.DidShow(introId)) {
+			// The scene change stops the music's fade-in; the intro ducks it from the board's full level.
+			GM.S.musicVolume = SoundManager.MusicVolume;
 			DialogUI.ShowDialog(introId, "Map");
 			yield break;
 		}
