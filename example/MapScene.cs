@@ -9,11 +9,15 @@ using UnityEngine.UI;
 /// </summary>
 public static class MapScene
 {
+    // MAP_SEED seeds the first Map load only; later loads go on with the game's own draws and boards.
+    static bool _seeded;
+
     public static void Build()
     {
         string seed = Environment.GetEnvironmentVariable("MAP_SEED");
-        if (!string.IsNullOrEmpty(seed))
+        if (!string.IsNullOrEmpty(seed) && !_seeded)
         {
+            _seeded = true;
             UnityEngine.Random.seed = int.Parse(seed);
             if (GM.SG.mapSeed == 0)
             {
