@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using DG.Tweening;
 
 /// <summary>
 /// The Map scene's controller; MapGen hands it the route and activates it. Lays the spaces along the
@@ -127,6 +128,8 @@ public class MapManager : MonoBehaviour {
 
 		string introId = GM.BOARDS[GM.SG.mapBoard] + "_Intro";
 		if (!DialogUI.DidShow(introId)) {
+			// The scene change stops the music's fade-in; the intro ducks it from the board's full level.
+			GM.S.musicVolume = SoundManager.MusicVolume;
 			DialogUI.ShowDialog(introId, "Map");
 			yield break;
 		}
@@ -450,7 +453,7 @@ public class MapManager : MonoBehaviour {
 			}
 		}
 
-		if (!hand.Exists(c => CanRespond(c, pendingCard))) {
+		if (!CanPlayMoveCards() || !hand.Exists(c => CanRespond(c, pendingCard))) {
 			Resolve(TakePending());
 			yield break;
 		}
@@ -615,8 +618,10 @@ public class MapManager : MonoBehaviour {
 		GM.SG.SaveToDisk();
 
 		if (cardCanvas != null) {
-			// The canvas shows the bought card; the card keeps its hand UI.
+			// The canvas shows the bought card, turning it face up as it rises; the card keeps its hand UI.
 			MapCardUI handUI = card.ui;
+			cardCanvas.cardTransform.rotation = Quaternion.identity;
+			cardCanvas.cardTransform.DORotate(new Vector3(0f, 180f, 0f), 0.4f);
 			cardCanvas.DrawAnim(card, cardCanvas.Fade);
 			card.ui = handUI;
 		}

@@ -150,6 +150,16 @@ public class BossPuzzleTests : IClassFixture<TestHost>
     }
 
     [Fact]
+    public void ABossDropPaysEveryCoin()
+    {
+        Load("boss_crabzilla");
+        Roll();
+        BM.DebugKillRandEnemy();
+        PlayerLoop.RunSeconds(4);
+        Assert.Equal(GM.ENEMY_NUM_FOR_BOSS * GM.BASE_GOLD_PER_ENEMY, GM.SG.gold);
+    }
+
+    [Fact]
     public void ALostBossBattleIsSavedAsSuch()
     {
         Load("boss_yugamusa");
@@ -167,6 +177,15 @@ public class BossPuzzleTests : IClassFixture<TestHost>
     {
         Load("", Level.Type.Any);
         Assert.True(BM.Lvl.puzzle && BM.Lvl.type != Level.Type.Any);
+    }
+
+    [Fact]
+    public void AvoidShowsTheTurnsLeftBeforeYourTurn()
+    {
+        Load("", Level.Type.PuzzleAvoid);
+        BannerUI banner = BM.battleUI.bannerUI;
+        TestHost.RunUntil(() => banner.bannerCanvas.alpha == 1f, 15);
+        Assert.Equal(GM.L._("Battle.TurnsLeftU") + 3, banner.bannerText.text);
     }
 
     [Fact]
