@@ -40,16 +40,6 @@ namespace UnityEngine.Events
             Listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            Listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            Listeners.Clear();
-        }
-
         public void Invoke()
         {
             InvokePersistent(null, false);
@@ -70,21 +60,6 @@ namespace UnityEngine.Events
         List<UnityAction<T0>> Listeners
         {
             get { return _listeners ?? (_listeners = new List<UnityAction<T0>>()); }
-        }
-
-        public void AddListener(UnityAction<T0> call)
-        {
-            Listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            Listeners.Clear();
         }
 
         public void Invoke(T0 arg0)

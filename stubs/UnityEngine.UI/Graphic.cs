@@ -7,18 +7,11 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] Color _color = Color.white;
-        [SerializeField] bool _raycastTarget = true;
 
         public virtual Color color
         {
             get { return _color; }
             set { _color = value; }
-        }
-
-        public virtual bool raycastTarget
-        {
-            get { return _raycastTarget; }
-            set { _raycastTarget = value; }
         }
 
         public RectTransform rectTransform

@@ -10,10 +10,9 @@ namespace UnityEngine
         static readonly List<KeyValuePair<string, Action>> _scenes = new List<KeyValuePair<string, Action>>();
         static int _pendingLoad = -1;
 
-        public static int loadedLevel { get; private set; } = -1;
         public static string loadedLevelName { get; private set; } = "";
         public static bool isPlaying { get; set; } = true;
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        public static SystemLanguage systemLanguage { get; } = SystemLanguage.English;
 
         // Raised after each load, with the scene's name and index (the host prints it).
         public static event Action<string, int> LevelLoaded;
@@ -67,7 +66,6 @@ namespace UnityEngine
                     if (go.transform.parent == null && !go._dontDestroyOnLoad && !go._destroyed)
                         PlayerLoop.DestroyNow(go);
                 }
-                loadedLevel = index;
                 loadedLevelName = _scenes[index].Key;
                 Time.LevelLoaded();
                 _scenes[index].Value?.Invoke();
@@ -75,22 +73,12 @@ namespace UnityEngine
                 PlayerLoop.Broadcast("OnLevelWasLoaded", index);
             }
         }
-
-        internal static void Reset()
-        {
-            _pendingLoad = -1;
-            loadedLevel = -1;
-            loadedLevelName = "";
-        }
     }
 
+    // English, the language here, then those LanguageManager names.
     public enum SystemLanguage
     {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English,
-        Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian,
-        Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian,
-        Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified,
-        ChineseTraditional, Unknown, Hungarian = Hugarian
+        English, Chinese, French, Italian, Japanese, Korean, Portuguese, Russian, Spanish, Turkish
     }
 
     public static class Screen

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's AudioSource and AudioClip (Unity is not on this machine): plays nothing; keeps
-// the state the game sets and reads (clip, volume, loop, playing, time).
+// the state the game sets and reads (clip, volume, loop, playing).
 namespace UnityEngine
 {
     public sealed class AudioClip : Object
@@ -17,7 +17,6 @@ namespace UnityEngine
         bool _playing;
         bool _paused;
         float _startTime;
-        float _pausedAt;
 
         // Stand-in only: the last clip given to PlayOneShot.
         public AudioClip lastOneShot { get; private set; }
@@ -26,18 +25,6 @@ namespace UnityEngine
         public bool isPlaying
         {
             get { return _playing && !_paused && (loop || clip == null || Elapsed() < clip.length); }
-        }
-
-        public float time
-        {
-            get
-            {
-                if (!_playing)
-                    return 0f;
-                float t = _paused ? _pausedAt : Elapsed();
-                return clip != null && clip.length > 0f && loop ? t % clip.length : t;
-            }
-            set { _startTime = Time.unscaledTime - value; }
         }
 
         float Elapsed()
@@ -60,15 +47,8 @@ namespace UnityEngine
 
         public void Pause()
         {
-            if (!_playing || _paused)
-                return;
-            _paused = true;
-            _pausedAt = Elapsed();
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-            PlayOneShot(clip, 1f);
+            if (_playing)
+                _paused = true;
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale)

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Component, Behaviour and MonoBehaviour (Unity is not on this machine):
-// component lookups, the old-API shortcuts, enabled, coroutines and Invoke.
+// component lookups, the old-API shortcuts, enabled and coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -49,11 +49,6 @@ namespace UnityEngine
             get { return GetComponent<Camera>(); }
         }
 
-        public Component GetComponent(Type type)
-        {
-            return _gameObject.GetComponent(type);
-        }
-
         public T GetComponent<T>()
         {
             return _gameObject.GetComponent<T>();
@@ -64,19 +59,9 @@ namespace UnityEngine
             return _gameObject.GetComponents<T>();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            return _gameObject.GetComponents(type);
-        }
-
         public T GetComponentInChildren<T>()
         {
             return _gameObject.GetComponentInChildren<T>();
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return _gameObject.GetComponentInChildren(type);
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -97,11 +82,6 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value)
         {
             _gameObject.SendMessage(methodName, value);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            _gameObject.SendMessage(methodName, value, options);
         }
     }
 
@@ -135,7 +115,6 @@ namespace UnityEngine
         internal bool _onEnableSent;
         internal bool _started;
         internal readonly List<Coroutine> _coroutines = new List<Coroutine>();
-        internal readonly List<PlayerLoop.Invocation> _invokes = new List<PlayerLoop.Invocation>();
 
         // Runs the routine to its first yield now; it resumes once per frame after Update.
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -157,12 +136,6 @@ namespace UnityEngine
         {
             foreach (Coroutine co in _coroutines.ToArray())
                 co.Stop();
-        }
-
-        // Invoke runs in scaled time after Update, like a coroutine.
-        public void Invoke(string methodName, float time)
-        {
-            _invokes.Add(new PlayerLoop.Invocation(methodName, Time.time + time));
         }
     }
 }

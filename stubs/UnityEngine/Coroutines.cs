@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's coroutine types (Unity is not on this machine): Coroutine, YieldInstruction,
-// WaitForSeconds, WaitForEndOfFrame, WaitForFixedUpdate, CustomYieldInstruction. The PlayerLoop resumes them.
+// WaitForSeconds, CustomYieldInstruction. The PlayerLoop resumes them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,14 +18,6 @@ namespace UnityEngine
         {
             _seconds = seconds;
         }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
     }
 
     // Waits while keepWaiting is true (checked once per frame after Update).
@@ -50,8 +42,6 @@ namespace UnityEngine
 
     public sealed class Coroutine : YieldInstruction
     {
-        internal enum Phase { Update, FixedUpdate, EndOfFrame }
-
         internal readonly MonoBehaviour _owner;
         internal readonly IEnumerator _routine;
         internal bool _done;
@@ -101,24 +91,10 @@ namespace UnityEngine
                 child._waiters.Add(this);
         }
 
-        // Called by the loop once per phase; resumes if what it waits for is over.
-        internal void TryResume(Phase phase)
+        // Called by the loop once per frame after Update; resumes if what it waits for is over.
+        internal void TryResume()
         {
-            if (_done)
-                return;
-            if (_waitFor is WaitForFixedUpdate)
-            {
-                if (phase == Phase.FixedUpdate)
-                    Step();
-                return;
-            }
-            if (_waitFor is WaitForEndOfFrame)
-            {
-                if (phase == Phase.EndOfFrame)
-                    Step();
-                return;
-            }
-            if (phase != Phase.Update || _stepFrame >= Time.frameCount)
+            if (_done || _stepFrame >= Time.frameCount)
                 return;
             var child = _waitFor as Coroutine;
             if (child != null && !child._done)

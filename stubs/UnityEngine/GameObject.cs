@@ -26,12 +26,6 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components)
-                AddComponent(t);
-        }
-
         // inScene false makes a prefab template: never run by the loop, found by no search.
         internal GameObject(string name, bool inScene)
         {
@@ -48,11 +42,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return _transform; }
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
         }
 
         public bool activeSelf
@@ -77,11 +66,6 @@ namespace UnityEngine
         public Renderer renderer
         {
             get { return GetComponent<Renderer>(); }
-        }
-
-        public Camera camera
-        {
-            get { return GetComponent<Camera>(); }
         }
 
         public void SetActive(bool value)
@@ -141,7 +125,7 @@ namespace UnityEngine
                 return MakeRectTransform();
             foreach (object attr in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                Type required = ((RequireComponent)attr).m_Type0;
+                Type required = ((RequireComponent)attr).type;
                 if (GetComponent(required) == null)
                     AddComponent(required);
             }
@@ -240,11 +224,6 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value)
         {
             SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
         }
 
         // Calls the method on every MonoBehaviour of this object (disabled ones too), as Unity does.

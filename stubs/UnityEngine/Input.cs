@@ -50,16 +50,6 @@ namespace UnityEngine
             _releaseAfterFrame.Clear();
         }
 
-        internal static void Reset()
-        {
-            _held.Clear();
-            _down.Clear();
-            _up.Clear();
-            _releaseAfterFrame.Clear();
-            mousePosition = Vector3.zero;
-            touchCount = 0;
-        }
-
         // --- game side ---
 
         public static bool GetKey(KeyCode key)
@@ -93,19 +83,10 @@ namespace UnityEngine
         }
     }
 
+    // The keys the game reads and Space, which the README's key command names; the mouse buttons count from
+    // Mouse0, so it comes last.
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
-        Escape = 27,
-        Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        BackQuote = 96,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        Mouse0 = 323, Mouse1, Mouse2
+        Escape, BackQuote, Space, Mouse0
     }
 }

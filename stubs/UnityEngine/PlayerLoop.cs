@@ -1,6 +1,6 @@
 // Stand-in for Unity's player loop (Unity is not on this machine): the host drives frames at a fixed step of
 // game time; messages (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy...) are
-// called by reflection in Unity's order; coroutines, Invoke, end-of-frame Destroy and level loads happen here.
+// called by reflection in Unity's order; coroutines, end-of-frame Destroy and level loads happen here.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -34,15 +34,12 @@ namespace UnityEngine
 
                 Send("FixedUpdate");
                 FixedUpdateHooks?.Invoke();
-                ResumeCoroutines(Coroutine.Phase.FixedUpdate);
 
                 RunStarts();
                 Send("Update");
                 UpdateHooks?.Invoke();
-                ResumeCoroutines(Coroutine.Phase.Update);
-                RunInvokes();
+                ResumeCoroutines();
                 Send("LateUpdate");
-                ResumeCoroutines(Coroutine.Phase.EndOfFrame);
 
                 ProcessDestroys();
                 Application.ProcessPendingLoad();
@@ -60,22 +57,6 @@ namespace UnityEngine
             int frames = Mathf.Max(1, (int)Math.Ceiling(seconds / FrameStep - 1e-4));
             for (int i = 0; i < frames; i++)
                 RunFrame();
-        }
-
-        // Destroys every object now and rewinds time, input and the loaded level (for tests).
-        public static void Reset()
-        {
-            foreach (GameObject go in GameObject.SceneObjects())
-            {
-                if (go.transform.parent == null && !go._destroyed)
-                    DestroyNow(go);
-            }
-            _behaviours.Clear();
-            _pendingDestroy.Clear();
-            Time.Reset();
-            Input.Reset();
-            Application.Reset();
-            Resources.ClearCache();
         }
 
         // Sends a message to every live MonoBehaviour (e.g. "OnApplicationPause", true).
@@ -130,40 +111,14 @@ namespace UnityEngine
             }
         }
 
-        static void ResumeCoroutines(Coroutine.Phase phase)
+        static void ResumeCoroutines()
         {
             foreach (MonoBehaviour mb in _behaviours.ToArray())
             {
                 if (mb._coroutines.Count == 0 || !Object.IsAlive(mb))
                     continue;
                 foreach (Coroutine co in mb._coroutines.ToArray())
-                    co.TryResume(phase);
-            }
-        }
-
-        static void RunInvokes()
-        {
-            foreach (MonoBehaviour mb in _behaviours.ToArray())
-            {
-                foreach (Invocation inv in mb._invokes.ToArray())
-                {
-                    if (!Object.IsAlive(mb) || Time.time + 1e-4f < inv.At || !mb._invokes.Contains(inv))
-                        continue;
-                    mb._invokes.Remove(inv);
-                    Messages.Call(mb, inv.Method);
-                }
-            }
-        }
-
-        internal sealed class Invocation
-        {
-            public readonly string Method;
-            public readonly float At;
-
-            public Invocation(string method, float at)
-            {
-                Method = method;
-                At = at;
+                    co.TryResume();
             }
         }
 
@@ -320,7 +275,6 @@ namespace UnityEngine
                     Messages.Call(mb, "OnDisable");
                 }
                 mb.StopAllCoroutines();
-                mb._invokes.Clear();
                 if (mb._awoken)
                     Messages.Call(mb, "OnDestroy");
                 _behaviours.Remove(mb);

@@ -1,10 +1,9 @@
 // Stand-in for UnityEngine's Renderer family (Unity is not on this machine): draws nothing; keeps the sorting
-// order/layer, enabled and a world-space bounds box (boundsSize scaled by the transform).
+// order/layer and a world-space bounds box (boundsSize scaled by the transform).
 namespace UnityEngine
 {
     public class Renderer : Component
     {
-        public bool enabled = true;
         public int sortingOrder;
         public int sortingLayerID;
         // Stand-in only: the local size of the drawn thing (a prefab may set it; a sprite stand-in may too).

@@ -28,7 +28,7 @@
 //   that type on it; "#Child:Image" picks the component by class name (for fields typed Object, e.g. a
 //   UnityEvent call's target). "#..." works inside nested objects too (a Button's onClick calls).
 //   A component of class "RectTransform" turns the node's Transform into one; its "fields" may set the
-//   properties anchoredPosition, sizeDelta, pivot, anchorMin, anchorMax. A component a [RequireComponent]
+//   properties anchoredPosition, sizeDelta, pivot. A component a [RequireComponent]
 //   already added (e.g. ParticleSystemRenderer) is filled rather than added twice.
 //   Loading gives a template that is not in the scene (no Awake, no Update);
 //   Instantiate makes a live copy. A component field typed as a Component class loads the prefab at that

@@ -53,16 +53,5 @@ namespace UnityEngine
         {
             _levelLoadTime = time;
         }
-
-        internal static void Reset()
-        {
-            time = 0f;
-            unscaledTime = 0f;
-            frameCount = 0;
-            _deltaTime = 0f;
-            _unscaledDeltaTime = 0f;
-            _levelLoadTime = 0f;
-            _timeScale = 1f;
-        }
     }
 }

@@ -259,8 +259,6 @@ namespace UnityEngine
     // anchoredPosition is the local position's x/y (anchors taken at the parent's pivot); rect follows sizeDelta and pivot.
     public sealed class RectTransform : Transform
     {
-        Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
-        Vector2 _anchorMax = new Vector2(0.5f, 0.5f);
         Vector2 _sizeDelta = new Vector2(100f, 100f);
         Vector2 _pivot = new Vector2(0.5f, 0.5f);
 
@@ -274,8 +272,6 @@ namespace UnityEngine
             var rt = other as RectTransform;
             if (rt == null)
                 return;
-            _anchorMin = rt._anchorMin;
-            _anchorMax = rt._anchorMax;
             _sizeDelta = rt._sizeDelta;
             _pivot = rt._pivot;
         }
@@ -290,18 +286,6 @@ namespace UnityEngine
         {
             get { return _sizeDelta; }
             set { _sizeDelta = value; }
-        }
-
-        public Vector2 anchorMin
-        {
-            get { return _anchorMin; }
-            set { _anchorMin = value; }
-        }
-
-        public Vector2 anchorMax
-        {
-            get { return _anchorMax; }
-            set { _anchorMax = value; }
         }
 
         public Vector2 pivot

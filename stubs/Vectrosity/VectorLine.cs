@@ -7,8 +7,7 @@ namespace Vectrosity
 {
     public enum LineType
     {
-        Continuous,
-        Discrete
+        Continuous
     }
 
     public class VectorLine

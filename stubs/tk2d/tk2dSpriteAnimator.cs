@@ -75,11 +75,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
         ShowFrame(0);
     }
 
-    public void Stop()
-    {
-        _playing = false;
-    }
-
     // Shows one frame of the current clip (the default clip if none was played yet).
     public void SetFrame(int frame)
     {

@@ -17,11 +17,8 @@ namespace UnityEngine
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
 
-        // Smallest / largest of the values; 0 when there are none.
+        // Smallest of the values; 0 when there are none.
         public static int Min(params int[] values) { return values.Length == 0 ? 0 : values.Min(); }
-        public static float Min(params float[] values) { return values.Length == 0 ? 0f : values.Min(); }
-        public static int Max(params int[] values) { return values.Length == 0 ? 0 : values.Max(); }
-        public static float Max(params float[] values) { return values.Length == 0 ? 0f : values.Max(); }
 
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
@@ -29,7 +26,6 @@ namespace UnityEngine
         public static float Exp(float p) { return (float)Math.Exp(p); }
 
         // Unity rounds halves to even, like Math.Round's default.
-        public static float Round(float f) { return (float)Math.Round(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 
@@ -44,15 +40,5 @@ namespace UnityEngine
         }
 
         public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
-        public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-
-        public static float MoveTowards(float current, float target, float maxDelta)
-        {
-            if (Abs(target - current) <= maxDelta)
-            {
-                return target;
-            }
-            return current + (target > current ? maxDelta : -maxDelta);
-        }
     }
 }

@@ -18,9 +18,6 @@ namespace UnityEngine
             _height = height;
         }
 
-        public float x { get { return _x; } set { _x = value; } }
-        public float y { get { return _y; } set { _y = value; } }
-        public float width { get { return _width; } set { _width = value; } }
         public float height { get { return _height; } set { _height = value; } }
 
         // Setting one edge keeps the opposite edge where it is.
@@ -28,13 +25,6 @@ namespace UnityEngine
         public float yMin { get { return _y; } set { float max = yMax; _y = value; _height = max - value; } }
         public float xMax { get { return _x + _width; } set { _width = value - _x; } }
         public float yMax { get { return _y + _height; } set { _height = value - _y; } }
-
-        public Vector2 size { get { return new Vector2(_width, _height); } set { _width = value.x; _height = value.y; } }
-        public Vector2 center
-        {
-            get { return new Vector2(_x + _width / 2f, _y + _height / 2f); }
-            set { _x = value.x - _width / 2f; _y = value.y - _height / 2f; }
-        }
 
         public bool Contains(Vector2 point)
         {

@@ -33,12 +33,6 @@ namespace UnityEngine
             set { transform.position = value; }
         }
 
-        public Quaternion rotation
-        {
-            get { return transform.rotation; }
-            set { transform.rotation = value; }
-        }
-
         public Vector3 velocity
         {
             get { return _velocity; }
