@@ -1,5 +1,5 @@
-// Stand-in for DOTween's enums (DOTween is not on this machine): the eases, loop types, rotate modes and
-// path types the game names, with the easing maths.
+// Stand-in for DOTween's enums (DOTween is not on this machine): the eases, rotate modes and path types the
+// game names, with the easing maths.
 using System;
 
 namespace DG.Tweening
@@ -17,14 +17,6 @@ namespace DG.Tweening
         InBack
     }
 
-    public enum LoopType
-    {
-        Restart,
-        Yoyo,
-        // Each loop carries on from where the previous one ended (start + change * loop).
-        Incremental
-    }
-
     public enum RotateMode
     {
         Fast,
@@ -33,7 +25,6 @@ namespace DG.Tweening
 
     public enum PathType
     {
-        Linear,
         CatmullRom
     }
 

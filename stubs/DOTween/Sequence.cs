@@ -86,7 +86,7 @@ namespace DG.Tweening
         // Brings every item in line with local time 'to': forwards in timeline order, backwards in
         // reverse order, so the last one applied is the one the time belongs to. Items not yet reached are
         // left alone (their start values are captured when the playhead first gets to them).
-        internal override void Advance(int loop, float from, float to, bool forward, bool update)
+        internal override void Advance(float to, bool forward, bool update)
         {
             if (forward)
             {

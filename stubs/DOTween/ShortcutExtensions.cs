@@ -48,9 +48,10 @@ namespace DG.Tweening
         }
 
         // The path starts where the transform is when the tween starts and goes through each point.
-        public static Tweener DOPath(this Transform target, Vector3[] path, float duration, PathType pathType = PathType.Linear)
+        // Always a Catmull-Rom curve, the one path type there is.
+        public static Tweener DOPath(this Transform target, Vector3[] path, float duration, PathType pathType)
         {
-            return new PathTweener(target, path, duration, pathType);
+            return new PathTweener(target, path, duration);
         }
 
         public static Tweener DOBlendableMoveBy(this Transform target, Vector3 byValue, float duration)

@@ -11,7 +11,6 @@ namespace DG.Tweening
     {
         internal float _duration;               // one loop, delay excluded
         internal int _loops = 1;                // -1 = infinite
-        internal LoopType _loopType = LoopType.Restart;
         internal Ease _ease = DOTween.defaultEaseType;
         internal float _delay;
         internal float _elapsedDelay;
@@ -37,9 +36,9 @@ namespace DG.Tweening
         // Captures start values (tweeners) the first time the tween moves.
         internal abstract void Startup();
 
-        // Moves the playhead inside one loop from local time 'from' to 'to' (already mapped for Yoyo).
+        // Moves the playhead inside the current loop to local time 'to'.
         // 'update' is true for a normal frame (callbacks fire), false for a jump (Complete, Goto, Rewind...).
-        internal abstract void Advance(int loop, float from, float to, bool forward, bool update);
+        internal abstract void Advance(float to, bool forward, bool update);
 
         internal virtual void KillNested()
         {
@@ -127,7 +126,7 @@ namespace DG.Tweening
             if (_duration <= 0f)
             {
                 // No length: only the side matters, start or end.
-                Advance(0, 0f, 0f, toEnd, update);
+                Advance(0f, toEnd, update);
                 _fullPos = 0f;
                 _complete = toEnd && _loops >= 0;
             }
@@ -140,7 +139,7 @@ namespace DG.Tweening
                 bool ahead = lb > la || (lb == la && pb >= pa);
                 if (lb == la && pb == pa)
                     ahead = forward;
-                // Many loops in one step: skip to two loops before the end (same parity, same state).
+                // Many loops in one step: skip to two loops before the end (same state).
                 if (ahead && lb - la > 2)
                     la = lb - 2;
                 else if (!ahead && la - lb > 2)
@@ -149,22 +148,18 @@ namespace DG.Tweening
                 {
                     for (int k = la; k <= lb; k++)
                     {
-                        if (k > la && _loopType != LoopType.Yoyo)
-                            Advance(k, Local(k, _duration), Local(k, 0f), false, false); // restart: jump back to the loop start
-                        float from = k == la ? pa : 0f;
-                        float to = k == lb ? pb : _duration;
-                        Advance(k, Local(k, from), Local(k, to), LocalForward(k, true), update);
+                        if (k > la)
+                            Advance(0f, false, false); // restart: jump back to the loop start
+                        Advance(k == lb ? pb : _duration, true, update);
                     }
                 }
                 else
                 {
                     for (int k = la; k >= lb; k--)
                     {
-                        if (k < la && _loopType != LoopType.Yoyo)
-                            Advance(k, Local(k, 0f), Local(k, _duration), true, false);
-                        float from = k == la ? pa : _duration;
-                        float to = k == lb ? pb : 0f;
-                        Advance(k, Local(k, from), Local(k, to), LocalForward(k, false), update);
+                        if (k < la)
+                            Advance(_duration, true, false);
+                        Advance(k == lb ? pb : 0f, false, update);
                     }
                 }
                 _fullPos = target;
@@ -183,16 +178,6 @@ namespace DG.Tweening
             if (loop < 0)
                 loop = 0;
             pos = Math.Max(0f, Math.Min(_duration, f - loop * _duration));
-        }
-
-        float Local(int loop, float pos)
-        {
-            return _loopType == LoopType.Yoyo && loop % 2 == 1 ? _duration - pos : pos;
-        }
-
-        bool LocalForward(int loop, bool forward)
-        {
-            return _loopType == LoopType.Yoyo && loop % 2 == 1 ? !forward : forward;
         }
 
         internal static void Fire(TweenCallback callback)

@@ -18,10 +18,9 @@ namespace DG.Tweening
         }
 
         // -1 loops forever; 0 counts as 1.
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween
+        public static T SetLoops<T>(this T t, int loops) where T : Tween
         {
             t._loops = loops == 0 ? 1 : (loops < 0 ? -1 : loops);
-            t._loopType = loopType;
             return t;
         }
 

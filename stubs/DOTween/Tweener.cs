@@ -27,15 +27,9 @@ namespace DG.Tweening
             float t = _duration > 0f ? to / _duration : (forward ? 1f : 0f);
             return Math.Max(0f, Math.Min(1f, t));
         }
-
-        internal float Incremental(int loop)
-        {
-            return _loopType == LoopType.Incremental ? loop : 0f;
-        }
     }
 
-    // Tweens a value read by a getter and written by a setter; lerp must extrapolate for eases past 1
-    // and for incremental loops.
+    // Tweens a value read by a getter and written by a setter; lerp must extrapolate for eases past 1.
     internal sealed class ValueTweener<T> : Tweener
     {
         readonly Func<T> _getter;
@@ -67,10 +61,10 @@ namespace DG.Tweening
             _end = _relative ? _add(_start, _endValue) : _endValue;
         }
 
-        internal override void Advance(int loop, float from, float to, bool forward, bool update)
+        internal override void Advance(float to, bool forward, bool update)
         {
             float e = Easing.Evaluate(_ease, Progress(to, forward));
-            _setter(_lerp(_start, _end, e + Incremental(loop)));
+            _setter(_lerp(_start, _end, e));
         }
 
         public override Tweener ChangeStartValue(object newStartValue, float newDuration = -1f)
@@ -107,9 +101,9 @@ namespace DG.Tweening
             _applied = Vector3.zero;
         }
 
-        internal override void Advance(int loop, float from, float to, bool forward, bool update)
+        internal override void Advance(float to, bool forward, bool update)
         {
-            float e = Easing.Evaluate(_ease, Progress(to, forward)) + Incremental(loop);
+            float e = Easing.Evaluate(_ease, Progress(to, forward));
             Vector3 now = _by * e;
             Vector3 delta = now - _applied;
             _applied = now;
@@ -123,15 +117,13 @@ namespace DG.Tweening
     {
         readonly Transform _transform;
         readonly Vector3[] _waypoints;
-        readonly PathType _type;
         Path _path;
 
-        internal PathTweener(Transform transform, Vector3[] waypoints, float duration, PathType type)
+        internal PathTweener(Transform transform, Vector3[] waypoints, float duration)
             : base(transform, duration)
         {
             _transform = transform;
             _waypoints = (Vector3[])waypoints.Clone();
-            _type = type;
         }
 
         internal override void Startup()
@@ -139,10 +131,10 @@ namespace DG.Tweening
             var points = new Vector3[_waypoints.Length + 1];
             points[0] = _transform.position;
             Array.Copy(_waypoints, 0, points, 1, _waypoints.Length);
-            _path = new Path(_type, points);
+            _path = new Path(points);
         }
 
-        internal override void Advance(int loop, float from, float to, bool forward, bool update)
+        internal override void Advance(float to, bool forward, bool update)
         {
             _transform.position = _path.GetPoint(Easing.Evaluate(_ease, Progress(to, forward)));
         }
@@ -172,7 +164,7 @@ namespace DG.Tweening
             _start = _getter();
         }
 
-        internal override void Advance(int loop, float from, float to, bool forward, bool update)
+        internal override void Advance(float to, bool forward, bool update)
         {
             float t = Progress(to, forward);
             float swing = (float)Math.Sin(t * _vibrato * Math.PI) * (1f - t);

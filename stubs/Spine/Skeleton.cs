@@ -45,13 +45,6 @@ namespace Spine
 
     public class Skeleton
     {
-        public Skeleton(SkeletonData data)
-        {
-            Data = data;
-        }
-
-        public SkeletonData Data { get; private set; }
-
         // There are no bones to pose, so there is nothing to reset.
         public void SetToSetupPose()
         {

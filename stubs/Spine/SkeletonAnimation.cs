@@ -10,12 +10,11 @@ public class SkeletonAnimation : MonoBehaviour
 {
     // Filled by the prefab: the animations this skeleton has; FindAnimation returns null for any other name.
     public string[] animationNames;
-    // Every animation plays for this many seconds (scaled by timeScale and the state's TimeScale).
+    // Every animation plays for this many seconds (scaled by the state's TimeScale).
     public float animationLength = 1f;
     // Played on track 0 when the skeleton is first built, if set.
     public string startingAnimation;
     public bool loop;
-    public float timeScale = 1f;
 
     [NonSerialized] Spine.AnimationState _state;
     [NonSerialized] Skeleton _skeleton;
@@ -47,7 +46,7 @@ public class SkeletonAnimation : MonoBehaviour
         if (_state != null)
             return;
         var data = new SkeletonData(animationNames, animationLength);
-        _skeleton = new Skeleton(data);
+        _skeleton = new Skeleton();
         _state = new Spine.AnimationState(new AnimationStateData(data));
         if (!string.IsNullOrEmpty(startingAnimation))
             _state.SetAnimation(0, startingAnimation, loop);
@@ -60,6 +59,6 @@ public class SkeletonAnimation : MonoBehaviour
 
     public void Update()
     {
-        state.Update(Time.deltaTime * timeScale);
+        state.Update(Time.deltaTime);
     }
 }

@@ -18,9 +18,6 @@ namespace UnityEngine
         bool _paused;
         float _startTime;
 
-        // Stand-in only: the last clip given to PlayOneShot.
-        public AudioClip lastOneShot { get; private set; }
-
         // A non-looping clip stops by itself after its length of (unscaled) time.
         public bool isPlaying
         {
@@ -53,7 +50,6 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
-            lastOneShot = clip;
         }
     }
 }

@@ -16,11 +16,10 @@ public class tk2dBaseSprite : MonoBehaviour
     static readonly List<string> _names = new List<string>();
     static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
 
-    // Filled by the prefab: the sprite shown, its colour, and its size in local units (centred on boundsCenter).
+    // Filled by the prefab: the sprite shown, its colour, and its size in local units (centred on the object).
     public string spriteName;
     public Color color = new Color(1f, 1f, 1f, 1f);
     public Vector2 boundsSize = new Vector2(1f, 1f);
-    public Vector2 boundsCenter;
 
     bool _flipX;
 
@@ -61,11 +60,10 @@ public class tk2dBaseSprite : MonoBehaviour
         spriteName = _names[newSpriteId];
     }
 
-    // Local-space bounds, as 2D Toolkit gives them (a flip mirrors the centre).
+    // Local-space bounds, as 2D Toolkit gives them.
     public Bounds GetBounds()
     {
-        Vector3 center = new Vector3(_flipX ? -boundsCenter.x : boundsCenter.x, boundsCenter.y, 0f);
-        return new Bounds(center, new Vector3(Mathf.Abs(boundsSize.x), Mathf.Abs(boundsSize.y), 0f));
+        return new Bounds(Vector3.zero, new Vector3(Mathf.Abs(boundsSize.x), Mathf.Abs(boundsSize.y), 0f));
     }
 
     static int IdOf(string name)

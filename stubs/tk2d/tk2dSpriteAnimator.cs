@@ -9,7 +9,6 @@ public class tk2dSpriteAnimationClip
     public enum WrapMode
     {
         Loop,
-        PingPong,
         Once,
         Single
     }
@@ -26,20 +25,18 @@ public class tk2dSpriteAnimator : MonoBehaviour
     // Filled by the prefab: the clips this animator knows, and the one it starts with.
     public tk2dSpriteAnimationClip[] clips = new tk2dSpriteAnimationClip[0];
     public string defaultClip;
-    public bool playAutomatically = true;
 
     public Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip> AnimationCompleted;
 
     [NonSerialized] tk2dSpriteAnimationClip _clip;
     [NonSerialized] float _time;     // in frames
-    [NonSerialized] int _frame;
     [NonSerialized] bool _playing;
 
     public float ClipFps { get; set; }
 
     public void Start()
     {
-        if (playAutomatically && _clip == null && GetClipByName(defaultClip) != null)
+        if (_clip == null && GetClipByName(defaultClip) != null)
             Play(defaultClip);
     }
 
@@ -103,11 +100,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
             case tk2dSpriteAnimationClip.WrapMode.Loop:
                 ShowFrame(count == 0 ? 0 : step % count);
                 break;
-            case tk2dSpriteAnimationClip.WrapMode.PingPong:
-                int period = Mathf.Max(2 * count - 2, 1);
-                int p = step % period;
-                ShowFrame(p < count ? p : period - p);
-                break;
             default:
                 if (step < count)
                 {
@@ -125,7 +117,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 
     void ShowFrame(int frame)
     {
-        _frame = frame;
         if (frame >= _clip.frames.Length)
             return;
         tk2dBaseSprite sprite = GetComponent<tk2dBaseSprite>();

@@ -1,5 +1,5 @@
-// Stand-in for DOTween's path core (DOTween is not on this machine): the curve a DOPath tween follows
-// through its points, measured by length so the tween moves at an even speed along it.
+// Stand-in for DOTween's path core (DOTween is not on this machine): the Catmull-Rom curve a DOPath tween
+// follows through its points, measured by length so the tween moves at an even speed along it.
 using System;
 using UnityEngine;
 
@@ -9,13 +9,11 @@ namespace DG.Tweening.Plugins.Core.PathCore
     {
         const int SamplesPerSegment = 20;
 
-        readonly PathType _type;
         readonly Vector3[] _points;
         readonly float[] _lengths;      // path length at each sample
 
-        public Path(PathType type, Vector3[] points)
+        public Path(Vector3[] points)
         {
-            _type = type;
             _points = points;
             int segments = Math.Max(0, points.Length - 1);
             _lengths = new float[segments * SamplesPerSegment + 1];
@@ -67,8 +65,6 @@ namespace DG.Tweening.Plugins.Core.PathCore
             float t = u - seg;
             Vector3 p1 = _points[seg];
             Vector3 p2 = _points[seg + 1];
-            if (_type == PathType.Linear)
-                return p1 + (p2 - p1) * t;
             // Uniform Catmull-Rom; the end points stand in for the missing neighbours.
             Vector3 p0 = _points[Math.Max(seg - 1, 0)];
             Vector3 p3 = _points[Math.Min(seg + 2, last)];

@@ -4,11 +4,5 @@ namespace UnityEngine
 {
     public class Collision
     {
-        public Collision(Vector3 relativeVelocity)
-        {
-            this.relativeVelocity = relativeVelocity;
-        }
-
-        public Vector3 relativeVelocity { get; private set; }
     }
 }

@@ -107,7 +107,7 @@ namespace UnityEngine
             {
                 // The throw or bump lands on something: one collision per wake.
                 _collisionPending = false;
-                gameObject.SendMessage("OnCollisionEnter", new Collision(_velocity), SendMessageOptions.DontRequireReceiver);
+                gameObject.SendMessage("OnCollisionEnter", new Collision(), SendMessageOptions.DontRequireReceiver);
                 if (this == null || _sleeping || _isKinematic)
                     return;
             }
