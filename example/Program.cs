@@ -69,9 +69,8 @@ public static class Program
                 case "send":
                     GameObject target = Find(w[1]);
                     if (target == null) break;
-                    string arg = w.Length > 3 ? w[3] : null;
                     _uiEvent = () => {
-                        if (!EventSystem.Send(target, w[2], arg)) Console.WriteLine("send: no " + w[2] + " on " + w[1]);
+                        if (!EventSystem.Send(target, w[2])) Console.WriteLine("send: no " + w[2] + " on " + w[1]);
                     };
                     break;
                 case "mouse":

@@ -8,32 +8,14 @@ using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
-    public class EventSystem : UIBehaviour
+    public static class EventSystem
     {
+        // Unity's default pixelDragThreshold: how far a pressed pointer moves before a drag starts.
+        const float DragThreshold = 10f;
+
         static PointerEventData _pointer = new PointerEventData();
         static bool _pressed;
 
-        public static EventSystem current { get; set; }
-
-        public int pixelDragThreshold = 10;
-
-        public void OnEnable()
-        {
-            if (current == null)
-            {
-                current = this;
-            }
-        }
-
-        public void OnDisable()
-        {
-            if (current == this)
-            {
-                current = null;
-            }
-        }
-
-        // True while the pointer is over a UI object that takes pointer events.
         // The pointer's state, for reading (e.g. by tests).
         public static PointerEventData Pointer
         {
@@ -47,17 +29,16 @@ namespace UnityEngine.EventSystems
             {
                 return false;
             }
-            return CanvasGroup.Allows(go.transform, group => group.blocksRaycasts);
+            return CanvasGroup.RaycastsReach(go.transform);
         }
 
-        // The pointer moves to screenPos over go (null = over nothing): exit/enter, then begin-drag/drag while pressed.
+        // The pointer moves to screenPos over go (null = over nothing): exit/enter, then drag while pressed.
         public static void Move(GameObject go, Vector2 screenPos)
         {
             if (go != null && !IsRaycastTarget(go))
             {
                 go = null;
             }
-            _pointer.delta = screenPos - _pointer.position;
             _pointer.position = screenPos;
             HandleEnterExit(go);
             if (!_pressed || _pointer.pointerDrag == null)
@@ -66,12 +47,10 @@ namespace UnityEngine.EventSystems
             }
             if (!_pointer.dragging)
             {
-                float threshold = current != null ? current.pixelDragThreshold : 10f;
-                if ((_pointer.pressPosition - _pointer.position).sqrMagnitude < threshold * threshold)
+                if ((_pointer.pressPosition - _pointer.position).sqrMagnitude < DragThreshold * DragThreshold)
                 {
                     return;
                 }
-                Execute<IBeginDragHandler>(_pointer.pointerDrag, h => h.OnBeginDrag(_pointer));
                 _pointer.dragging = true;
             }
             // Once a drag starts, the pressed object (if another one) is released and no click follows.
@@ -80,7 +59,6 @@ namespace UnityEngine.EventSystems
                 Execute<IPointerUpHandler>(_pointer.pointerPress, h => h.OnPointerUp(_pointer));
                 _pointer.eligibleForClick = false;
                 _pointer.pointerPress = null;
-                _pointer.rawPointerPress = null;
             }
             Execute<IDragHandler>(_pointer.pointerDrag, h => h.OnDrag(_pointer));
         }
@@ -96,7 +74,6 @@ namespace UnityEngine.EventSystems
             _pressed = true;
             GameObject over = _pointer.pointerEnter;
             _pointer.pressPosition = screenPos;
-            _pointer.delta = Vector2.zero;
             _pointer.eligibleForClick = true;
             _pointer.dragging = false;
             GameObject pressed = ExecuteHierarchy<IPointerDownHandler>(over, h => h.OnPointerDown(_pointer));
@@ -105,13 +82,12 @@ namespace UnityEngine.EventSystems
                 pressed = GetEventHandler<IPointerClickHandler>(over);
             }
             _pointer.pointerPress = pressed;
-            _pointer.rawPointerPress = over;
-            _pointer.pointerDrag = GetEventHandler<IDragHandler>(over) ?? GetEventHandler<IBeginDragHandler>(over) ?? GetEventHandler<IEndDragHandler>(over);
+            _pointer.pointerDrag = GetEventHandler<IDragHandler>(over);
             return over != null;
         }
 
         // The button comes up at screenPos over go: up to the pressed object, then a click if it is still over
-        // that object, or drop and end-drag after a drag.
+        // that object.
         public static void Release(GameObject go, Vector2 screenPos)
         {
             if (!_pressed)
@@ -121,7 +97,6 @@ namespace UnityEngine.EventSystems
             }
             // As in Unity, the release is handled before the move's exit/enter (and no drag step follows it).
             GameObject over = IsRaycastTarget(go) ? go : null;
-            _pointer.delta = screenPos - _pointer.position;
             _pointer.position = screenPos;
             _pressed = false;
             Execute<IPointerUpHandler>(_pointer.pointerPress, h => h.OnPointerUp(_pointer));
@@ -130,17 +105,8 @@ namespace UnityEngine.EventSystems
             {
                 Execute<IPointerClickHandler>(_pointer.pointerPress, h => h.OnPointerClick(_pointer));
             }
-            else if (_pointer.pointerDrag != null && _pointer.dragging)
-            {
-                ExecuteHierarchy<IDropHandler>(over, h => h.OnDrop(_pointer));
-            }
             _pointer.eligibleForClick = false;
             _pointer.pointerPress = null;
-            _pointer.rawPointerPress = null;
-            if (_pointer.pointerDrag != null && _pointer.dragging)
-            {
-                Execute<IEndDragHandler>(_pointer.pointerDrag, h => h.OnEndDrag(_pointer));
-            }
             _pointer.dragging = false;
             _pointer.pointerDrag = null;
             HandleEnterExit(over);
@@ -160,12 +126,12 @@ namespace UnityEngine.EventSystems
             return Click(go, go != null ? (Vector2)go.transform.position : _pointer.position);
         }
 
-        // Calls the named public method (or sets the named property) on go or, failing that, on its first
-        // component that has it, with the argument converted to the parameter type: what an EventTrigger or
-        // Button entry set in the Inspector does. Returns false when nothing by that name fits.
-        public static bool Send(GameObject go, string method, string argument = null)
+        // Calls the named public method without parameters on go or, failing that, on its first component
+        // that has it: what an EventTrigger or Button entry set in the Inspector does. Returns false when
+        // nothing has a method by that name.
+        public static bool Send(GameObject go, string method)
         {
-            return go != null && PersistentCall.Call(go, method, argument);
+            return go != null && PersistentCall.Call(go, method);
         }
 
         // Enter goes to each object from the new target up to the first ancestor shared with the old one;
@@ -218,7 +184,7 @@ namespace UnityEngine.EventSystems
         }
 
         // Sends the event to every active handler on go; true if there was one.
-        static bool Execute<T>(GameObject go, Action<T> send) where T : class, IEventSystemHandler
+        static bool Execute<T>(GameObject go, Action<T> send) where T : class
         {
             if (go == null)
             {
@@ -232,7 +198,7 @@ namespace UnityEngine.EventSystems
             return handlers.Count > 0;
         }
 
-        static GameObject ExecuteHierarchy<T>(GameObject go, Action<T> send) where T : class, IEventSystemHandler
+        static GameObject ExecuteHierarchy<T>(GameObject go, Action<T> send) where T : class
         {
             GameObject target = GetEventHandler<T>(go);
             Execute(target, send);
@@ -240,7 +206,7 @@ namespace UnityEngine.EventSystems
         }
 
         // The nearest object, go or a parent, with an active handler of T.
-        public static GameObject GetEventHandler<T>(GameObject go) where T : class, IEventSystemHandler
+        public static GameObject GetEventHandler<T>(GameObject go) where T : class
         {
             for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
             {
@@ -252,7 +218,7 @@ namespace UnityEngine.EventSystems
             return null;
         }
 
-        static List<T> Handlers<T>(GameObject go) where T : class, IEventSystemHandler
+        static List<T> Handlers<T>(GameObject go) where T : class
         {
             var list = new List<T>();
             if (go == null || !go.activeInHierarchy)

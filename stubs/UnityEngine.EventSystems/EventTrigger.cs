@@ -8,35 +8,31 @@ namespace UnityEngine.EventSystems
 {
     public enum EventTriggerType
     {
-        PointerEnter = 0,
-        PointerExit = 1,
-        PointerDown = 2,
-        PointerUp = 3,
-        PointerClick = 4,
-        Drag = 5,
-        Drop = 6,
-        BeginDrag = 13,
-        EndDrag = 14
+        PointerEnter,
+        PointerExit,
+        PointerDown,
+        PointerUp,
+        Drag
     }
 
     public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler,
-        IPointerUpHandler, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler
+        IPointerUpHandler, IDragHandler
     {
         [Serializable]
-        public class TriggerEvent : UnityEvent<BaseEventData>
+        public class TriggerEvent : UnityEvent
         {
         }
 
         [Serializable]
         public class Entry
         {
-            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public EventTriggerType eventID;
             public TriggerEvent callback = new TriggerEvent();
         }
 
         public List<Entry> triggers = new List<Entry>();
 
-        void Run(EventTriggerType id, BaseEventData eventData)
+        void Run(EventTriggerType id)
         {
             if (triggers == null)
             {
@@ -46,19 +42,15 @@ namespace UnityEngine.EventSystems
             {
                 if (entry != null && entry.eventID == id && entry.callback != null)
                 {
-                    entry.callback.Invoke(eventData);
+                    entry.callback.Invoke();
                 }
             }
         }
 
-        public virtual void OnPointerEnter(PointerEventData eventData) { Run(EventTriggerType.PointerEnter, eventData); }
-        public virtual void OnPointerExit(PointerEventData eventData) { Run(EventTriggerType.PointerExit, eventData); }
-        public virtual void OnPointerDown(PointerEventData eventData) { Run(EventTriggerType.PointerDown, eventData); }
-        public virtual void OnPointerUp(PointerEventData eventData) { Run(EventTriggerType.PointerUp, eventData); }
-        public virtual void OnPointerClick(PointerEventData eventData) { Run(EventTriggerType.PointerClick, eventData); }
-        public virtual void OnBeginDrag(PointerEventData eventData) { Run(EventTriggerType.BeginDrag, eventData); }
-        public virtual void OnDrag(PointerEventData eventData) { Run(EventTriggerType.Drag, eventData); }
-        public virtual void OnEndDrag(PointerEventData eventData) { Run(EventTriggerType.EndDrag, eventData); }
-        public virtual void OnDrop(PointerEventData eventData) { Run(EventTriggerType.Drop, eventData); }
+        public virtual void OnPointerEnter(PointerEventData eventData) { Run(EventTriggerType.PointerEnter); }
+        public virtual void OnPointerExit(PointerEventData eventData) { Run(EventTriggerType.PointerExit); }
+        public virtual void OnPointerDown(PointerEventData eventData) { Run(EventTriggerType.PointerDown); }
+        public virtual void OnPointerUp(PointerEventData eventData) { Run(EventTriggerType.PointerUp); }
+        public virtual void OnDrag(PointerEventData eventData) { Run(EventTriggerType.Drag); }
     }
 }

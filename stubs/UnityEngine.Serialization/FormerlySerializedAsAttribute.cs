@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Serialization's FormerlySerializedAsAttribute (Unity is not on this machine): names a field's old serialized name.
+// Stand-in for UnityEngine.Serialization's FormerlySerializedAsAttribute (Unity is not on this machine): names a
+// field's old serialized name, which no data uses.
 using System;
 
 namespace UnityEngine.Serialization
@@ -8,9 +9,6 @@ namespace UnityEngine.Serialization
     {
         public FormerlySerializedAsAttribute(string oldName)
         {
-            this.oldName = oldName;
         }
-
-        public string oldName { get; private set; }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's Graphic and MaskableGraphic (Unity is not on this machine): a UI element's colour;
+// Stand-in for UnityEngine.UI's Graphic (Unity is not on this machine): a UI element's colour;
 // nothing is drawn.
 using UnityEngine.EventSystems;
 
@@ -18,9 +18,5 @@ namespace UnityEngine.UI
         {
             get { return transform as RectTransform; }
         }
-    }
-
-    public abstract class MaskableGraphic : Graphic
-    {
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.UI's Image (Unity is not on this machine): the sprite a UI element shows and its colour.
 namespace UnityEngine.UI
 {
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         [SerializeField] Sprite _sprite;
 

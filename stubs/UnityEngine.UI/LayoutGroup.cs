@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI's LayoutGroup and VerticalLayoutGroup (Unity is not on this machine): a column of
-// the active children, top to bottom, with padding and spacing; minHeight is what the column needs.
+// the active children, top to bottom, with spacing; minHeight is what the column needs.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -7,15 +7,15 @@ namespace UnityEngine.UI
 {
     public abstract class LayoutGroup : UIBehaviour
     {
-        [SerializeField] RectOffset _padding = new RectOffset();
+        [SerializeField] float _spacing;
 
-        public RectOffset padding
+        public float spacing
         {
-            get { return _padding ?? (_padding = new RectOffset()); }
-            set { _padding = value; }
+            get { return _spacing; }
+            set { _spacing = value; }
         }
 
-        // The children that take part in the layout: active, without LayoutElement.ignoreLayout.
+        // The children that take part in the layout: the active ones.
         protected List<RectTransform> LayoutChildren()
         {
             var list = new List<RectTransform>();
@@ -23,11 +23,6 @@ namespace UnityEngine.UI
             {
                 RectTransform rt = child as RectTransform;
                 if (rt == null || !child.gameObject.activeInHierarchy)
-                {
-                    continue;
-                }
-                LayoutElement element = child.GetComponent<LayoutElement>();
-                if (element != null && element.enabled && element.ignoreLayout)
                 {
                     continue;
                 }
@@ -43,26 +38,15 @@ namespace UnityEngine.UI
         }
     }
 
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    public class VerticalLayoutGroup : LayoutGroup
     {
-        [SerializeField] float _spacing;
-
-        public float spacing
-        {
-            get { return _spacing; }
-            set { _spacing = value; }
-        }
-    }
-
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-        // Padding, the children's minimum heights (LayoutElement.minHeight, else 0) and the spacing between them.
+        // The children's minimum heights (LayoutElement.minHeight, else 0) and the spacing between them.
         public float minHeight
         {
             get
             {
                 List<RectTransform> children = LayoutChildren();
-                float h = padding.top + padding.bottom + spacing * Mathf.Max(0, children.Count - 1);
+                float h = spacing * Mathf.Max(0, children.Count - 1);
                 foreach (RectTransform child in children)
                 {
                     LayoutElement element = Element(child);
@@ -72,8 +56,8 @@ namespace UnityEngine.UI
             }
         }
 
-        // Stacks the children from the top edge down; each takes its LayoutElement's preferred (or min) height,
-        // else its own height. x is left as it is.
+        // Stacks the children from the top edge down; each takes its LayoutElement's min height when that is
+        // larger than its own height. x is left as it is.
         public void LateUpdate()
         {
             RectTransform rt = transform as RectTransform;
@@ -81,14 +65,14 @@ namespace UnityEngine.UI
             {
                 return;
             }
-            float top = rt.rect.yMax - padding.top;
+            float top = rt.rect.yMax;
             foreach (RectTransform child in LayoutChildren())
             {
                 float h = child.rect.height;
                 LayoutElement element = Element(child);
                 if (element != null)
                 {
-                    h = element.preferredHeight >= 0f ? element.preferredHeight : Mathf.Max(h, element.minHeight);
+                    h = Mathf.Max(h, element.minHeight);
                 }
                 child.anchoredPosition = new Vector2(child.anchoredPosition.x, top - h * (1f - child.pivot.y));
                 top -= h + spacing;

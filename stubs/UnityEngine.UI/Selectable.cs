@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.UI's Selectable (Unity is not on this machine): the interactable state of a control,
-// which CanvasGroups above it can turn off.
+// Stand-in for UnityEngine.UI's Selectable (Unity is not on this machine): the interactable state of a control.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -25,11 +24,7 @@ namespace UnityEngine.UI
 
         public virtual bool IsInteractable()
         {
-            if (!_interactable)
-            {
-                return false;
-            }
-            return CanvasGroup.Allows(transform, group => group.interactable);
+            return _interactable;
         }
 
         public virtual void OnPointerDown(PointerEventData eventData)

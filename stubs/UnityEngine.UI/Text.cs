@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.UI's Text (Unity is not on this machine): the string a UI label shows and its font settings.
 namespace UnityEngine.UI
 {
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField] string _text = "";
         [SerializeField] Font _font;

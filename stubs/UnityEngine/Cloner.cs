@@ -91,7 +91,6 @@ namespace UnityEngine
             var copy = new GameObject(source.name, false);
             copy._activeSelf = source._activeSelf;
             copy.tag = source.tag;
-            copy.layer = source.layer;
             map[source] = copy;
             Transform st = source.transform;
             Transform ct = st is RectTransform ? copy.MakeRectTransform() : copy.transform;

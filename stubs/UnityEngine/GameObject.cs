@@ -16,7 +16,6 @@ namespace UnityEngine
         Transform _transform;
 
         public string tag { get; set; }
-        public int layer { get; set; }
 
         public GameObject() : this("New Game Object")
         {

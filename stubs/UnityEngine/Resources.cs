@@ -19,9 +19,9 @@
 //
 // Prefab: path.json holding { "prefab": NODE } (and no "class"), where NODE is
 //     { "name": "Tile",                 (a child's name; the root defaults to the file name)
-//       "active": true, "tag": "Untagged", "layer": 0,            (all optional)
-//       "localPosition": {"x":0,"y":0,"z":0}, "localEulerAngles": {...}, "localScale": {...},   (optional)
-//       "components": [ { "class": "BattleTile", "enabled": true, "fields": { ... } } ],   ("type" = "class" here)
+//       "active": true, "tag": "Untagged",            (all optional)
+//       "localPosition": {"x":0,"y":0,"z":0}, "localEulerAngles": {...},   (optional)
+//       "components": [ { "class": "BattleTile", "fields": { ... } } ],
 //       "children": [ NODE, ... ] }
 //   "fields" follow the asset rules above, plus: a string "#" refers to the prefab's root, "#Child/Grandchild"
 //   to an object inside the prefab; the field's type picks the GameObject, its Transform or the component of
@@ -33,7 +33,6 @@
 //   Loading gives a template that is not in the scene (no Awake, no Update);
 //   Instantiate makes a live copy. A component field typed as a Component class loads the prefab at that
 //   path and takes that component from its root.
-//   Objects implementing UnityEngine.ISerializationCallbackReceiver get OnAfterDeserialize once filled.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -43,12 +42,6 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public interface ISerializationCallbackReceiver
-    {
-        void OnBeforeSerialize();
-        void OnAfterDeserialize();
-    }
-
     public static class Resources
     {
         static readonly string[] Extensions = { ".json", ".txt", ".xml" };
@@ -184,7 +177,7 @@ namespace UnityEngine
             ctx.Root = root;
             _assets[path] = root;
             foreach (KeyValuePair<Component, JsonElement> pair in ctx.Pending)
-                FillComponent(pair.Key, pair.Value, ctx);
+                Fill(pair.Key, pair.Value, ctx, null);
             return root;
         }
 
@@ -200,15 +193,13 @@ namespace UnityEngine
                 go._activeSelf = e.GetBoolean();
             if (node.TryGetProperty("tag", out e))
                 go.tag = e.GetString();
-            if (node.TryGetProperty("layer", out e))
-                go.layer = e.GetInt32();
             var claimed = new HashSet<Component>();
             if (node.TryGetProperty("components", out e))
             {
                 foreach (JsonElement ce in e.EnumerateArray())
                 {
                     JsonElement cls;
-                    if (!ce.TryGetProperty("class", out cls) && !ce.TryGetProperty("type", out cls))
+                    if (!ce.TryGetProperty("class", out cls))
                     {
                         Debug.LogError("Resources: a component without \"class\" in " + ctx.Path);
                         continue;
@@ -231,7 +222,9 @@ namespace UnityEngine
                     if (c == null)
                         c = go.AddComponent(t);
                     claimed.Add(c);
-                    ctx.Pending.Add(new KeyValuePair<Component, JsonElement>(c, ce.Clone()));
+                    JsonElement fields;
+                    if (ce.TryGetProperty("fields", out fields))
+                        ctx.Pending.Add(new KeyValuePair<Component, JsonElement>(c, fields.Clone()));
                 }
             }
             Transform tr = go.transform;
@@ -239,24 +232,12 @@ namespace UnityEngine
                 tr.localPosition = (Vector3)ReadValue(e, typeof(Vector3), ctx);
             if (node.TryGetProperty("localEulerAngles", out e))
                 tr.localEulerAngles = (Vector3)ReadValue(e, typeof(Vector3), ctx);
-            if (node.TryGetProperty("localScale", out e))
-                tr.localScale = (Vector3)ReadValue(e, typeof(Vector3), ctx);
             if (node.TryGetProperty("children", out e))
             {
                 foreach (JsonElement child in e.EnumerateArray())
                     BuildNode(child, go.transform, "GameObject", ctx);
             }
             return go;
-        }
-
-        static void FillComponent(Component c, JsonElement entry, Context ctx)
-        {
-            JsonElement e;
-            var b = c as Behaviour;
-            if (b != null && entry.TryGetProperty("enabled", out e))
-                b._enabled = e.GetBoolean();
-            if (entry.TryGetProperty("fields", out e))
-                Fill(c, e, ctx, null);
         }
 
         // Sets target's members from a JSON object's keys.
@@ -279,9 +260,6 @@ namespace UnityEngine
                 else
                     ((PropertyInfo)m).SetValue(target, ReadValue(p.Value, ((PropertyInfo)m).PropertyType, ctx));
             }
-            var receiver = target as ISerializationCallbackReceiver;
-            if (receiver != null)
-                receiver.OnAfterDeserialize();
         }
 
         static readonly Dictionary<(Type, string), MemberInfo> _members = new Dictionary<(Type, string), MemberInfo>();
@@ -299,19 +277,6 @@ namespace UnityEngine
                 PropertyInfo p = type.GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
                 if (p != null && p.SetMethod != null && p.SetMethod.IsPublic)
                     found = p;
-            }
-            if (found == null)
-            {
-                // A renamed field answers to its old name ([FormerlySerializedAs]).
-                foreach (FieldInfo f in Serialized.Fields(type))
-                {
-                    foreach (object attr in f.GetCustomAttributes(false))
-                    {
-                        PropertyInfo old = attr.GetType().GetProperty("oldName");
-                        if (attr.GetType().Name == "FormerlySerializedAsAttribute" && old != null && (string)old.GetValue(attr) == name)
-                            found = f;
-                    }
-                }
             }
             _members[(type, name)] = found;
             return found;
