@@ -42,34 +42,24 @@ public class MapManager : MonoBehaviour {
 	public AudioClip treasureSnd;
 	public AudioClip repairSnd;
 
-	/// <summary>
-	/// The spaces in route order: the first is where the board starts, the last is the Boss.
-	/// </summary>
-	public List<MapNode> nodes { get; private set; }
-	public List<MapCard> hand { get; private set; }
-	public MapShip ship { get; private set; }
-
-	/// <summary>
-	/// The drawn Battle, Explore or Event card waiting for a response card or a skip.
-	/// </summary>
-	public MapCard pendingCard { get; private set; }
-
-	/// <summary>
-	/// True while the player can roll or play a movement card.
-	/// </summary>
-	public bool TurnReady { get { return _turnReady; } }
-
+	// The spaces in route order: the first is where the board starts, the last is the Boss.
+	List<MapNode> _nodes;
+	List<MapCard> _hand;
+	MapShip _ship;
+	// The drawn Battle, Explore or Event card waiting for a response card or a skip.
+	MapCard _pendingCard;
 	List<int> _nodePathIndex;
 	MapShip3D _ship3D;
 	Vector2 _facing = Vector2.right;
+	// True while the player can roll or play a movement card.
 	bool _turnReady;
 	bool _handLoaded;
 
-	int BossIndex { get { return nodes.Count - 1; } }
+	int BossIndex { get { return _nodes.Count - 1; } }
 
 	public void Awake() {
 		I = this;
-		hand = new List<MapCard>();
+		_hand = new List<MapCard>();
 
 		if (musicPlayer != null) {
 			musicPlayer.music = mapBoard.mapMusic;
@@ -85,24 +75,24 @@ public class MapManager : MonoBehaviour {
 		_nodePathIndex[count - 1] = path.nodes.Length - 1;
 
 		Transform container = new GameObject("NodeContainer").transform;
-		nodes = new List<MapNode>(count);
+		_nodes = new List<MapNode>(count);
 		foreach (int pathIndex in _nodePathIndex) {
 			Vector3 p = path.nodes[pathIndex];
 			MapNode node = (MapNode)Instantiate(nodePrefab, new Vector3(p.x, p.y, 0f), Quaternion.identity);
 			node.transform.SetParent(container, true);
-			node.name = "MapNode" + nodes.Count;
+			node.name = "MapNode" + _nodes.Count;
 			// Route points inside an island's bounds have z = 1.
 			node.onLand = p.z > 0.5f;
-			nodes.Add(node);
+			_nodes.Add(node);
 		}
 
 		// Set before the spaces' Start, so these keep their type; the others draw theirs from MapGen.rnd.
-		nodes[BossIndex].AssignType(MapNode.Type.Boss);
-		nodes[MapGen.rnd.Next(count / 3, count * 2 / 3)].AssignType(MapNode.Type.Shop);
+		_nodes[BossIndex].AssignType(MapNode.Type.Boss);
+		_nodes[MapGen.rnd.Next(count / 3, count * 2 / 3)].AssignType(MapNode.Type.Shop);
 
-		ship = (MapShip)Instantiate(shipPrefab);
+		_ship = (MapShip)Instantiate(shipPrefab);
 		_ship3D = (MapShip3D)Instantiate(ship3DPrefab);
-		cameraFollow.followTarget = ship.transform;
+		cameraFollow.followTarget = _ship.transform;
 		// Placed before the ship's Start, which snaps it there.
 		int shipIndex = _nodePathIndex[Mathf.Clamp(GM.SG.mapPos, 0, BossIndex)];
 		PlaceShip(shipIndex, ShipFacing(shipIndex, 1));
@@ -152,7 +142,7 @@ public class MapManager : MonoBehaviour {
 		GM.SG.mapPos = Mathf.Clamp(GM.SG.mapPos, 0, BossIndex);
 		PlaceShip(_nodePathIndex[GM.SG.mapPos], ShipFacing(_nodePathIndex[GM.SG.mapPos], 1));
 		mapUI.SetBossDistance(BossIndex - GM.SG.mapPos);
-		nodeIndicator.Show(nodes[GM.SG.mapPos], _facing);
+		nodeIndicator.Show(_nodes[GM.SG.mapPos], _facing);
 		UpdateStatusItems();
 
 		if (!string.IsNullOrEmpty(GM.SG.mapUnresolvedCard)) {
@@ -212,7 +202,7 @@ public class MapManager : MonoBehaviour {
 		SetMoveCardsSelectable();
 		UpdateBuy();
 
-		if (TutorialUI.I != null && !TutorialUI.I.Show("Map.RollDice") && CanPlayMoveCards() && hand.Exists(c => c.spec.type == MapCard.Type.Movement)) {
+		if (TutorialUI.I != null && !TutorialUI.I.Show("Map.RollDice") && CanPlayMoveCards() && _hand.Exists(c => c.spec.type == MapCard.Type.Movement)) {
 			TutorialUI.I.Show("Map.PlayCard");
 		}
 	}
@@ -309,13 +299,13 @@ public class MapManager : MonoBehaviour {
 				yield return new WaitForSeconds(SAIL_STEP_TIME);
 			}
 			GM.SG.mapPos += dir;
-			nodes[GM.SG.mapPos].ShipPassedThrough();
+			_nodes[GM.SG.mapPos].ShipPassedThrough();
 			mapUI.SetBossDistance(BossIndex - GM.SG.mapPos);
 		}
 
 		GM.SG.mapTargetPos = -1;
 		yield return new WaitForSeconds(0.2f);
-		Arrive(nodes[GM.SG.mapPos]);
+		Arrive(_nodes[GM.SG.mapPos]);
 	}
 
 	Vector2 ShipFacing(int pathIndex, int dir) {
@@ -331,8 +321,8 @@ public class MapManager : MonoBehaviour {
 		Vector3 p = path.nodes[pathIndex];
 		Vector3 pos = new Vector3(p.x, p.y, 0f) + MapShip3D.shipNodeOffset;
 		_facing = facing;
-		ship.Position = pos;
-		ship.FacingDirection = facing;
+		_ship.Position = pos;
+		_ship.FacingDirection = facing;
 		_ship3D.MainCamPosition = pos;
 		_ship3D.FacingDirection = facing;
 	}
@@ -356,7 +346,7 @@ public class MapManager : MonoBehaviour {
 				EndTurn();
 				break;
 			case MapNode.Type.Shark:
-				ship.Damage();
+				_ship.Damage();
 				mapUI.bannerUI.Show(GM.L._("Map.Shark"));
 				if (ChangeHull(-1)) {
 					EndTurn();
@@ -429,14 +419,14 @@ public class MapManager : MonoBehaviour {
 	void CardDrawn(MapCard card) {
 		if (card.spec.IsActionCard) {
 			// Movement and response cards join the hand.
-			hand.Add(card);
+			_hand.Add(card);
 			mapUI.AddCardUI(card.ui, true);
 			mapUI.RepositionCards();
 			EndTurn();
 			return;
 		}
 
-		pendingCard = card;
+		_pendingCard = card;
 		GM.SG.mapUnresolvedCard = card.spec.path;
 		SaveCards();
 		GM.SG.SaveToDisk();
@@ -450,7 +440,7 @@ public class MapManager : MonoBehaviour {
 			}
 		}
 
-		if (!hand.Exists(c => CanRespond(c, pendingCard))) {
+		if (!_hand.Exists(c => CanRespond(c, _pendingCard))) {
 			Resolve(TakePending());
 			yield break;
 		}
@@ -458,10 +448,10 @@ public class MapManager : MonoBehaviour {
 		// Only the response cards that answer this card can be played; or the player skips.
 		mapUI.CardsSelectable = false;
 		mapUI.SetCardsSelectableByType(MapCard.Type.ResponseAny, true);
-		mapUI.SetCardsSelectableByType(MapCard.Type.ResponseBattle, pendingCard.spec.type == MapCard.Type.Battle);
-		foreach (MapCard c in hand) {
+		mapUI.SetCardsSelectableByType(MapCard.Type.ResponseBattle, _pendingCard.spec.type == MapCard.Type.Battle);
+		foreach (MapCard c in _hand) {
 			if (c.spec.type == MapCard.Type.ResponseSingle && c.ui != null) {
-				c.ui.Selectable = CanRespond(c, pendingCard);
+				c.ui.Selectable = CanRespond(c, _pendingCard);
 			}
 		}
 		mapUI.StartCardSelect();
@@ -481,8 +471,8 @@ public class MapManager : MonoBehaviour {
 	}
 
 	MapCard TakePending() {
-		MapCard card = pendingCard;
-		pendingCard = null;
+		MapCard card = _pendingCard;
+		_pendingCard = null;
 		GM.SG.mapUnresolvedCard = string.Empty;
 		mapUI.HideSkip();
 		mapUI.EndCardSelect();
@@ -538,8 +528,8 @@ public class MapManager : MonoBehaviour {
 		}
 
 		// Answering a drawn card: a response card cancels it, no card (skip) lets it act.
-		if (pendingCard != null) {
-			if (card != null && !CanRespond(card, pendingCard)) {
+		if (_pendingCard != null) {
+			if (card != null && !CanRespond(card, _pendingCard)) {
 				ReturnToHand(card);
 				return;
 			}
@@ -577,7 +567,7 @@ public class MapManager : MonoBehaviour {
 	}
 
 	void SpendCard(MapCard card) {
-		hand.Remove(card);
+		_hand.Remove(card);
 		if (card.ui != null) {
 			mapUI.RemoveCardUI(card.ui);
 		}
@@ -592,7 +582,7 @@ public class MapManager : MonoBehaviour {
 	}
 
 	void AddToHand(MapCard card) {
-		hand.Add(card);
+		_hand.Add(card);
 		mapUI.AddCardUI(card);
 	}
 
@@ -627,7 +617,7 @@ public class MapManager : MonoBehaviour {
 			return;
 		}
 		GM.SG.mapCards.Clear();
-		foreach (MapCard card in hand) {
+		foreach (MapCard card in _hand) {
 			GM.SG.mapCards.Add(card.spec.path);
 		}
 	}

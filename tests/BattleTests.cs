@@ -171,7 +171,7 @@ public class BattleTests : IClassFixture<TestHost>
         Run("click Kill Enemy");
         TestHost.RunUntil(() => LevelUpUI.I.upgradeSelectionGrid.childCount == 2, 15);
         Assert.Equal(GM.L._("Skill.Clarence_Basic"), LevelUpUI.I.upgradeSelectionGrid.GetChild(0).GetComponentInChildren<Text>().text);
-        UnityEngine.EventSystems.EventSystem.Click(LevelUpUI.I.upgradeSelectionGrid.GetChild(0).gameObject);
+        Run("click " + GM.L._("Skill.Clarence_Basic"));
 
         RunUntilLeavingFor("Map");
         SaveGame saved = SavedGame();

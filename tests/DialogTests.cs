@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Xml;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -70,10 +69,12 @@ public class DialogTests : IClassFixture<TestHost>
     {
         var states = new List<string>();
         AudioSource reality = null;
+        // It plays faded in to a quarter of the music volume, and is faded out to nothing before it stops.
+        float quarter = SoundManager.MusicVolume * 0.25f;
 
         Play("ForbiddenIsles_Intro", ui => {
             reality = reality ?? Array.Find(ui.GetComponents<AudioSource>(), a => a.clip.name == "Music_Reality");
-            string state = (ui.background.sprite != null ? ui.background.sprite.name : "-") + (reality.isPlaying ? "+music" : "");
+            string state = (ui.background.sprite != null ? ui.background.sprite.name : "-") + (reality.volume > 0f && reality.volume <= quarter ? "+music" : "");
             if (states.Count == 0 || states[states.Count - 1] != state) states.Add(state);
         });
 
@@ -89,7 +90,7 @@ public class DialogTests : IClassFixture<TestHost>
         PlayerPrefs.SetInt("DebugUI", 0);
         PlayerLoop.RunSeconds(1f);
 
-        EventSystem.Click(Program.Find("Skip"));
+        Program.Command("click Skip");
         RunUntilLoaded("Credits", 0.2f);
     }
 
@@ -102,7 +103,7 @@ public class DialogTests : IClassFixture<TestHost>
         DialogTest browser = Object.FindObjectOfType<DialogTest>();
         Assert.EndsWith(ids[ids.Count - 1], browser.currentText.text);
 
-        EventSystem.Click(GameObject.Find("Next"));
+        Program.Command("click Next");
         RunUntilLoaded("DialogTest", 0.5f);
         PlayerLoop.RunSeconds(0.6f);
 

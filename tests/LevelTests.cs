@@ -12,8 +12,8 @@ public class LevelTests
         Coord start = new Coord(2, 2);
         Coord obstacle = new Coord(3, 2);
         level.SpawnEntity(obstacle, Level.Entity.Type.Obstacle, "Rock");
-        BattleEnemySpec spec = ScriptableObject.CreateInstance<BattleEnemySpec>();
-        spec.movePattern = BattleTilePattern.SquareTwo;
+        // A gull moves up to two tiles in any direction (SquareTwo).
+        BattleEnemySpec spec = Resources.Load<BattleEnemySpec>("Enemies/Enemy_Gull");
 
         List<CoordWithPath> moves = level.GetValidMovesWithPath(spec, start);
 

@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// The voyage: the Map scene as the example builds it, sailed by the dice and by cards.
@@ -11,6 +13,18 @@ public class MapTests : IClassFixture<TestHost>
     const int SEED = 4242;
 
     static MapManager MM { get { return MapManager.I; } }
+
+    // Whether the player can roll or play a movement card: nothing on the screen tells it apart.
+    static bool TurnReady { get { return (bool)typeof(MapManager).GetField("_turnReady", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MM); } }
+
+    // The spaces in route order, as they were laid out.
+    static MapNode[] Spaces { get { return Object.FindObjectsOfType<MapNode>(); } }
+
+    // The card a card UI in the hand shows.
+    static MapCard Card(string name)
+    {
+        return GameObject.Find(name + "_UI").GetComponent<MapCardUI>().card;
+    }
 
     // A saved voyage on the board, its intro seen, then the Map scene until the first turn.
     static void LoadMap(int pos = 0, Action<SaveGame> setup = null, params string[] cards)
@@ -34,12 +48,13 @@ public class MapTests : IClassFixture<TestHost>
     {
         Scenes.Register();
         Application.LoadLevel("Map");
-        TestHost.RunUntil(() => MM != null && (MM.TurnReady || MM.pendingCard != null), 10f);
+        TestHost.RunUntil(() => MM != null && (TurnReady || MM.mapUI.skipButton.activeSelf), 10f);
     }
 
     static void SetAllSpaces(MapNode.Type type)
     {
-        foreach (MapNode node in MM.nodes.Take(MM.nodes.Count - 1))
+        MapNode[] spaces = Spaces;
+        foreach (MapNode node in spaces.Take(spaces.Length - 1))
         {
             node.AssignType(type);
         }
@@ -50,7 +65,7 @@ public class MapTests : IClassFixture<TestHost>
     {
         GM.SG.mapTurnsSinceBattle = 0;
         Program.Command("click Dice1");
-        TestHost.RunUntil(() => MM.TurnReady, 15f);
+        TestHost.RunUntil(() => TurnReady, 15f);
         return int.Parse(MM.mapUI.diceResultText.text);
     }
 
@@ -66,8 +81,8 @@ public class MapTests : IClassFixture<TestHost>
         Assert.Equal(3 + rolled, GM.SG.mapPos);
         Assert.Equal(-1, GM.SG.mapTargetPos);
         Assert.Equal(25, GM.SG.gold);
-        Vector3 space = MM.nodes[GM.SG.mapPos].transform.position;
-        Assert.True(Vector2.Distance(MM.ship.transform.position, space) < 0.1f);
+        Vector3 space = Spaces[GM.SG.mapPos].transform.position;
+        Assert.True(Vector2.Distance(Object.FindObjectOfType<MapShip>().transform.position, space) < 0.1f);
         Assert.Equal(1, GM.SG.mapTurnsSinceBattle);
     }
 
@@ -89,11 +104,11 @@ public class MapTests : IClassFixture<TestHost>
     public void TheSameSeedGivesTheSameSpaces()
     {
         LoadMap();
-        var first = MM.nodes.Select(n => (n.type, n.onLand, n.transform.position)).ToList();
+        var first = Spaces.Select(n => (n.type, n.onLand, n.transform.position)).ToList();
 
         Reload();
 
-        Assert.Equal(first, MM.nodes.Select(n => (n.type, n.onLand, n.transform.position)).ToList());
+        Assert.Equal(first, Spaces.Select(n => (n.type, n.onLand, n.transform.position)).ToList());
         Assert.Equal(MapNode.Type.Boss, first.Last().type);
         Assert.Single(first, s => s.type == MapNode.Type.Shop);
     }
@@ -109,9 +124,9 @@ public class MapTests : IClassFixture<TestHost>
         {
             Program.Command(command);
         }
-        TestHost.RunUntil(() => GM.SG.mapPos == 6 && MM.TurnReady, 10f);
+        TestHost.RunUntil(() => GM.SG.mapPos == 6 && TurnReady, 10f);
 
-        Assert.Empty(MM.hand);
+        Assert.Null(GameObject.Find("FullSail_UI"));
         Assert.Empty(GM.SG.mapCards);
     }
 
@@ -122,33 +137,33 @@ public class MapTests : IClassFixture<TestHost>
         SetAllSpaces(MapNode.Type.Normal);
         GM.SG.SetSkillItem(GM.MAP_STATUSITEM_MOVECARDSREVERSED, 2);
 
-        MM.UseCard(MM.hand[0]);
-        TestHost.RunUntil(() => MM.TurnReady, 10f);
+        MM.UseCard(Card("FullSail"));
+        TestHost.RunUntil(() => TurnReady, 10f);
 
         Assert.Equal(6, GM.SG.mapPos);
         Assert.Equal(1, GM.SG.GetSkillItem(GM.MAP_STATUSITEM_MOVECARDSREVERSED));
 
         GM.SG.SetSkillItem(GM.MAP_STATUSITEM_CARDSDISABLED, 1);
-        MM.UseCard(MM.hand[0]);
+        MM.UseCard(Card("FairWinds"));
         PlayerLoop.RunSeconds(1f);
 
-        Assert.Equal((6, 1), (GM.SG.mapPos, MM.hand.Count));
-        Assert.True(MM.TurnReady);
+        Assert.Equal((6, 1), (GM.SG.mapPos, GM.SG.mapCards.Count));
+        Assert.True(TurnReady);
     }
 
     [Fact]
     public void AResponseCardCancelsTheDrawnEventAndASkipLetsItAct()
     {
         LoadMap(setup: sg => sg.mapUnresolvedCard = "Map/Cards/FloatingChest", cards: "Map/Cards/Parley");
-        Assert.Equal("FloatingChest", MM.pendingCard.spec.name);
+        Assert.NotNull(GameObject.Find("FloatingChest_UI"));
 
-        MM.UseCard(MM.hand[0]);
+        MM.UseCard(Card("Parley"));
         PlayerLoop.RunFrame();
 
-        Assert.Equal((0, 0), (GM.SG.gold, MM.hand.Count));
-        Assert.Null(MM.pendingCard);
+        Assert.Equal((0, 0), (GM.SG.gold, GM.SG.mapCards.Count));
+        Assert.False(MM.mapUI.skipButton.activeSelf);
         Assert.Equal(string.Empty, GM.SG.mapUnresolvedCard);
-        Assert.True(MM.TurnReady);
+        Assert.True(TurnReady);
 
         // A drawn card waits again after a reload, and the skip lets it act.
         GM.SG.mapCards.Add("Map/Cards/Parley");
@@ -157,7 +172,7 @@ public class MapTests : IClassFixture<TestHost>
         TestHost.RunUntil(() => MM.mapUI.skipButton.activeSelf, 5f);
         Program.Command("click Skip");
 
-        Assert.Equal((30, 1), (GM.SG.gold, MM.hand.Count));
+        Assert.Equal((30, 1), (GM.SG.gold, GM.SG.mapCards.Count));
     }
 
     [Fact]
@@ -177,7 +192,7 @@ public class MapTests : IClassFixture<TestHost>
         Program.Command("click Dice1");
         TestHost.RunUntil(() => GM.SG.mapSeed == 0, 10f);
         Assert.Equal((0, 4), (GM.SG.mapPos, GM.SG.GetSkillItem(GM.ITEM_HULL)));
-        TestHost.RunUntil(() => MM != null && MM.TurnReady, 10f);
+        TestHost.RunUntil(() => MM != null && TurnReady, 10f);
     }
 
     [Fact]
@@ -186,20 +201,21 @@ public class MapTests : IClassFixture<TestHost>
         LoadMap();
         GM.SG.gold = GM.CARD_COST - 1;
         MM.BuyCard();
-        Assert.Empty(MM.hand);
+        Assert.Empty(GM.SG.mapCards);
 
         GM.SG.gold = GM.CARD_COST;
         MM.BuyCard();
         Assert.Equal(0, GM.SG.gold);
-        Assert.True(MM.hand.Single().spec.IsActionCard);
-        Assert.Equal(MM.hand[0].spec.path, GM.SG.mapCards.Single());
+        MapCard bought = MM.mapUI.cardContainer.GetComponentsInChildren<MapCardUI>().Single().card;
+        Assert.True(bought.spec.IsActionCard);
+        Assert.Equal(bought.spec.path, GM.SG.mapCards.Single());
     }
 
     [Fact]
     public void TheHandAndPositionSurviveQuittingAndStartingAgain()
     {
         LoadMap(pos: 5, cards: new[] { "Map/Cards/FullSail", "Map/Cards/Parley" });
-        MM.UseCard(MM.hand[0]);
+        MM.UseCard(Card("FullSail"));
         PlayerLoop.RunSeconds(0.1f);
         PlayerLoop.ApplicationQuit();
 
@@ -210,8 +226,8 @@ public class MapTests : IClassFixture<TestHost>
         // Started again: the ship sails on to where it was going.
         Scenes.Register();
         Application.LoadLevel("Map");
-        TestHost.RunUntil(() => MM != null && MM.hand.Count > 0, 5f);
-        Assert.Equal("Parley", MM.hand.Single().spec.name);
+        TestHost.RunUntil(() => GameObject.Find("Parley_UI") != null, 5f);
+        Assert.Equal("Parley", MM.mapUI.cardContainer.GetComponentsInChildren<MapCardUI>().Single().card.spec.name);
         TestHost.RunUntil(() => GM.SG.mapPos == 9, 10f);
     }
 

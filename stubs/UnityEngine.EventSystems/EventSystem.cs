@@ -112,20 +112,6 @@ namespace UnityEngine.EventSystems
             HandleEnterExit(over);
         }
 
-        // Moves to go, presses and releases there: a Button's onClick fires. Returns false when go does not
-        // take pointer events (inactive, or under a CanvasGroup that does not block raycasts).
-        public static bool Click(GameObject go, Vector2 screenPos)
-        {
-            bool hit = Press(go, screenPos);
-            Release(go, screenPos);
-            return hit;
-        }
-
-        public static bool Click(GameObject go)
-        {
-            return Click(go, go != null ? (Vector2)go.transform.position : _pointer.position);
-        }
-
         // Calls the named public method without parameters on go or, failing that, on its first component
         // that has it: what an EventTrigger or Button entry set in the Inspector does. Returns false when
         // nothing has a method by that name.
