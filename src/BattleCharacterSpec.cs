@@ -5,7 +5,6 @@ using UnityEngine;
 /// A hero's battle spec, named after the hero (GM.CHARACTERS). Its stats grow with the bonuses
 /// saved in the hero's SGCharacter.
 /// </summary>
-[System.Serializable]
 public class BattleCharacterSpec : ScriptableObject, BattleEntitySpec {
 	public string charAltName;
 	public int power;

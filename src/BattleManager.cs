@@ -14,12 +14,12 @@ public class BattleManager : MonoBehaviour {
 	/// <summary>
 	/// Entity prefabs live under this folder, named after the entity.
 	/// </summary>
-	public const string ENTITIES_PATH = "Entities/";
+	const string ENTITIES_PATH = "Entities/";
 	/// <summary>
 	/// Enemy sets (BattleEntitySetSpec) live under this folder, one per board named after it, plus any
 	/// set a map card names through battleParams.enemySetId.
 	/// </summary>
-	public const string ENEMY_SETS_PATH = "EnemySets/";
+	const string ENEMY_SETS_PATH = "EnemySets/";
 
 	const float GEM_INTERVAL = 0.1f;
 	const float AFTER_SKILL_DELAY = 0.5f;
@@ -180,34 +180,17 @@ public class BattleManager : MonoBehaviour {
 		if( levelDatabase.HasEntry(battleParams.levelId) ) {
 			return levelDatabase.LoadLevel(battleParams.levelId);
 		}
-		if( !string.IsNullOrEmpty(battleParams.levelId) ) {
-			Debug.LogWarning("BattleManager - no level " + battleParams.levelId);
-		}
 		Level.Type type = battleParams.isExplore ? battleParams.levelType : Level.Type.Battle;
 		if( type == Level.Type.Any ) {
 			type = (Level.Type)UnityEngine.Random.Range((int)Level.Type.PuzzlePlatforms, (int)Level.Type.Any);
 		}
-		Level level = levelDatabase.LoadRandomOfType(type);
-		if( level == null ) {
-			Debug.LogWarning("BattleManager - no level of type " + type + ", playing a battle");
-			level = levelDatabase.LoadRandomOfType(Level.Type.Battle);
-		}
-		return level;
+		return levelDatabase.LoadRandomOfType(type);
 	}
 
+	// The battle's own set if it names one, else its board's.
 	BattleEntitySetSpec LoadEnemySet() {
-		BattleEntitySetSpec set = null;
-		if( !string.IsNullOrEmpty(battleParams.enemySetId) ) {
-			set = Resources.Load<BattleEntitySetSpec>(ENEMY_SETS_PATH + battleParams.enemySetId);
-		}
-		if( set == null && battleParams.boardId >= 0 && battleParams.boardId < GM.BOARDS.Length ) {
-			set = Resources.Load<BattleEntitySetSpec>(ENEMY_SETS_PATH + GM.BOARDS[battleParams.boardId]);
-		}
-		if( set == null ) {
-			Debug.LogWarning("BattleManager - no enemy set for board " + battleParams.boardId);
-			set = Resources.Load<BattleEntitySetSpec>(ENEMY_SETS_PATH + GM.BOARDS[0]);
-		}
-		return set;
+		string setId = string.IsNullOrEmpty(battleParams.enemySetId) ? GM.BOARDS[battleParams.boardId] : battleParams.enemySetId;
+		return Resources.Load<BattleEntitySetSpec>(ENEMY_SETS_PATH + setId);
 	}
 
 	/// <summary>
@@ -246,12 +229,8 @@ public class BattleManager : MonoBehaviour {
 		}
 	}
 
-	BattleEntity CreateEntity(string entityName, Coord pos) {
+	void CreateEntity(string entityName, Coord pos) {
 		GameObject prefab = Resources.Load<GameObject>(ENTITIES_PATH + entityName);
-		if( prefab == null ) {
-			Debug.LogError("BattleManager - no entity named " + entityName);
-			return null;
-		}
 		GameObject go = (GameObject)Instantiate(prefab);
 		go.name = entityName;
 		BattleEntity entity = go.GetComponent<BattleEntity>();
@@ -263,7 +242,6 @@ public class BattleManager : MonoBehaviour {
 		entity.PerformMove(tile);
 		AssignOutline(entity, tile);
 		AddToRoster(entity);
-		return entity;
 	}
 
 	/// <summary>
@@ -465,10 +443,6 @@ public class BattleManager : MonoBehaviour {
 	}
 
 	public void SpawnEntity(string entityName, Coord pos) {
-		if( GetTile(pos).currentEntity != null ) {
-			Debug.LogWarning("BattleManager - SpawnEntity - " + pos + " is taken");
-			return;
-		}
 		CreateEntity(entityName, pos);
 	}
 

@@ -61,10 +61,8 @@ public class MapManager : MonoBehaviour {
 		I = this;
 		_hand = new List<MapCard>();
 
-		if (musicPlayer != null) {
-			musicPlayer.music = mapBoard.mapMusic;
-			musicPlayer.ambient = mapBoard.mapAmbience;
-		}
+		musicPlayer.music = mapBoard.mapMusic;
+		musicPlayer.ambient = mapBoard.mapAmbience;
 
 		// One space every NODE_INTERVAL route points; the last one moves to the route's end for the boss.
 		int count = (path.nodes.Length - 1) / NODE_INTERVAL + 1;
@@ -202,7 +200,7 @@ public class MapManager : MonoBehaviour {
 		SetMoveCardsSelectable();
 		UpdateBuy();
 
-		if (TutorialUI.I != null && !TutorialUI.I.Show("Map.RollDice") && CanPlayMoveCards() && _hand.Exists(c => c.spec.type == MapCard.Type.Movement)) {
+		if (!TutorialUI.I.Show("Map.RollDice") && CanPlayMoveCards() && _hand.Exists(c => c.spec.type == MapCard.Type.Movement)) {
 			TutorialUI.I.Show("Map.PlayCard");
 		}
 	}
@@ -380,10 +378,8 @@ public class MapManager : MonoBehaviour {
 
 	void AddGold(int gold) {
 		GM.SG.gold += gold;
-		if (StatusUI.I != null) {
-			StatusUI.I.UpdateGold(false);
-			StatusUI.I.ShowGoldUI(1.5f);
-		}
+		StatusUI.I.UpdateGold(false);
+		StatusUI.I.ShowGoldUI(1.5f);
 	}
 
 	/// <summary>
@@ -434,7 +430,7 @@ public class MapManager : MonoBehaviour {
 	}
 
 	IEnumerator OfferResponse() {
-		if (TutorialUI.I != null && TutorialUI.I.Show("Map.EventCard")) {
+		if (TutorialUI.I.Show("Map.EventCard")) {
 			while (GM.paused) {
 				yield return null;
 			}
@@ -591,9 +587,7 @@ public class MapManager : MonoBehaviour {
 			return;
 		}
 		GM.SG.gold -= GM.CARD_COST;
-		if (StatusUI.I != null) {
-			StatusUI.I.UpdateGold(false);
-		}
+		StatusUI.I.UpdateGold(false);
 
 		// Only cards that go into the hand are for sale.
 		MapCard card = new MapCard(mapBoard.battleCardsDeck.PickRandom(spec => spec.IsActionCard));
@@ -604,12 +598,10 @@ public class MapManager : MonoBehaviour {
 		SaveCards();
 		GM.SG.SaveToDisk();
 
-		if (cardCanvas != null) {
-			// The canvas shows the bought card; the card keeps its hand UI.
-			MapCardUI handUI = card.ui;
-			cardCanvas.DrawAnim(card, cardCanvas.Fade);
-			card.ui = handUI;
-		}
+		// The canvas shows the bought card; the card keeps its hand UI.
+		MapCardUI handUI = card.ui;
+		cardCanvas.DrawAnim(card, cardCanvas.Fade);
+		card.ui = handUI;
 	}
 
 	public void SaveCards() {

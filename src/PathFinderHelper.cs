@@ -41,7 +41,7 @@ public class PathFinderHelper {
 			return IsInside(c.x, c.y) && _walkable[c.x, c.y];
 		}
 
-		public bool IsInside(int x, int y) {
+		bool IsInside(int x, int y) {
 			return x >= 0 && x < width && y >= 0 && y < height;
 		}
 	}
