@@ -73,6 +73,8 @@ public class BattleTests : IClassFixture<TestHost>
         Load();
         Roll();
 
+        // The thrown dice have settled and handed over their faces.
+        Assert.Equal(DiceManager.States.Inactive, BM.diceManager.GetState());
         int d1 = BM.battleUI.d1Value.sprite.name[^1] - '0', d2 = BM.battleUI.d2Value.sprite.name[^1] - '0';
         Assert.Equal(DiceManager.BATTLE_DICE_VALUE_MAP[d1] + DiceManager.BATTLE_DICE_VALUE_MAP[d2] + 2, AP);
         Assert.Equal("+2", BM.battleUI.bannerUI.diceBonusText.text);
@@ -147,17 +149,20 @@ public class BattleTests : IClassFixture<TestHost>
         Assert.Equal(health - 2, jeff.health);
     }
 
-    [Fact]
-    public void TheBattleIsLostWhenTheHeroesFall()
+    // A boss battle's loss is saved as such.
+    [Theory]
+    [InlineData("battle_tutorial", SaveGame.BattleState.BattleLost)]
+    [InlineData("boss_yugamusa", SaveGame.BattleState.BossBattleLost)]
+    public void TheBattleIsLostWhenTheHeroesFall(string levelId, SaveGame.BattleState lost)
     {
         PlayerPrefs.SetInt("DebugUI", 1);
-        Load();
+        BattleHost.Load(new BattleManager.BattleParams { levelId = levelId });
         Roll();
 
         Run("click Kill Char", "click Kill Char", "click Kill Char");
 
         RunUntilLeavingFor("Map");
-        Assert.Equal(SaveGame.BattleState.BattleLost, SavedGame().battleState);
+        Assert.Equal(lost, SavedGame().battleState);
     }
 
     [Fact]

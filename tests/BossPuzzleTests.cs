@@ -150,19 +150,6 @@ public class BossPuzzleTests : IClassFixture<TestHost>
     }
 
     [Fact]
-    public void ALostBossBattleIsSavedAsSuch()
-    {
-        Load("boss_yugamusa");
-        Roll();
-        for (int i = 0; i < GM.CHARACTERS.Length; i++)
-        {
-            BM.DebugKillChar();
-        }
-        RunUntilLeavingFor("Map");
-        Assert.Equal(SaveGame.BattleState.BossBattleLost, GM.SG.battleState);
-    }
-
-    [Fact]
     public void AnyKindOfExploreIsAPuzzle()
     {
         Load("", Level.Type.Any);
