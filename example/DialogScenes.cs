@@ -31,9 +31,6 @@ public static class DialogScenes
     public static void BuildCredits()
     {
         Scenes.MainCamera();
-        Transform canvas = Scenes.Canvas();
-        // CreditsUI localizes the fonts of its lines itself; a second pass would scale them twice.
-        Object.DestroyImmediate(canvas.GetComponent<LocalizeTextFont>());
-        Scenes.Instantiate("CreditsUI", canvas);
+        Scenes.Instantiate("CreditsUI", Scenes.Canvas());
     }
 }

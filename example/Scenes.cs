@@ -78,7 +78,6 @@ public static class Scenes
         RectTransform rt = go.AddComponent<RectTransform>();
         rt.sizeDelta = new Vector2(UI_WIDTH, UI_HEIGHT);
         rt.position = new Vector3(UI_WIDTH / 2f, UI_HEIGHT / 2f, 0f);
-        go.AddComponent<LocalizeTextFont>();
         return rt;
     }
 
