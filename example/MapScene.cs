@@ -1,11 +1,11 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
-/// The Map scene's builder: the map camera and the boat camera, the UI, then MapGen, which grows the
-/// route in its Awake and wakes MapManager with it. MAP_SEED (an int) seeds UnityEngine.Random (dice,
-/// card draws) and, for a board not yet begun, the map, for a repeatable voyage.
+/// The Map scene's builder: the MapScene prefab holds the map and boat cameras, the camera's bounds, the
+/// canvas with MapUI, and MapGen and MapManager asleep; the shared pieces join them, then MapGen grows
+/// the route in its Awake and wakes MapManager with it. MAP_SEED (an int) seeds UnityEngine.Random
+/// (dice, card draws) and, for a board not yet begun, the map, for a repeatable voyage.
 /// </summary>
 public static class MapScene
 {
@@ -21,49 +21,20 @@ public static class MapScene
             }
         }
 
-        var water = new GameObject("WaterBG").transform;
-        GameObject cam = Scenes.Instantiate("Map/MapCamera", null, false);
-        var follow = cam.GetComponent<MapCameraFollow>();
-        follow.boundsParent = water;
-        cam.SetActive(true);
-
-        var boatCam = new GameObject("BoatCamera");
-        boatCam.tag = "BoatCamera";
-        boatCam.transform.position = new Vector3(0f, 0f, -10f);
-        boatCam.AddComponent<Camera>();
-
+        Transform map = Scenes.Instantiate("Map/MapScene").transform;
         DiceManager dice = Scenes.Instantiate("DiceManager").GetComponent<DiceManager>();
-
-        Transform canvas = Scenes.Canvas();
-        var mapUI = Scenes.Instantiate("Map/MapUI", canvas).GetComponent<MapUI>();
-        mapUI.transform.Find("Zoom").GetComponent<Button>().onClick.AddListener(follow.ZoomToggle);
-        var cardCanvas = Scenes.Instantiate("Map/CardCanvas", canvas).GetComponent<CardCanvas>();
+        Transform canvas = map.Find("Canvas");
+        CardCanvas cardCanvas = Scenes.Instantiate("Map/CardCanvas", canvas).GetComponent<CardCanvas>();
         Scenes.Instantiate("LevelUpUI", canvas);
         Scenes.AddCommonUI(canvas, Scenes.UI.Status | Scenes.UI.Tutorial | Scenes.UI.Pause | Scenes.UI.Debug);
-        var music = Scenes.Instantiate("MusicPlayer", null, false).GetComponent<MusicPlayer>();
+        GameObject music = Scenes.Instantiate("MusicPlayer", null, false);
 
-        var mm = new GameObject("MapManager");
-        mm.SetActive(false);
-        MapManager manager = mm.AddComponent<MapManager>();
-        manager.mapUI = mapUI;
+        MapManager manager = map.Find("MapManager").GetComponent<MapManager>();
         manager.diceManager = dice;
-        manager.cameraFollow = follow;
         manager.nodeIndicator = Scenes.Instantiate("Map/MapCurrentNodeIndicator").GetComponent<MapCurrentNodeIndicator>();
         manager.cardCanvas = cardCanvas;
-        manager.musicPlayer = music;
-        manager.nodePrefab = Resources.Load<MapNode>("Map/MapNode");
-        manager.shipPrefab = Resources.Load<MapShip>("Map/MapShip");
-        manager.ship3DPrefab = Resources.Load<MapShip3D>("Map/MapShip3D");
-        manager.treasureSnd = Resources.Load<AudioClip>("Effects/map_treasure");
-        manager.repairSnd = Resources.Load<AudioClip>("Effects/map_repair");
-
-        var gen = new GameObject("MapGen");
-        gen.SetActive(false);
-        MapGen mapGen = gen.AddComponent<MapGen>();
-        mapGen.mm = manager;
-        mapGen.waterBGParent = water;
-        mapGen.lineMat = Resources.Load<Material>("Map/PathLine");
-        gen.SetActive(true);
-        music.gameObject.SetActive(true);
+        manager.musicPlayer = music.GetComponent<MusicPlayer>();
+        map.Find("MapGen").gameObject.SetActive(true);
+        music.SetActive(true);
     }
 }
