@@ -16,7 +16,7 @@ namespace UnityEngine.EventSystems
         static PointerEventData _pointer = new PointerEventData();
         static bool _pressed;
 
-        // The pointer's state, for reading (e.g. by tests).
+        // The pointer's state (the host reads what it is over).
         public static PointerEventData Pointer
         {
             get { return _pointer; }
