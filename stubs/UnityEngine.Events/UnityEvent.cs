@@ -6,26 +6,10 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
     [Serializable]
-    public abstract class UnityEventBase
+    public class UnityEvent
     {
         public List<PersistentCall> calls = new List<PersistentCall>();
 
-        protected void InvokePersistent(object arg, bool hasArg)
-        {
-            if (calls == null)
-            {
-                return;
-            }
-            foreach (PersistentCall call in calls.ToArray())
-            {
-                call.Invoke(arg, hasArg);
-            }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent : UnityEventBase
-    {
         // Listeners added by code are not serialized, so a clone starts without them.
         [NonSerialized]
         List<UnityAction> _listeners;
@@ -40,59 +24,18 @@ namespace UnityEngine.Events
             Listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            Listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            Listeners.Clear();
-        }
-
         public void Invoke()
         {
-            InvokePersistent(null, false);
+            if (calls != null)
+            {
+                foreach (PersistentCall call in calls.ToArray())
+                {
+                    call.Invoke();
+                }
+            }
             foreach (UnityAction action in Listeners.ToArray())
             {
                 action();
-            }
-        }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0> : UnityEventBase
-    {
-        // Listeners added by code are not serialized, so a clone starts without them.
-        [NonSerialized]
-        List<UnityAction<T0>> _listeners;
-
-        List<UnityAction<T0>> Listeners
-        {
-            get { return _listeners ?? (_listeners = new List<UnityAction<T0>>()); }
-        }
-
-        public void AddListener(UnityAction<T0> call)
-        {
-            Listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            Listeners.Clear();
-        }
-
-        public void Invoke(T0 arg0)
-        {
-            InvokePersistent(arg0, true);
-            foreach (UnityAction<T0> action in Listeners.ToArray())
-            {
-                action(arg0);
             }
         }
     }

@@ -33,12 +33,6 @@ namespace UnityEngine
             set { transform.position = value; }
         }
 
-        public Quaternion rotation
-        {
-            get { return transform.rotation; }
-            set { transform.rotation = value; }
-        }
-
         public Vector3 velocity
         {
             get { return _velocity; }
@@ -113,7 +107,7 @@ namespace UnityEngine
             {
                 // The throw or bump lands on something: one collision per wake.
                 _collisionPending = false;
-                gameObject.SendMessage("OnCollisionEnter", new Collision(_velocity), SendMessageOptions.DontRequireReceiver);
+                gameObject.SendMessage("OnCollisionEnter", new Collision(), SendMessageOptions.DontRequireReceiver);
                 if (this == null || _sleeping || _isKinematic)
                     return;
             }
