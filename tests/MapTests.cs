@@ -184,6 +184,26 @@ public class MapTests : IClassFixture<TestHost>
     }
 
     [Fact]
+    public void TheShopSpaceAsksOnlyYesUntilTheShopWasSeenThenNoSailsOn()
+    {
+        LoadMap(pos: 1);
+        SetAllSpaces(MapNode.Type.Shop);
+        Program.Command("click Dice1");
+        TestHost.RunUntil(() => GameObject.Find("Question") != null, 15f);
+        Assert.Null(GameObject.Find("No"));
+        Program.Command("click Yes");
+        Assert.Equal("Shop", TransitionScene.SceneToLoad);
+
+        GM.SG.SetEvent("Shop.Intro", true);
+        Reload();
+        SetAllSpaces(MapNode.Type.Shop);
+        Program.Command("click Dice1");
+        TestHost.RunUntil(() => GameObject.Find("No") != null, 15f);
+        Program.Command("click No");
+        Assert.True(TurnReady);
+    }
+
+    [Fact]
     public void SharksAndRepairsKeepTheHullWithinItsBoundsAndNoHullStartsTheBoardOver()
     {
         LoadMap(pos: 1);
