@@ -65,7 +65,7 @@ public class BattleSkillDetailUI : MonoBehaviour {
         }
         skillImage.sprite = skillSpec.sprite;
         skillCostText.text = skillSpec.Cost.ToString();
-        skillCooldownText.text = skillSpec.cooldown.ToString();
+        skillCooldownText.text = skillSpec.Cooldown.ToString();
 
         int damage = BattleSkill.GetDamage(skillSpec, power, false);
         if (skillSpec.Helpful) {
