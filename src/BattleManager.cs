@@ -214,9 +214,6 @@ public class BattleManager : MonoBehaviour {
 			string entityName = cell.Value.name;
 			if( entityName == string.Empty ) {
 				if( cell.Value.type == Level.Entity.Type.Character ) {
-					if( heroIndex >= GM.CHARACTERS.Length ) {
-						continue;
-					}
 					entityName = GM.CHARACTERS[heroIndex++];
 				} else if( cell.Value.type == Level.Entity.Type.Enemy ) {
 					if( enemySet == null ) {

@@ -132,10 +132,7 @@ public class MapManager : MonoBehaviour {
 
 		// the hand
 		foreach (string cardPath in GM.SG.mapCards) {
-			MapCardSpec spec = Resources.Load<MapCardSpec>(cardPath);
-			if (spec != null) {
-				AddToHand(new MapCard(spec));
-			}
+			AddToHand(new MapCard(Resources.Load<MapCardSpec>(cardPath)));
 		}
 		_handLoaded = true;
 		mapUI.RepositionCards();
@@ -147,12 +144,8 @@ public class MapManager : MonoBehaviour {
 		UpdateStatusItems();
 
 		if (!string.IsNullOrEmpty(GM.SG.mapUnresolvedCard)) {
-			MapCardSpec spec = Resources.Load<MapCardSpec>(GM.SG.mapUnresolvedCard);
-			if (spec != null) {
-				mapUI.DrawCardAnim(new MapCard(spec), CardDrawn);
-				yield break;
-			}
-			GM.SG.mapUnresolvedCard = string.Empty;
+			mapUI.DrawCardAnim(new MapCard(Resources.Load<MapCardSpec>(GM.SG.mapUnresolvedCard)), CardDrawn);
+			yield break;
 		}
 
 		if (GM.SG.mapTargetPos >= 0 && GM.SG.mapTargetPos != GM.SG.mapPos) {
