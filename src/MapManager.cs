@@ -678,7 +678,7 @@ public class MapManager : MonoBehaviour {
 
 	void StartExplore() {
 		string[] exploreBoards = { GM.ANCIENTRUINS_BOARD, GM.PIRATETOMB_BOARD, GM.SHIPWRECK_BOARD };
-		StartBattle(true, Array.IndexOf(GM.BOARDS, exploreBoards.PickRandom()), string.Empty, Level.Type.PuzzlePlatforms, string.Empty);
+		StartBattle(true, Array.IndexOf(GM.BOARDS, exploreBoards.PickRandom()), string.Empty, Level.Type.Any, string.Empty);
 	}
 
 	// ---------------------------------------------------------------- XP and debug
