@@ -116,8 +116,9 @@ public class MapManager : MonoBehaviour {
 
 		string introId = GM.BOARDS[GM.SG.mapBoard] + "_Intro";
 		if (!DialogUI.DidShow(introId)) {
-			// The scene change stops the music's fade-in; the intro ducks it from the board's full level.
+			// The scene change stops the music's and the ambience's fade-ins; the intro ducks them from the board's full levels.
 			GM.S.musicVolume = SoundManager.MusicVolume;
+			SoundManager.EffectVolume = SoundManager.EffectVolume;
 			DialogUI.ShowDialog(introId, "Map");
 			yield break;
 		}

@@ -98,6 +98,9 @@ public class MapTests : IClassFixture<TestHost>
 
         Assert.Equal(0, GM.SG.mapPos);
         Assert.Empty(GM.SG.mapCards);
+        PlayerLoop.RunSeconds(1f);
+        // The intro ducks the board's ambience to a quarter of its full level.
+        Assert.Equal(SoundManager.EffectVolume * 0.8f * 0.25f, GM.S.GetComponents<AudioSource>()[1].volume, 3);
     }
 
     [Fact]
