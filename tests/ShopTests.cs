@@ -54,4 +54,19 @@ public class ShopTests : IClassFixture<TestHost>
         Assert.Equal(50, GM.SG.gold);
         Assert.All(GM.SG.characters.Values, hero => Assert.Equal(new[] { 1, 0, 0 }, hero.bonusStats));
     }
+
+    [Fact]
+    public void EveryRowStandsInsideTheListWhenEveryUpgradeIsOffered()
+    {
+        Load(0);
+        foreach (ShopItemSpec item in ShopUI.I.items.Where(item => item.skill != null)) item.skill.Unlock();
+        ShopUI.I.ListItems();
+        PlayerLoop.RunFrame();
+        PlayerLoop.RunFrame();
+
+        Transform list = ShopUI.I.itemList.transform;
+        Assert.Equal(14, list.childCount);
+        float bottom = list.position.y + ((RectTransform)list).rect.yMin;
+        foreach (RectTransform row in list) Assert.True(row.position.y + row.rect.yMin >= bottom);
+    }
 }
