@@ -138,11 +138,14 @@ public static class Program
         _uiEvent = () => EventSystem.Release(go, pos);
     }
 
-    // UI is laid out in screen pixels; anything else is seen through the main camera.
+    // UI on a screen canvas (its outermost RectTransform is the screen's size) is laid out in screen pixels;
+    // anything else, UI on a world-space canvas too, is seen through the main camera.
     static Vector3 ScreenPos(Transform t)
     {
         Camera cam = Camera.main;
-        if (t is RectTransform || t.GetComponent<Graphic>() != null || cam == null) return t.position;
+        RectTransform canvas = null;
+        for (Transform p = t; p != null; p = p.parent) canvas = p as RectTransform ?? canvas;
+        if (canvas != null && canvas.sizeDelta == new Vector2(Screen.width, Screen.height) || cam == null) return t.position;
         Vector3 v = cam.WorldToViewportPoint(t.position);
         return new Vector3(v.x * Screen.width, v.y * Screen.height);
     }
@@ -173,7 +176,7 @@ public static class Program
     static void Save()
     {
         string boards = "";
-        for (int i = 0; i < GM.BOARDS.Length; i++)
+        for (int i = 0; i < GM.NUM_BOARDS; i++)
         {
             if (GM.SG.BoardUnlocked(i)) boards += " " + GM.BOARDS[i] + (GM.SG.BoardCompleted(i) ? "(completed)" : "");
         }
