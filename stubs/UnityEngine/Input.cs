@@ -83,10 +83,9 @@ namespace UnityEngine
         }
     }
 
-    // The keys the game reads and Space, which the README's key command names; the mouse buttons count from
-    // Mouse0, so it comes last.
+    // The keys the game reads; the mouse buttons count from Mouse0, so it comes last.
     public enum KeyCode
     {
-        Escape, BackQuote, Space, Mouse0
+        Escape, BackQuote, Mouse0
     }
 }
