@@ -30,10 +30,5 @@ namespace UnityEngine
             Vector3 lo = min, hi = max, olo = other.min, ohi = other.max;
             return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
         }
-
-        public override string ToString()
-        {
-            return "Center: " + _center + ", Extents: " + _extents;
-        }
     }
 }

@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine's Color (Unity is not on this machine): RGBA floats in 0..1.
-using System.Globalization;
-
 namespace UnityEngine
 {
     public struct Color
@@ -30,10 +28,5 @@ namespace UnityEngine
 
         public override bool Equals(object other) { return other is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a); }
         public override int GetHashCode() { return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1); }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-        }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine's Quaternion (Unity is not on this machine): rotations, Euler angles in Unity's Z-X-Y order.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -209,10 +208,5 @@ namespace UnityEngine
 
         public override bool Equals(object other) { return other is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w); }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
-        }
     }
 }

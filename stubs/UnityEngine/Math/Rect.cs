@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine's Rect (Unity is not on this machine): an axis-aligned 2D rectangle.
-using System.Globalization;
-
 namespace UnityEngine
 {
     public struct Rect
@@ -30,11 +28,6 @@ namespace UnityEngine
         public bool Contains(Vector2 point)
         {
             return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", _x, _y, _width, _height);
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine's Vector2 (Unity is not on this machine): 2D vector maths.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -60,10 +59,5 @@ namespace UnityEngine
 
         public override bool Equals(object other) { return other is Vector2 v && x.Equals(v.x) && y.Equals(v.y); }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
-        }
     }
 }

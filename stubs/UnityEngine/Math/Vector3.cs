@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine's Vector3 (Unity is not on this machine): 3D vector maths.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -88,10 +87,5 @@ namespace UnityEngine
 
         public override bool Equals(object other) { return other is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z); }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
-        }
     }
 }
