@@ -1,6 +1,5 @@
-// Stand-in for the Vectrosity line-drawing library (not on this machine): a VectorLine keeps its points, material,
-// width and type; nothing is drawn.
-using System.Collections.Generic;
+// Stand-in for the Vectrosity line-drawing library (not on this machine): a VectorLine takes its points, material,
+// width and type but keeps none of them; nothing is drawn.
 using UnityEngine;
 
 namespace Vectrosity
@@ -14,24 +13,11 @@ namespace Vectrosity
     {
         public VectorLine(string name, Vector3[] points, Material material, float width, LineType lineType)
         {
-            this.name = name;
-            points3 = new List<Vector3>(points);
-            this.material = material;
-            lineWidth = width;
-            this.lineType = lineType;
         }
 
-        public string name;
-        public List<Vector3> points3;
-        public Material material;
-        public float lineWidth;
-        public LineType lineType;
-        // Set by Draw3DAuto: the line would be redrawn in 3D every frame.
-        public bool isAutoDrawing3D;
-
+        // Would redraw the line in 3D every frame; nothing is drawn here.
         public void Draw3DAuto()
         {
-            isAutoDrawing3D = true;
         }
     }
 }
