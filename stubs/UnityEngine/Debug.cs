@@ -5,11 +5,6 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static void LogWarning(object message)
-        {
-            Write("Warning", message);
-        }
-
         public static void LogError(object message)
         {
             Write("Error", message);
