@@ -18,10 +18,6 @@ namespace UnityEngine
     {
         readonly string _text;
 
-        public TextAsset() : this("")
-        {
-        }
-
         public TextAsset(string text)
         {
             _text = text ?? "";

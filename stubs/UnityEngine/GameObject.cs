@@ -17,10 +17,6 @@ namespace UnityEngine
 
         public string tag { get; set; }
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, true)
         {
         }
