@@ -19,7 +19,6 @@ namespace DG.Tweening
 
     public enum RotateMode
     {
-        Fast,
         LocalAxisAdd
     }
 

@@ -64,13 +64,12 @@ namespace DG.Tweening
             return new BlendTweener(target, byValue, duration, d => target.localScale += d);
         }
 
-        // Spins by the euler angles (a full 360 is a full turn); LocalAxisAdd turns about the local axes.
+        // Spins by the euler angles (a full 360 is a full turn) about the local axes.
+        // Always LocalAxisAdd, the one rotate mode there is.
         public static Tweener DOBlendableLocalRotateBy(this Transform target, Vector3 byValue, float duration,
-            RotateMode mode = RotateMode.Fast)
+            RotateMode mode)
         {
-            if (mode == RotateMode.LocalAxisAdd)
-                return new BlendTweener(target, byValue, duration, d => target.localRotation = target.localRotation * Quaternion.Euler(d));
-            return new BlendTweener(target, byValue, duration, d => target.localRotation = Quaternion.Euler(d) * target.localRotation);
+            return new BlendTweener(target, byValue, duration, d => target.localRotation = target.localRotation * Quaternion.Euler(d));
         }
 
         // --- RectTransform ---
