@@ -10,7 +10,6 @@ namespace UnityEngine
         readonly int _instanceId = ++_nextId;
         string _name = "";
         internal bool _destroyed;
-        internal float _destroyAt = -1f;
 
         public virtual string name
         {
@@ -69,14 +68,9 @@ namespace UnityEngine
         // Removed at the end of the current frame, as Unity does.
         public static void Destroy(Object obj)
         {
-            Destroy(obj, 0f);
-        }
-
-        public static void Destroy(Object obj, float t)
-        {
             if (!IsAlive(obj))
                 return;
-            PlayerLoop.ScheduleDestroy(obj, t);
+            PlayerLoop.ScheduleDestroy(obj);
         }
 
         public static void DestroyImmediate(Object obj)

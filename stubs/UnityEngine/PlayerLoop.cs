@@ -182,12 +182,8 @@ namespace UnityEngine
                 mb.StopAllCoroutines();
         }
 
-        internal static void ScheduleDestroy(Object obj, float delay)
+        internal static void ScheduleDestroy(Object obj)
         {
-            float at = Time.time + Math.Max(0f, delay);
-            if (obj._destroyAt >= 0f && obj._destroyAt <= at)
-                return;
-            obj._destroyAt = at;
             if (!_pendingDestroy.Contains(obj))
                 _pendingDestroy.Add(obj);
         }
@@ -196,8 +192,6 @@ namespace UnityEngine
         {
             foreach (Object obj in _pendingDestroy.ToArray())
             {
-                if (obj._destroyAt > Time.time)
-                    continue;
                 _pendingDestroy.Remove(obj);
                 if (!obj._destroyed)
                     DestroyNow(obj);
