@@ -11,7 +11,7 @@ public class SkeletonAnimation : MonoBehaviour
     // Filled by the prefab: the animations this skeleton has; FindAnimation returns null for any other name.
     public string[] animationNames;
     // Every animation plays for this many seconds (scaled by the state's TimeScale).
-    public float animationLength = 1f;
+    const float AnimationLength = 1f;
     // Played on track 0 when the skeleton is first built, if set.
     public string startingAnimation;
     public bool loop;
@@ -45,7 +45,7 @@ public class SkeletonAnimation : MonoBehaviour
     {
         if (_state != null)
             return;
-        var data = new SkeletonData(animationNames, animationLength);
+        var data = new SkeletonData(animationNames, AnimationLength);
         _skeleton = new Skeleton();
         _state = new Spine.AnimationState(new AnimationStateData(data));
         if (!string.IsNullOrEmpty(startingAnimation))
