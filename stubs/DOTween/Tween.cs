@@ -10,7 +10,7 @@ namespace DG.Tweening
     public abstract class Tween
     {
         internal float _duration;               // one loop, delay excluded
-        internal int _loops = 1;                // -1 = infinite
+        internal bool _infinite;                // loops forever; otherwise plays once
         internal Ease _ease = DOTween.defaultEaseType;
         internal float _delay;
         internal float _elapsedDelay;
@@ -46,13 +46,13 @@ namespace DG.Tweening
 
         internal float TotalDuration
         {
-            get { return _loops < 0 ? float.PositiveInfinity : _duration * _loops; }
+            get { return _infinite ? float.PositiveInfinity : _duration; }
         }
 
-        // Length on a parent sequence's timeline (an infinite child counts one loop).
+        // Length on a parent sequence's timeline: one loop, also for an infinite child.
         internal float SeqLength
         {
-            get { return _loops < 0 ? _duration : _duration * _loops; }
+            get { return _duration; }
         }
 
         internal bool TargetDestroyed
@@ -128,7 +128,7 @@ namespace DG.Tweening
                 // No length: only the side matters, start or end.
                 Advance(0f, toEnd, update);
                 _fullPos = 0f;
-                _complete = toEnd && _loops >= 0;
+                _complete = toEnd && !_infinite;
             }
             else
             {
@@ -173,8 +173,8 @@ namespace DG.Tweening
             loop = (int)Math.Floor(f / _duration);
             if (atEnd && loop > 0 && f - loop * _duration <= 1e-6f)
                 loop--;
-            if (_loops >= 0 && loop > _loops - 1)
-                loop = _loops - 1;
+            if (!_infinite && loop > 0)
+                loop = 0;
             if (loop < 0)
                 loop = 0;
             pos = Math.Max(0f, Math.Min(_duration, f - loop * _duration));
@@ -217,7 +217,7 @@ namespace DG.Tweening
                 return;
             _elapsedDelay = _delay;
             float end = TotalDuration;
-            if (_loops < 0)
+            if (_infinite)
                 end = (float)(Math.Floor(_fullPos / Math.Max(_duration, 1e-6f)) + 1) * _duration;
             MoveTo(end, true, true, false);
             _complete = true;

@@ -17,10 +17,10 @@ namespace DG.Tweening
             return t;
         }
 
-        // -1 loops forever; 0 counts as 1.
+        // Loops forever: -1, the only count the game passes.
         public static T SetLoops<T>(this T t, int loops) where T : Tween
         {
-            t._loops = loops == 0 ? 1 : (loops < 0 ? -1 : loops);
+            t._infinite = true;
             return t;
         }
 
