@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.PlayerPrefs (Unity is not on this machine): ints, floats and strings kept in a JSON
-// file whose path the host sets (FilePath; null keeps them in memory only). Loaded lazily, written on each change.
+// file whose path the host sets (FilePath). Loaded lazily, written on each change.
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -36,7 +36,7 @@ namespace UnityEngine
                 if (_store == null)
                 {
                     _store = new Store();
-                    if (_filePath != null && File.Exists(_filePath))
+                    if (File.Exists(_filePath))
                         _store = JsonSerializer.Deserialize<Store>(File.ReadAllText(_filePath)) ?? new Store();
                 }
                 return _store;
@@ -45,8 +45,6 @@ namespace UnityEngine
 
         public static void Save()
         {
-            if (_filePath == null)
-                return;
             string dir = Path.GetDirectoryName(Path.GetFullPath(_filePath));
             Directory.CreateDirectory(dir);
             File.WriteAllText(_filePath, JsonSerializer.Serialize(Data, new JsonSerializerOptions { WriteIndented = true }));
