@@ -53,6 +53,7 @@ public static class BattleHost
     {
         TestHost.RunUntil(() => Application.loadedLevelName == "Transition", 30);
         Assert.Equal(scene, TransitionScene.SceneToLoad);
-        Object.DestroyImmediate(Object.FindObjectOfType<TransitionScene>().gameObject);
+        Object.Destroy(Object.FindObjectOfType<TransitionScene>().gameObject);
+        PlayerLoop.RunFrame();
     }
 }

@@ -146,7 +146,8 @@ public class StartTests : IClassFixture<TestHost>, IDisposable
 
         Assert.Equal(new[] { "Transition" }, _loads);
         Assert.Equal("Map", TransitionScene.SceneToLoad);
-        UnityEngine.Object.DestroyImmediate(UnityEngine.Object.FindObjectOfType<TransitionScene>().gameObject);
+        UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<TransitionScene>().gameObject);
+        PlayerLoop.RunFrame();
         SaveGame saved = SavedGame();
         Assert.Equal((2, 0), (saved.mapBoard, saved.mapPos));
     }

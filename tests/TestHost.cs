@@ -36,11 +36,12 @@ public class TestHost : IDisposable
     /// </summary>
     public static void RunUntil(Func<bool> condition, float seconds)
     {
-        float end = Time.unscaledTime + seconds;
+        float waited = 0f;
         while (!condition())
         {
-            Assert.True(Time.unscaledTime < end, "timed out");
+            Assert.True(waited < seconds, "timed out");
             PlayerLoop.RunFrame();
+            waited += PlayerLoop.FrameStep;
         }
     }
 }

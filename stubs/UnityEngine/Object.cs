@@ -73,12 +73,6 @@ namespace UnityEngine
             PlayerLoop.ScheduleDestroy(obj);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsAlive(obj))
-                PlayerLoop.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject;

@@ -10,7 +10,6 @@ namespace UnityEngine
         static float _timeScale = 1f;
 
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static int frameCount { get; private set; }
 
         public static float deltaTime
@@ -45,7 +44,6 @@ namespace UnityEngine
             frameCount++;
             _unscaledDeltaTime = step;
             _deltaTime = step * _timeScale;
-            unscaledTime += step;
             time += _deltaTime;
         }
 
