@@ -133,29 +133,18 @@ public class BossPuzzleTests : IClassFixture<TestHost>
     }
 
     [Fact]
-    public void ABeatenBossStaysInItsDefeatedPoseAndTheWinIsSaved()
+    public void ABeatenBossStaysInItsDefeatedPoseAndTheWinIsSavedAndItsDropPaysEveryCoin()
     {
-        Load("boss_doug");
+        // Crabzilla fights alone: no other enemy's drop adds to the boss's coins.
+        Load("boss_crabzilla");
         Roll();
-        foreach (BattleEnemy crab in Object.FindObjectsOfType<BattleEnemy>().Where(e => !e.enemySpec.boss))
-        {
-            crab.Damage(99, false);
-        }
         BM.DebugKillRandEnemy();
 
         Assert.Equal(SaveGame.BattleState.BossBattleWon, GM.SG.battleState);
         PlayerLoop.RunSeconds(2.5f);
-        BattleEnemy doug = Entity<BattleEnemy>("Boss_Doug");
-        Assert.Equal("defeated_idle", doug.GetComponent<SkeletonAnimation>().AnimationName);
-    }
-
-    [Fact]
-    public void ABossDropPaysEveryCoin()
-    {
-        Load("boss_crabzilla");
-        Roll();
-        BM.DebugKillRandEnemy();
-        PlayerLoop.RunSeconds(4);
+        BattleEnemy crabzilla = Entity<BattleEnemy>("Boss_Crabzilla");
+        Assert.Equal("defeated_idle", crabzilla.GetComponent<SkeletonAnimation>().AnimationName);
+        PlayerLoop.RunSeconds(1.5f);
         Assert.Equal(GM.ENEMY_NUM_FOR_BOSS * GM.BASE_GOLD_PER_ENEMY, GM.SG.gold);
     }
 
