@@ -156,18 +156,12 @@ public class BossPuzzleTests : IClassFixture<TestHost>
     }
 
     [Fact]
-    public void AvoidShowsTheTurnsLeftBeforeYourTurn()
+    public void AvoidShowsTheTurnsLeftBeforeYourTurnAndIsWonWhenNoHeroStandsInAnothersArea()
     {
         Load("", Level.Type.PuzzleAvoid);
         BannerUI banner = BM.battleUI.bannerUI;
         TestHost.RunUntil(() => banner.bannerCanvas.alpha == 1f, 15);
         Assert.Equal(GM.L._("Battle.TurnsLeftU") + 3, banner.bannerText.text);
-    }
-
-    [Fact]
-    public void AvoidIsWonWhenNoHeroStandsInAnothersArea()
-    {
-        Load("", Level.Type.PuzzleAvoid);
         Roll();
         Move("Jeff", 5, 2);
         // The last checks found heroes in each other's areas; only the next checks can win.
