@@ -152,7 +152,7 @@ public class MapTests : IClassFixture<TestHost>
     }
 
     [Fact]
-    public void AResponseCardCancelsTheDrawnEventAndASkipLetsItAct()
+    public void AResponseCardCancelsTheDrawnEventAndASkipLetsItActButUnderManOverboardNoResponseCardAnswersIt()
     {
         LoadMap(setup: sg => sg.mapUnresolvedCard = "Map/Cards/FloatingChest", cards: "Map/Cards/Parley");
         Assert.NotNull(GameObject.Find("FloatingChest_UI"));
@@ -173,11 +173,8 @@ public class MapTests : IClassFixture<TestHost>
         Program.Command("click Skip");
 
         Assert.Equal((30, 1), (GM.SG.gold, GM.SG.mapCards.Count));
-    }
 
-    [Fact]
-    public void UnderManOverboardNoResponseCardAnswersTheDrawnEvent()
-    {
+        // Under Man Overboard no response card answers the drawn event: it acts at once.
         LoadMap(setup: sg => { sg.mapUnresolvedCard = "Map/Cards/FloatingChest"; sg.SetSkillItem(GM.MAP_STATUSITEM_CARDSDISABLED, 1); }, cards: "Map/Cards/Parley");
 
         Assert.Equal((30, 1), (GM.SG.gold, GM.SG.mapCards.Count));
