@@ -6,7 +6,7 @@ using Xunit;
 public class LevelTests
 {
     [Fact]
-    public void MovesGoAroundAnObstacleAndStartFromTheEntity()
+    public void MovesGoAroundAnObstacleAndStartFromTheEntityAndThereIsNoPathWhenTheTargetIsWalledOff()
     {
         Level level = new Level(Level.Type.Battle);
         Coord start = new Coord(2, 2);
@@ -24,12 +24,7 @@ public class LevelTests
         Assert.All(moves, m => Assert.Equal(m.coord, m.path.Last()));
         Assert.DoesNotContain(obstacle, beyond.path);
         Assert.Equal(3, beyond.path.Count);
-    }
 
-    [Fact]
-    public void NoPathWhenTheTargetIsWalledOff()
-    {
-        Level level = new Level(Level.Type.Battle);
         for (int y = 0; y < Level.HEIGHT; y++)
         {
             level.SpawnEntity(new Coord(4, y), Level.Entity.Type.Obstacle, "Rock");
