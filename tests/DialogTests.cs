@@ -149,37 +149,25 @@ public class DialogTests : IClassFixture<TestHost>
     }
 
     [Fact]
-    public void EntriesTakeTheirSideFromTheElementName()
+    public void EntriesTakeTheirSideFromTheElementNameAndAnyInstantAttributeMakesTheLineInstantAndASoundEntryPreloadsItsClipFromTheMusicOrEffectsFolderAndUnknownElementsAreSkippedAndNotCounted()
     {
         Dialog d = Parse("<Line name=''>a</Line><LineLeft name='n'>b</LineLeft><LineRight name='n'>c</LineRight><HideLeft/><HideRight/><AnimationRight type='shake'/>");
 
         Assert.Equal(new[] { 0, -1, 1, -1, 1, 1 }, d.lines.ConvertAll(l => l.side));
         Assert.Equal(Dialog.Line.Type.Hide, d.lines[4].type);
-    }
 
-    [Fact]
-    public void AnyInstantAttributeMakesTheLineInstant()
-    {
-        Dialog d = Parse("<Line name='n' instant='false'>a</Line><Line name='n'>b</Line>");
+        d = Parse("<Line name='n' instant='false'>a</Line><Line name='n'>b</Line>");
 
         Assert.True(d.lines[0].instant);
         Assert.False(d.lines[1].instant);
-    }
 
-    [Fact]
-    public void ASoundEntryPreloadsItsClipFromTheMusicOrEffectsFolder()
-    {
-        Dialog d = Parse("<Sound id='Music_Storm'/><Sound id='Splash'/>");
+        d = Parse("<Sound id='Music_Storm'/><Sound id='Splash'/>");
 
         Assert.Same(Resources.Load<AudioClip>("Music/Music_Storm"), d.audioClips["Music_Storm"]);
         Assert.Same(Resources.Load<AudioClip>("Effects/Splash"), d.audioClips["Splash"]);
         Assert.Equal("Splash", d.lines[1].content);
-    }
 
-    [Fact]
-    public void UnknownElementsAreSkippedAndNotCounted()
-    {
-        Dialog d = Parse("<Pause/><!-- note --><AnimationLeft type='shake'/><SwapBackground background='RealWorld'/>");
+        d = Parse("<Pause/><!-- note --><AnimationLeft type='shake'/><SwapBackground background='RealWorld'/>");
 
         Assert.Equal(2, d.numLines);
         Assert.Equal(Dialog.Line.Type.Animation, d.NextLine().type);
