@@ -98,9 +98,11 @@ public class MapTests : IClassFixture<TestHost>
 
         Assert.Equal(0, GM.SG.mapPos);
         Assert.Empty(GM.SG.mapCards);
-        PlayerLoop.RunSeconds(1f);
+        PlayerLoop.RunFrame();
         // The intro ducks the board's ambience to a quarter of its full level.
         Assert.Equal(SoundManager.EffectVolume * 0.8f * 0.25f, GM.S.GetComponents<AudioSource>()[1].volume, 3);
+        Object.FindObjectOfType<DialogUI>().SkipPressed();
+        TestHost.RunUntil(() => Application.loadedLevelName == "Map", 5f);
     }
 
     [Fact]
