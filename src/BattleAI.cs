@@ -292,6 +292,9 @@ public class BattleAI : MonoBehaviour, IBattleAI {
             yield return _wait05F;
             enemy.timesProcessed = maxTimesProcessed;
         }
+        else {
+            enemy.timesProcessed++;
+        }
         enemy.ClearHighlight();
     }
 
@@ -504,9 +507,8 @@ public class BattleAI : MonoBehaviour, IBattleAI {
             List<BattleTile> target = ValidTargets(move, sk);
             int numHits;
             if (sk.spec.IsAoE) {
-                // Hits are counted from the enemy's current position, not from the candidate move,
-                // though targets are found from the move.
-                FindTarget_MostCheckedHits(enemy.gridPos, target, sk, out numHits);
+                // Hits are counted from the candidate move, where the targets are found.
+                FindTarget_MostCheckedHits(move, target, sk, out numHits);
             }
             else {
                 numHits = target.Count;
