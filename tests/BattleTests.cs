@@ -108,10 +108,14 @@ public class BattleTests : IClassFixture<TestHost>
     public void ASkillIsRefusedOnCooldownOrForWantOfAP()
     {
         BattleManager.mapCardAPBonus = 10;
+        GM.SG.SetSkillItem("Clarence_Pepper", 2);
         Load();
         Roll();
         int ap = AP;
         BattleCharacter clarence = Entity<BattleCharacter>("Clarence");
+        // The popup shows the upgraded cooldown.
+        Run("click Clarence", "send Clarence_Pepper_UI MouseOver");
+        Assert.Equal("1", UnityEngine.Object.FindObjectOfType<BattleSkillDetailUI>().skillCooldownText.text);
         Run("click Clarence", "click Clarence_Heal_UI");
         Assert.True(Tile(0, 1).targetable);
         Run("click Clarence", "wait 1.5");
@@ -146,6 +150,15 @@ public class BattleTests : IClassFixture<TestHost>
         TestHost.RunUntil(() => BM.battleUI.diceUI.d1.gameObject.activeSelf, 15);
 
         Assert.Equal(new Coord(3, 2), Entity<BattleEnemy>("Enemy_Crab").gridPos);
+        Assert.Equal(health - 2, jeff.health);
+
+        // A Special enemy other than the crab boss does nothing, and the enemy turn still ends.
+        BattleEnemy crab = Entity<BattleEnemy>("Enemy_Crab");
+        crab.enemySpec = UnityEngine.Object.Instantiate(crab.enemySpec);
+        crab.enemySpec.aiType = BattleEnemy.AIType.Special;
+        Roll();
+        Run("click EndTurn");
+        TestHost.RunUntil(() => BM.battleUI.diceUI.d1.gameObject.activeSelf, 15);
         Assert.Equal(health - 2, jeff.health);
     }
 
