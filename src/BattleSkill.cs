@@ -507,10 +507,10 @@ public class BattleSkill: MonoBehaviour {
 				// Uses the axis with the larger offset from the source and steps one tile further
 				// away. Ties go to y.
 				if ( Mathf.Abs( relativePos.x ) > Mathf.Abs( relativePos.y ) ) {
-					nextCandidate.x = nextCandidate.x - (relativePos.x > 0 ? -1 : 1);
+					nextCandidate.x = nextCandidate.x + (relativePos.x > 0 ? -1 : 1);
 				}
 				else {
-					nextCandidate.y = nextCandidate.y - (relativePos.y > 0 ? -1 : 1);
+					nextCandidate.y = nextCandidate.y + (relativePos.y > 0 ? -1 : 1);
 				}
 
 				if ( BattleTileUtils.IsValidPos( nextCandidate ) && BattleManager.I.IsTileWalkable( nextCandidate ) ) {
