@@ -25,9 +25,11 @@ public class BattleSkillDetailUI : MonoBehaviour {
     BattleSkillSpec _prevSkill;
     Tweener _hideTween;
     float _hideTimer;
+    Sprite _costIcon;
 
     public void Awake() {
         rectTransform = (RectTransform)transform;
+        _costIcon = skillCostIcon.sprite;
         _hideTween = canvasGroup.DOFade(0f, 0.2f).SetAutoKill(false);
         // Starts at alpha 0. Show plays the fade backwards to fade in.
         _hideTween.Complete();
@@ -64,7 +66,9 @@ public class BattleSkillDetailUI : MonoBehaviour {
             skillDescriptionText.text = GM.L._(skillSpec.skillDescription);
         }
         skillImage.sprite = skillSpec.sprite;
+        skillCostIcon.sprite = _costIcon;
         skillCostText.text = skillSpec.Cost.ToString();
+        skillCooldownIcon.gameObject.SetActive(true);
         skillCooldownText.text = skillSpec.Cooldown.ToString();
 
         int damage = BattleSkill.GetDamage(skillSpec, power, false);
