@@ -11,12 +11,12 @@ public static class BattleTileUtils
 	public static Vector3 characterTileOffset = (Vector3.back * 0.01f) + (Vector3.down * 0.5325f);
 
 	/// <summary>
-	/// Tile and TileEffect share the value -1. CalcSortingOrder special-cases Tile before doing any
-	/// arithmetic.
+	/// CalcSortingOrder special-cases Tile before doing any arithmetic; TileEffect draws just below
+	/// the entities of its row.
 	/// </summary>
 	public enum SortingOrderLayer
 	{
-		Tile = -1,
+		Tile = -2,
 		TileEffect = -1,
 		Entity = 0,
 		HitEffect = 2
