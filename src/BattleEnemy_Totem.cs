@@ -21,7 +21,7 @@ public class BattleEnemy_Totem : BattleEnemy {
 	public override void Damage(int dmg, bool crit, bool poison = false, bool animate = true) {
 		// Totem hits never show as crits; after each hit, the visible stack shrinks to match the
 		// remaining health.
-		base.Damage(dmg, false, poison);
+		base.Damage(dmg, false, poison, animate);
 		SetTotemLevel(health);
 	}
 

@@ -242,7 +242,7 @@ public class BattleTile : MonoBehaviour
 								foundPos = true;
 						}
 					}
-					// Fallback scan from gridPos over offsets x 0..7 and y 0..4. If nothing is
+					// Fallback scan over the whole board, x 0..7 and y 0..4. If nothing is
 					// walkable, pos keeps the last tried value.
 					if (!foundPos)
 					{
@@ -250,7 +250,7 @@ public class BattleTile : MonoBehaviour
 						{
 							for (int i = 0; i < 5 && !foundPos; i++)
 							{
-								pos = gridPos + new Coord(j, i);
+								pos = new Coord(j, i);
 								if (BattleTileUtils.IsValidPos(pos) && Lvl.IsWalkable(pos, false))
 									foundPos = true;
 							}

@@ -23,12 +23,11 @@ public class BattleTileEffectMarkerSpine : BattleTileEffectMarker
 	}
 
 	/// <summary>
-	/// Only plays the death animation when an idle animation exists; otherwise the marker is
-	/// destroyed at once.
+	/// Only plays the death animation when one exists; otherwise the marker is destroyed at once.
 	/// </summary>
 	public override void Die()
 	{
-		if (!string.IsNullOrEmpty(idleAnim))
+		if (!string.IsNullOrEmpty(deathAnim))
 		{
 			_anim.state.SetAnimation(0, deathAnim, false);
 			// Complete fires for any animation on the state, so whichever finishes first destroys

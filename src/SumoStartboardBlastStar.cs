@@ -32,7 +32,7 @@ public class SumoStartboardBlastStar : MonoBehaviour
 		_lifeTimer -= Time.deltaTime;
 		
 		// These stars are created fresh for each blast, so they are destroyed rather than pooled.
-		if (_lifeTimer < 0)
+		if (_lifeTimer <= 0)
 			Destroy(gameObject);
 	}
 }
