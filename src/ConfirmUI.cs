@@ -66,15 +66,17 @@ public class ConfirmUI : MonoBehaviour
     public void YesClick()
     {
         GM.S.PlayClick();
-        // The callback runs before Hide, so the dialog is still active while it runs.
-        _confirmCallback(true);
+        // The callback runs after Hide, so it may Show a follow-up question.
+        Action<bool> callback = _confirmCallback;
         Hide();
+        callback(true);
     }
 
     public void NoClick()
     {
         GM.S.PlayClick();
-        _confirmCallback(false);
+        Action<bool> callback = _confirmCallback;
         Hide();
+        callback(false);
     }
 }
