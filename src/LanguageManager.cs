@@ -65,6 +65,8 @@ public class LanguageManager
         switch (Application.systemLanguage)
         {
             case SystemLanguage.Chinese:
+            case SystemLanguage.ChineseSimplified:
+            case SystemLanguage.ChineseTraditional:
                 return "ZH";
 
             case SystemLanguage.French:

@@ -78,7 +78,7 @@ namespace UnityEngine
     // English, the language here, then those LanguageManager names.
     public enum SystemLanguage
     {
-        English, Chinese, French, Italian, Japanese, Korean, Portuguese, Russian, Spanish, Turkish
+        English, Chinese, ChineseSimplified, ChineseTraditional, French, Italian, Japanese, Korean, Portuguese, Russian, Spanish, Turkish
     }
 
     public static class Screen
