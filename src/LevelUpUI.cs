@@ -299,6 +299,7 @@ public class LevelUpUI : MonoBehaviour {
         while(!_choiceMade) {
             yield return 0;
         }
+        GM.paused = false;
 
         GM.S.PlayClick();
 
