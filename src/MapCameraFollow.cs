@@ -25,6 +25,7 @@ public class MapCameraFollow : MonoBehaviour
         _pos = transform.position;
         _cam = GetComponentInChildren<tk2dCamera>();
         _cam.ZoomFactor = DEFAULT_ZOOM;
+        _cam.UpdateCameraMatrix();
         // Lets the viewport corner below be measured from a camera centred on the origin.
         transform.position = new Vector3(0f, 0f, _pos.z);
 
@@ -38,11 +39,11 @@ public class MapCameraFollow : MonoBehaviour
         _normalBounds.yMin = boundsBounds.min.y + viewport.y;
         _normalBounds.yMax = boundsBounds.max.y - viewport.y;
 
-        // The inset is doubled for the zoomed-out camera, matching its halved zoom factor.
-        _zoomedOutBounds.xMin = boundsBounds.min.x + viewport.x * 2f;
-        _zoomedOutBounds.xMax = boundsBounds.max.x - viewport.x * 2f;
-        _zoomedOutBounds.yMin = boundsBounds.min.y + viewport.y * 2f;
-        _zoomedOutBounds.yMax = boundsBounds.max.y - viewport.y * 2f;
+        // The inset grows for the zoomed-out camera as its view does, by DEFAULT_ZOOM / ZOOM_FACTOR.
+        _zoomedOutBounds.xMin = boundsBounds.min.x + viewport.x * (DEFAULT_ZOOM / ZOOM_FACTOR);
+        _zoomedOutBounds.xMax = boundsBounds.max.x - viewport.x * (DEFAULT_ZOOM / ZOOM_FACTOR);
+        _zoomedOutBounds.yMin = boundsBounds.min.y + viewport.y * (DEFAULT_ZOOM / ZOOM_FACTOR);
+        _zoomedOutBounds.yMax = boundsBounds.max.y - viewport.y * (DEFAULT_ZOOM / ZOOM_FACTOR);
     }
 
     public void Update()
