@@ -182,6 +182,7 @@ public class BattleTests : IClassFixture<TestHost>
     public void TheLevelUpChoiceIsAppliedAndSaved()
     {
         PlayerPrefs.SetInt("DebugUI", 1);
+        TutorialUI.DEBUG_SKIPTUTORIALS = false;
         GM.SG.characters["Clarence"].xp = GM.SG.characters["Clarence"].NextLevelXP - 1;
         Load();
         Roll();
@@ -189,7 +190,10 @@ public class BattleTests : IClassFixture<TestHost>
         Run("click Kill Enemy");
         TestHost.RunUntil(() => LevelUpUI.I.upgradeSelectionGrid.childCount == 2, 15);
         Assert.Equal(GM.L._("Skill.Clarence_Basic"), LevelUpUI.I.upgradeSelectionGrid.GetChild(0).GetComponentInChildren<Text>().text);
-        Run("click " + GM.L._("Skill.Clarence_Basic"));
+        // The first level-up's tutorial pauses the game until the choice is made.
+        TestHost.RunUntil(() => TutorialUI.I.gameObject.activeSelf, 5);
+        Run("click Close", "click " + GM.L._("Skill.Clarence_Basic"), "wait 0.1");
+        Assert.False(GM.paused);
 
         RunUntilLeavingFor("Map");
         SaveGame saved = SavedGame();

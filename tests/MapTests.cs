@@ -106,6 +106,25 @@ public class MapTests : IClassFixture<TestHost>
     }
 
     [Fact]
+    public void TheViewReachesTheMapsEdgesAtEitherZoomAndNoFurther()
+    {
+        LoadMap();
+        MapCameraFollow follow = Object.FindObjectOfType<MapCameraFollow>();
+        Camera camera = follow.GetComponentInChildren<Camera>();
+        Bounds bounds = follow.boundsParent.GetComponentInChildren<BoxCollider2D>().bounds;
+        follow.followTarget = new GameObject("FarCorner").transform;
+        follow.followTarget.position = new Vector3(1000f, 1000f, 0f);
+
+        foreach (string zoom in new[] { "wait 0", "click Zoom" })
+        {
+            Program.Command(zoom);
+            Vector3 corner = camera.ViewportToWorldPoint(Vector3.one);
+            Assert.Equal(bounds.max.x, corner.x, 2);
+            Assert.Equal(bounds.max.y, corner.y, 2);
+        }
+    }
+
+    [Fact]
     public void TheSameSeedGivesTheSameSpaces()
     {
         LoadMap();
