@@ -36,6 +36,11 @@ public class DiceUI : MonoBehaviour {
 		HideDice();
 	}
 
+	public void OnDestroy()
+	{
+		_diceBounceSequence.Kill();
+	}
+
 	public void HideDice()
 	{
 		d1.gameObject.SetActive(false);

@@ -19,10 +19,10 @@ public class MapGen : MonoBehaviour {
 
     public void Awake() {
         bool newBoard = false;
-        // A zero seed means no saved map, so a fresh seed is stored; a saved seed replays the same
-        // random sequence and so the same map.
+        // A zero seed means no saved map, so a fresh seed (never zero) is stored; a saved seed
+        // replays the same random sequence and so the same map.
         if (GM.SG.mapSeed == 0) {
-            GM.SG.mapSeed = DateTime.Now.Millisecond;
+            GM.SG.mapSeed = DateTime.Now.Millisecond + 1;
             newBoard = true;
         }
 

@@ -130,6 +130,13 @@ public class MapPath : MonoBehaviour
         tmpC[num - 1] = 0;
         tmpR[num - 1] = 8 * nodes[num - 1] + nodes[num];
 
+        // A single segment is a straight line: its first control point lies a third of the way.
+        if (num == 1)
+        {
+            tmpB[0] = 3;
+            tmpR[0] = 2 * nodes[0] + nodes[1];
+        }
+
         // Solve Ax=b with the from of the Thomas algorithm
         // See http://mathworld.wolfram.com/TridiagonalMatrix.html for more information
 
