@@ -139,11 +139,11 @@ public class SoundManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The vo flag is not consulted here, so voice-over muting does not apply to delayed sounds.
+    /// With the vo flag set, voice-over muting applies to the delayed sound too.
     /// </summary>
     public IEnumerator PlayDelayedEffectOnce(AudioClip[] snd, float delay, bool vo = false, float volumePercent = 1f)
     {
-        if (snd == null)
+        if (snd == null || (vo && !VOEnabled))
             yield break;
 
         yield return new WaitForSeconds(delay);
@@ -152,7 +152,7 @@ public class SoundManager : MonoBehaviour
 
     public IEnumerator PlayDelayedEffectOnce(AudioClip snd, float delay, bool vo = false, float volumePercent = 1f)
     {
-        if (snd == null)
+        if (snd == null || (vo && !VOEnabled))
             yield break;
 
         yield return new WaitForSeconds(delay);
@@ -218,17 +218,16 @@ public class SoundManager : MonoBehaviour
     #region Dialogs
     public void DialogStart()
     {
-        // Ducks both tracks to a quarter for dialog; going through musicVolume multiplies the
-        // already scaled volume by 0.8 again.
-        musicVolume *= 0.25f;
+        // Ducks both tracks to a quarter for dialog.
+        musicSrc.volume *= 0.25f;
         ambientSrc.volume *= 0.25f;
     }
 
     public void DialogComplete()
     {
         musicVolume = MusicVolume;
-        // Restores ambience to the full effect setting rather than its 80% level.
-        ambientSrc.volume = EffectVolume;
+        // Restores ambience to its usual 80% of the effect setting.
+        ambientSrc.volume = EffectVolume * 0.8f;
     }
     #endregion
 
