@@ -149,6 +149,7 @@ public class DialogUI : MonoBehaviour {
         // A skip ends the dialog straight away; the long delay stops any click from starting
         // another line in the same frame.
         if(_skipPressed){
+            _skipPressed = false;
             StopAllCoroutines();
             _delayTimer = 10f;
             DialogComplete();
@@ -368,7 +369,7 @@ public class DialogUI : MonoBehaviour {
 
         // A different portrait on an occupied side first slides the old one out, so the new one
         // slides in below.
-        if (portrait != string.Empty && currentPortrait.gameObject.activeSelf && currentPortrait.sprite.name != portrait)
+        if (portrait != string.Empty && currentPortrait.gameObject.activeSelf && (currentPortrait.sprite == null || currentPortrait.sprite.name != portrait))
         {
             currentCharTweener.PlayBackwards();
             yield return currentCharTweener.WaitForRewind();
@@ -525,5 +526,12 @@ public class DialogUI : MonoBehaviour {
 
     public void SkipPressed(){
         _skipPressed = true;
+    }
+
+    public void OnDestroy(){
+        _dialogTween.Kill();
+        _characterLeftTween.Kill();
+        _characterRightTween.Kill();
+        _dialogIndicatorSequence.Kill();
     }
 }
