@@ -92,6 +92,17 @@ public class DialogTests : IClassFixture<TestHost>
 
         Program.Command("click Skip");
         RunUntilLoaded("Credits", 0.2f);
+
+        // In the dialog browser no scene follows: its skip button ends the dialog once, so a later
+        // pause holds.
+        LoadAndWait("DialogTest");
+        PlayerLoop.RunSeconds(1f);
+        Program.Command("click SkipButton");
+        PlayerLoop.RunFrame();
+        Assert.False(GM.paused);
+        GM.paused = true;
+        PlayerLoop.RunFrame();
+        Assert.True(GM.paused);
     }
 
     [Fact]

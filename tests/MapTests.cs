@@ -99,9 +99,13 @@ public class MapTests : IClassFixture<TestHost>
         Assert.Equal(0, GM.SG.mapPos);
         Assert.Empty(GM.SG.mapCards);
         PlayerLoop.RunFrame();
-        // The intro ducks the board's ambience to a quarter of its full level.
+        // The intro ducks the board's music and ambience to a quarter of their full levels, and
+        // its end brings the ambience back to its full level.
+        Assert.Equal(SoundManager.MusicVolume * 0.8f * 0.25f, GM.S.musicVolume, 3);
         Assert.Equal(SoundManager.EffectVolume * 0.8f * 0.25f, GM.S.GetComponents<AudioSource>()[1].volume, 3);
         Object.FindObjectOfType<DialogUI>().SkipPressed();
+        PlayerLoop.RunFrame();
+        Assert.Equal(SoundManager.EffectVolume * 0.8f, GM.S.GetComponents<AudioSource>()[1].volume, 3);
         TestHost.RunUntil(() => Application.loadedLevelName == "Map", 5f);
     }
 
