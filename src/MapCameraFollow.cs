@@ -39,11 +39,12 @@ public class MapCameraFollow : MonoBehaviour
         _normalBounds.yMin = boundsBounds.min.y + viewport.y;
         _normalBounds.yMax = boundsBounds.max.y - viewport.y;
 
-        // The inset grows for the zoomed-out camera as its view does, by DEFAULT_ZOOM / ZOOM_FACTOR.
-        _zoomedOutBounds.xMin = boundsBounds.min.x + viewport.x * (DEFAULT_ZOOM / ZOOM_FACTOR);
-        _zoomedOutBounds.xMax = boundsBounds.max.x - viewport.x * (DEFAULT_ZOOM / ZOOM_FACTOR);
-        _zoomedOutBounds.yMin = boundsBounds.min.y + viewport.y * (DEFAULT_ZOOM / ZOOM_FACTOR);
-        _zoomedOutBounds.yMax = boundsBounds.max.y - viewport.y * (DEFAULT_ZOOM / ZOOM_FACTOR);
+        // The inset grows for the zoomed-out camera as its view does.
+        float zoomOutScale = DEFAULT_ZOOM / ZOOM_FACTOR;
+        _zoomedOutBounds.xMin = boundsBounds.min.x + viewport.x * zoomOutScale;
+        _zoomedOutBounds.xMax = boundsBounds.max.x - viewport.x * zoomOutScale;
+        _zoomedOutBounds.yMin = boundsBounds.min.y + viewport.y * zoomOutScale;
+        _zoomedOutBounds.yMax = boundsBounds.max.y - viewport.y * zoomOutScale;
     }
 
     public void Update()
