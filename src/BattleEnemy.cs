@@ -79,7 +79,7 @@ public class BattleEnemy : BattleEntity {
 
 	protected override void UpdateStatusUIDamageTextPos() {
 		// If the enemy has large size then start the damage/status UI higher than normal so it doesn't overlap the entity
-		statusUI.damageTextStartPos = Vector3.up * renderer.bounds.size.y * (gridPos.y == 0 ? 0.55f : 1.05f);
+		statusUI.damageTextStartPos = Vector3.up * renderer.bounds.size.y * (isLarge ? 1.05f : 0.55f);
 	}
 
 	public override void AssignStatusUI(BattleEntityStatusUI newStatusUI) {
