@@ -104,7 +104,7 @@ public class BattleManager : MonoBehaviour {
 
 	IEnumerator Start() {
 		BuildGrid();
-		_moveUI = (BattleMoveUI)Instantiate(moveUIPrefab);
+		_moveUI = Instantiate(moveUIPrefab);
 		Lvl = LoadLevel();
 
 		// Leaving the battle before it ends counts as a loss (the pause menu warns of it).
@@ -164,7 +164,7 @@ public class BattleManager : MonoBehaviour {
 		_tiles = new BattleTile[Level.WIDTH, Level.HEIGHT];
 		for( int y = 0; y < Level.HEIGHT; y++ ) {
 			for( int x = 0; x < Level.WIDTH; x++ ) {
-				BattleTile tile = (BattleTile)Instantiate(tilePrefab);
+				BattleTile tile = Instantiate(tilePrefab);
 				tile.name = "Tile_" + x + "_" + y;
 				tile.transform.SetParent(transform, false);
 				// Centred on the manager; y = 0 is the top row
@@ -228,11 +228,11 @@ public class BattleManager : MonoBehaviour {
 
 	void CreateEntity(string entityName, Coord pos) {
 		GameObject prefab = Resources.Load<GameObject>(ENTITIES_PATH + entityName);
-		GameObject go = (GameObject)Instantiate(prefab);
+		GameObject go = Instantiate(prefab);
 		go.name = entityName;
 		BattleEntity entity = go.GetComponent<BattleEntity>();
 		if( entity.entityType != Level.Entity.Type.Obstacle ) {
-			entity.AssignStatusUI((BattleEntityStatusUI)Instantiate(statusUIPrefab));
+			entity.AssignStatusUI(Instantiate(statusUIPrefab));
 		}
 		BattleTile tile = GetTile(pos);
 		PlaceOnGrid(entity, pos);
@@ -249,7 +249,7 @@ public class BattleManager : MonoBehaviour {
 		List<Coord> footprint = entity.FootprintAtPos(tile.gridPos);
 		tk2dSprite[] outline = new tk2dSprite[footprint.Count];
 		for( int i = 0; i < footprint.Count; i++ ) {
-			outline[i] = (tk2dSprite)Instantiate(prefab);
+			outline[i] = Instantiate(prefab);
 			BattleTile footprintTile = GetTile(footprint[i]);
 			outline[i].transform.position = (footprintTile != null ? footprintTile : tile).transform.position;
 			outline[i].transform.SetParent(entity.transform, true);
@@ -617,7 +617,7 @@ public class BattleManager : MonoBehaviour {
 
 		int flying = 0;
 		foreach( Vector3 pos in gems ) {
-			BattleGem gem = (BattleGem)Instantiate(gemPrefab, pos, Quaternion.identity);
+			BattleGem gem = Instantiate(gemPrefab, pos, Quaternion.identity);
 			flying++;
 			gem.Spawn(delegate() {
 				_ap++;
@@ -976,7 +976,7 @@ public class BattleManager : MonoBehaviour {
 	}
 
 	void DropGold(BattleTile tile, int value) {
-		BattleGold gold = (BattleGold)Instantiate(goldPrefab, tile.transform.position + BattleGold.goldTileOffset, Quaternion.identity);
+		BattleGold gold = Instantiate(goldPrefab, tile.transform.position + BattleGold.goldTileOffset, Quaternion.identity);
 		gold.GoldValue = value;
 		gold.SortingOrder = BattleTileUtils.CalcSortingOrder(tile.gridPos, BattleTileUtils.SortingOrderLayer.HitEffect);
 	}
