@@ -32,7 +32,7 @@ public class CreditsUI : MonoBehaviour {
 		// must exist for every i in that range.
 		for( int i = 1; i < NUM_LINES + 1; i++ )
 		{
-			Text newText = Instantiate( textPrefab ) as Text;
+			Text newText = Instantiate( textPrefab );
 
 			// Localize
 			bool bold = false;

@@ -41,7 +41,7 @@ public class ShopUI : MonoBehaviour {
 			}
 
 			ShopItemSpec localItem = item;     // Need local copy because of closure
-			Button row = Instantiate(itemPrefab) as Button;
+			Button row = Instantiate(itemPrefab);
 			row.transform.Find("Name").GetComponent<Text>().text = GM.L._(item.itemName);
 			row.transform.Find("Description").GetComponent<Text>().text = GM.L._(item.itemDescription);
 			row.transform.Find("Cost").GetComponent<Text>().text = item.itemCost.ToString();
