@@ -18,8 +18,7 @@ public class ByteSerializer {
         _bytes.AddRange(bytes.ToArray());
     }
     public byte[] GetBytes() {
-        var c = _bytes.ToArray();
-        return c;
+        return _bytes.ToArray();
     }
     /// <summary>
     /// Reads work on a snapshot taken here and always restart at position zero, so bytes added
