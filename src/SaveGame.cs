@@ -93,11 +93,11 @@ public class SaveGame {
     /// 3.
     /// </summary>
     public int EnemyLevel {
-        get { return (characters[GM.CHARACTERS[0]].level - 1)/2; }
+        get { return (characters[GM.CHARACTERS[0]].level - 1)/GM.ENEMY_SCALED_LEVEL_DIV; }
     }
 
     public int EnemyXP {
-        get { return ( 2 + EnemyLevel ); }
+        get { return ( GM.BASE_XP_PER_ENEMY + EnemyLevel ); }
     }
     
     /// <summary>
@@ -168,7 +168,7 @@ public class SaveGame {
         var nextBoardInd = boardInd + 1;
         // Only indices below 6 unlock a successor, so completing index 5 or higher unlocks
         // nothing.
-        if (nextBoardInd < 6) UnlockBoard(nextBoardInd);
+        if (nextBoardInd < GM.NUM_BOARDS) UnlockBoard(nextBoardInd);
     }
 
     public void UnlockBoard(int boardInd) {
