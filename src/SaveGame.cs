@@ -327,8 +327,7 @@ public class SaveGame {
             serializer.Add(ev.Value);
         }
         // PlayerPrefs holds strings, so the raw bytes are stored as base64.
-        var result = Convert.ToBase64String(serializer.GetBytes());
-        PlayerPrefs.SetString("SaveData", result);
+        PlayerPrefs.SetString("SaveData", Convert.ToBase64String(serializer.GetBytes()));
     }
 
     public void CheckGoldCollectedAchievement() {
