@@ -146,7 +146,7 @@ public class BattleSkill: MonoBehaviour {
 			yield return new WaitForSeconds( spec.animationDelay );
 		}
 		else if ( spec.special == BattleSkillSpecial.RedbeardVanish ) {
-			GameObject effectGO = (GameObject)GameObject.Instantiate( spec.specialStatusEffect, sourceTile.transform.position + Vector3.back, Quaternion.identity );
+			GameObject effectGO = GameObject.Instantiate( spec.specialStatusEffect, sourceTile.transform.position + Vector3.back, Quaternion.identity );
 			effectGO.renderer.sortingOrder = BattleTileUtils.CalcSortingOrder( sourceTile.gridPos, BattleTileUtils.SortingOrderLayer.HitEffect );
 			
 			yield return new WaitForSeconds( 0.2f );
@@ -558,7 +558,7 @@ public class BattleSkill: MonoBehaviour {
 		// Power is split across the duration so each tick carries a share. A duration of zero
 		// throws a divide-by-zero here.
 		effectParams.intParam = GetSpecialDamage( spec, power/spec.SpecialIntDurationParam, false );
-		effectParams.effectMarker = (GameObject)GameObject.Instantiate( spec.specialStatusEffect );
+		effectParams.effectMarker = GameObject.Instantiate( spec.specialStatusEffect );
 		effectParams.effectExpiredSound = spec.specialExpireSound;
 		poisonTile.currentEntity.status.Apply( BattleEntityStatus.Effect.Poison, effectParams );
 	}
@@ -567,7 +567,7 @@ public class BattleSkill: MonoBehaviour {
 	void DoSpecialShield( BattleTile sourceTile, BattleTile shieldTile ) {
 		StatusEffectParams effectParams = new StatusEffectParams( Level.Entity.Type.None, spec.SpecialIntDurationParam );
 		effectParams.intParam = spec.SpecialIntEffectParam;
-		effectParams.effectMarker = (GameObject)GameObject.Instantiate( spec.specialStatusEffect );
+		effectParams.effectMarker = GameObject.Instantiate( spec.specialStatusEffect );
 		effectParams.effectExpiredSound = spec.specialExpireSound;
 		shieldTile.currentEntity.status.Apply( BattleEntityStatus.Effect.Shield, effectParams );
 	}
@@ -576,7 +576,7 @@ public class BattleSkill: MonoBehaviour {
 	void DoSpecialDamageTrap( BattleTile sourceTile, BattleTile trapTile, int power, bool crit ) {
 		StatusEffectParams tileEffectParams = new StatusEffectParams( sourceTile.currentEntity.entityType, spec.SpecialIntDurationParam );
 		tileEffectParams.intParam = GetSpecialDamage( spec,  power, crit );
-		tileEffectParams.effectMarker = (GameObject)GameObject.Instantiate( spec.specialStatusEffect );
+		tileEffectParams.effectMarker = GameObject.Instantiate( spec.specialStatusEffect );
 		tileEffectParams.effectExpiredSound = spec.specialExpireSound;
 		trapTile.status.Apply( BattleTileStatus.Effect.DamageTrap, tileEffectParams );
 	}
@@ -584,7 +584,7 @@ public class BattleSkill: MonoBehaviour {
 
 	void DoSpecialStuckTrap( BattleTile sourceTile, BattleTile trapTile ) {
 		StatusEffectParams tileEffectParams = new StatusEffectParams( sourceTile.currentEntity.entityType, spec.SpecialIntDurationParam );
-		tileEffectParams.effectMarker = (GameObject)GameObject.Instantiate( spec.specialStatusEffect );
+		tileEffectParams.effectMarker = GameObject.Instantiate( spec.specialStatusEffect );
 		tileEffectParams.effectExpiredSound = spec.specialExpireSound;
 		trapTile.status.Apply( BattleTileStatus.Effect.StuckTrap, tileEffectParams );
 	}
@@ -615,14 +615,14 @@ public class BattleSkill: MonoBehaviour {
 			lureParams.intParam = 0;
 			lureParams.stringParam = string.Empty;
 		}
-		lureParams.effectMarker = (GameObject)GameObject.Instantiate( spec.specialStatusEffect );
+		lureParams.effectMarker = GameObject.Instantiate( spec.specialStatusEffect );
 		lureTile.status.Apply( BattleTileStatus.Effect.Lure, lureParams );
 	}
 
 
 	void DoSpecialCharm( BattleTile sourceTile, BattleTile charmTile ) {
 		StatusEffectParams effectParams = new StatusEffectParams( sourceTile.currentEntity.entityType, spec.SpecialIntDurationParam );
-		effectParams.effectMarker = (GameObject)GameObject.Instantiate( spec.specialStatusEffect );
+		effectParams.effectMarker = GameObject.Instantiate( spec.specialStatusEffect );
 		effectParams.effectExpiredSound = spec.specialExpireSound;
 		charmTile.currentEntity.status.Apply( BattleEntityStatus.Effect.Charm, effectParams );
 	}
@@ -650,7 +650,7 @@ public class BattleSkill: MonoBehaviour {
 	void DoSpecialBillyBonesVanish( BattleTile sourceTile, BattleTile reappearTile ) {
 		BattleEntity billyBones = sourceTile.currentEntity;
 
-		GameObject effectGO = GameObject.Instantiate( spec.hitEffectPrefabParam ) as GameObject;
+		GameObject effectGO = GameObject.Instantiate( spec.hitEffectPrefabParam );
 		effectGO.SetActive( false );
 		reappearTile.status.Apply( BattleTileStatus.Effect.BillyBonesReappear, new StatusEffectParams( billyBones.entityType, spec.SpecialIntDurationParam ) { entityParam = billyBones, effectMarker = effectGO } );
 
@@ -666,7 +666,7 @@ public class BattleSkill: MonoBehaviour {
 		// with the caster's power.
 		StatusEffectParams spookParams = new StatusEffectParams( billyBones.entityType, 3 );
 		spookParams.intParam = GetSpecialDamage( spec, GM.SG.EnemyBonusPower, false );
-		spookParams.effectMarker = (GameObject)GameObject.Instantiate( spec.specialStatusEffect );
+		spookParams.effectMarker = GameObject.Instantiate( spec.specialStatusEffect );
 		spookParams.effectExpiredSound = spec.specialExpireSound;
 		sourceTile.status.Apply( BattleTileStatus.Effect.MrSpooks, spookParams );
 	}
@@ -695,7 +695,7 @@ public class BattleSkill: MonoBehaviour {
 			case BattleHitEffectType.PrefabProjectile:
 			case BattleHitEffectType.PrefabOnSrcTile:
 				if ( effectPrefab != null ) {
-					GameObject newEffectGO = (GameObject)GameObject.Instantiate( effectPrefab, hitTile.transform.position + Vector3.back, Quaternion.identity );
+					GameObject newEffectGO = GameObject.Instantiate( effectPrefab, hitTile.transform.position + Vector3.back, Quaternion.identity );
 
 					BattleHitEffect effect = newEffectGO.GetComponent<BattleHitEffect>();
 					int sortingOrder = BattleTileUtils.CalcSortingOrder( hitTile.gridPos, BattleTileUtils.SortingOrderLayer.HitEffect );
