@@ -656,7 +656,7 @@ public class BattleSkill: MonoBehaviour {
 
 
 		// temp place ourself offgrid
-		billyBones.transform.position = Vector3.right * 2.22f * 20f;
+		billyBones.transform.position = Vector3.right * BattleTile.TILE_WIDTH * 20f;
 		billyBones.status.Apply( BattleEntityStatus.Effect.Paused, new StatusEffectParams( Level.Entity.Type.None ) );
 		BattleManager.I.RemoveEntity( billyBones, true );
 
