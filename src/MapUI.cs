@@ -76,7 +76,7 @@ public class MapUI : MonoBehaviour {
 		_displayActionCard.gameObject.SetActive(false);
 		_displayEventCard.gameObject.SetActive(false);
 
-		_confirmUI = (ConfirmUI)Instantiate(confirmUIPrefab);
+		_confirmUI = Instantiate(confirmUIPrefab);
 		_confirmUI.transform.SetParent(this.transform, false);
 	}
 
@@ -202,7 +202,7 @@ public class MapUI : MonoBehaviour {
 
 	public delegate void DrawCardAnimCallback(MapCard card);
 	public void DrawCardAnim(MapCard card, DrawCardAnimCallback callback = null) {
-		var cardUI = (MapCardUI)Instantiate(CardUIPrefabFromType(card));
+		var cardUI = Instantiate(CardUIPrefabFromType(card));
 		cardUI.name = card.spec.name + "_UI";
 		cardUI.AssignCard(card);
 		cardUI.rectTr.SetParent(cardDeckPanelPos, false);
@@ -279,7 +279,7 @@ public class MapUI : MonoBehaviour {
 	}
 
 	public void AddCardUI(MapCard card) {
-		var cardUI = (MapCardUI)Instantiate(CardUIPrefabFromType(card));
+		var cardUI = Instantiate(CardUIPrefabFromType(card));
 		cardUI.name = card.spec.name + "_UI";
 
 		cardUI.AssignCard(card);
