@@ -335,9 +335,9 @@ public class MapUI : MonoBehaviour {
 	public void ShopConfirm(Action<bool> confirmCallback) {
 		// True when the "Shop.Intro" tutorial has not yet shown, which selects the first-visit
 		// text.
-		bool wasShown = !TutorialUI.DidShow("Shop.Intro");
+		bool firstVisit = !TutorialUI.DidShow("Shop.Intro");
 
-		if (wasShown) {
+		if (firstVisit) {
 			_confirmUI.Show(GM.L._("Shop.VisitShopFirstTime"), string.Empty, confirmCallback, true);
 		} else {
 			_confirmUI.Show(GM.L._("Shop.VisitShop"), string.Empty, confirmCallback, false);
