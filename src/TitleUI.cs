@@ -20,7 +20,7 @@ public class TitleUI : MonoBehaviour {
 			// Local copy for the closure
 			int boardId = i;
 
-			Button boardButton = Instantiate( boardButtonPrefab ) as Button;
+			Button boardButton = Instantiate( boardButtonPrefab );
 			boardButton.name = GM.BOARDS[boardId];
 			boardButton.GetComponentInChildren<Text>().text = GM.L._("Board." + GM.BOARDS[boardId]);
 			boardButton.transform.Find("Completed").gameObject.SetActive(GM.SG.BoardCompleted(boardId));
