@@ -128,7 +128,7 @@ public class BattleEntityStatusUI : MonoBehaviour {
 	
     public void SetHealth(int currentHealth, int maxHealth, bool showUI = true) {
         // maxHealth must be above zero for a usable ratio.
-        healthSlider.value = ((float)currentHealth / (float)maxHealth);
+        healthSlider.value = ((float)currentHealth / maxHealth);
         healthText.text = string.Format("{0}/{1}", currentHealth, maxHealth);
         if (!_isEnemy) {
             // Low health is above zero and below a third rounded up. For example, max 10 gives a
