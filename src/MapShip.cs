@@ -10,7 +10,7 @@ public class MapShip : MonoBehaviour
     public ParticleSystem damagedParticles;
 
     const int numAngleFrames = 16;
-    const float angleFrameInterval = 22.5f; // 360 / NUM_ANGLE_FRAMES
+    const float angleFrameInterval = 22.5f; // 360 / numAngleFrames
 
     Vector3 _targetPosition;
     public Vector3 Position { set { _targetPosition = value; } }
