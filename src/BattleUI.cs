@@ -34,7 +34,7 @@ public class BattleUI : MonoBehaviour {
     public void Awake() {
         // One detail popup is shared by all skill icons. It is parented beside the grid, not
         // inside it, so ClearSkills only finds BattleSkillUI children.
-        _skillDetailUI = (BattleSkillDetailUI)Object.Instantiate(skillDetailPrefab);
+        _skillDetailUI = Object.Instantiate(skillDetailPrefab);
         _skillDetailUI.transform.SetParent(skillGrid.transform.parent, false);
         // Icons later change only its x, so this y stays.
         _skillDetailUI.rectTransform.anchoredPosition = new Vector2(0f, 155f);
@@ -90,7 +90,7 @@ public class BattleUI : MonoBehaviour {
             // visible skills only.
             if (skill.hidden)
                 continue;
-            BattleSkillUI ui = (BattleSkillUI)Object.Instantiate(skillPrefab);
+            BattleSkillUI ui = Object.Instantiate(skillPrefab);
             ui.name = skill.spec.name + "_UI";
             // A cost equal to the available AP counts as affordable.
             ui.SetSkill(skill, _skillDetailUI, skill.spec.Cost <= availableAP);
