@@ -77,7 +77,7 @@ public class MapManager : MonoBehaviour {
 		_nodes = new List<MapNode>(count);
 		foreach (int pathIndex in _nodePathIndex) {
 			Vector3 p = path.nodes[pathIndex];
-			MapNode node = (MapNode)Instantiate(nodePrefab, new Vector3(p.x, p.y, 0f), Quaternion.identity);
+			MapNode node = Instantiate(nodePrefab, new Vector3(p.x, p.y, 0f), Quaternion.identity);
 			node.transform.SetParent(container, true);
 			node.name = "MapNode" + _nodes.Count;
 			// Route points inside an island's bounds have z = 1.
@@ -89,8 +89,8 @@ public class MapManager : MonoBehaviour {
 		_nodes[BossIndex].AssignType(MapNode.Type.Boss);
 		_nodes[MapGen.rnd.Next(count / 3, count * 2 / 3)].AssignType(MapNode.Type.Shop);
 
-		_ship = (MapShip)Instantiate(shipPrefab);
-		_ship3D = (MapShip3D)Instantiate(ship3DPrefab);
+		_ship = Instantiate(shipPrefab);
+		_ship3D = Instantiate(ship3DPrefab);
 		cameraFollow.followTarget = _ship.transform;
 		// Placed before the ship's Start, which snaps it there.
 		int shipIndex = _nodePathIndex[Mathf.Clamp(GM.SG.mapPos, 0, BossIndex)];
