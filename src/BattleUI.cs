@@ -84,8 +84,7 @@ public class BattleUI : MonoBehaviour {
     }
 
     public void ShowSkills(BattleCharacter character, int availableAP) {
-        var skills = character.skills;
-        foreach (var skill in skills) {
+        foreach (var skill in character.skills) {
             // Hidden skills get no icon, so grid order, and BattleSkillUI's sibling index, counts
             // visible skills only.
             if (skill.hidden)
