@@ -188,7 +188,7 @@ public class MapGen : MonoBehaviour {
                 last3.Enqueue(islandindex);
                 last3.Dequeue();
 
-                go = (GameObject)Instantiate(boardSpec.islands[islandindex], pathpoint, Quaternion.identity);
+                go = Instantiate(boardSpec.islands[islandindex], pathpoint, Quaternion.identity);
                 go.transform.SetParent(IslandContainer);
                 col = go.GetComponent<BoxCollider2D>();
                 island = go.GetComponent<tk2dSprite>();
