@@ -343,8 +343,8 @@ public class MapGen : MonoBehaviour {
         int t = d, rx, ry, s;
         x = y = 0;
         for (s = 1; s < n; s *= 2) {
-            rx = (int)(1 & (t / 2));
-            ry = (int)(1 & (t ^ rx));
+            rx = 1 & (t / 2);
+            ry = 1 & (t ^ rx);
 
             //Rot:
             Rot(s, ref x, ref y, rx, ry);
