@@ -77,9 +77,8 @@ public class MapGen : MonoBehaviour {
             p => new Coord((p.x - minX) * 10 + 5 + rnd.Next(-2, 3), (p.y - minY) * 10 + 5 + rnd.Next(-2, 3))
         );
 
-        Coord o = points[0];
         // Recalculate bounds
-        minX = o.x;
+        minX = points[0].x;
         minY = points[0].y;
         int maxXC = points[0].x; int maxYC = points[0].y;
         foreach (Coord p in points) {
@@ -95,12 +94,10 @@ public class MapGen : MonoBehaviour {
 
         // Make first and last points be on the edges
         Coord s = points[0] - points[1];
-        Coord o1 = points[0];
-        points[0] = PointToNearestEdge(o1, s, minX, maxXC, minY, maxYC);
+        points[0] = PointToNearestEdge(points[0], s, minX, maxXC, minY, maxYC);
 
         s = points[points.Count - 1] - points[points.Count - 2];
-        Coord l = points[points.Count - 1];
-        points[points.Count - 1] = PointToNearestEdge(l, s, minX, maxXC, minY, maxYC);
+        points[points.Count - 1] = PointToNearestEdge(points[points.Count - 1], s, minX, maxXC, minY, maxYC);
 
         // Move points to the left bottom corner
         points = points.ConvertAll(
@@ -136,8 +133,7 @@ public class MapGen : MonoBehaviour {
                     wayPoints.Add(lerp);
                 }
             } else {
-                Vector3 lerp = Vector3.Lerp(pts[i], pts[i + 1], 0.5f);
-                wayPoints.Add(lerp);
+                wayPoints.Add(Vector3.Lerp(pts[i], pts[i + 1], 0.5f));
             }
         }
         wayPoints.Add(pts[pts.Length - 1]);
