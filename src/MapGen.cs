@@ -238,18 +238,18 @@ public class MapGen : MonoBehaviour {
         }
 
         for (int i = 0; i < curved.Count; i++) {
-            bool lastPath = false;
+            bool onLand = false;
 
             Vector3 point = curved[i];
             foreach (Bounds b in islandsBounds) {
                 if (b.Contains(point)) {
-                    lastPath = true;
+                    onLand = true;
                     break;
                 }
             }
 
             // Points inside an island's bounds get z = 1, others z = 0.
-            curved[i] = new Vector3(point.x, point.y, lastPath ? 1 : 0);
+            curved[i] = new Vector3(point.x, point.y, onLand ? 1 : 0);
         }
 
         //make a path
