@@ -203,8 +203,7 @@ public class MapGen : MonoBehaviour {
 
 
 
-                // OverlapsIslands returns true when the spot is free, despite its name.
-                if (OverlapsIslands(go.transform, rectSize, islandsBounds)) {
+                if (IsClearOfIslands(go.transform, rectSize, islandsBounds)) {
                     AddIsland(go, rectSize, islands, islandsBounds);
 
                     next = rnd.Next(3, 5);
@@ -212,7 +211,7 @@ public class MapGen : MonoBehaviour {
             } else if (next < 0) {
                 go.transform.position = pathpoint + randomization;//put island far from the path
 
-                if (OverlapsIslands(go.transform, rectSize, islandsBounds)) {
+                if (IsClearOfIslands(go.transform, rectSize, islandsBounds)) {
                     AddIsland(go, rectSize, islands, islandsBounds);
                     next = rnd.Next(3, 5);
                 }
@@ -286,7 +285,7 @@ public class MapGen : MonoBehaviour {
     /// Returns true when the island does not overlap any placed island, with extents grown by half
     /// for spacing; the first island always fits.
     /// </summary>
-    private static bool OverlapsIslands(Transform spTransform, Bounds spBounds, List<Bounds> islands) {
+    private static bool IsClearOfIslands(Transform spTransform, Bounds spBounds, List<Bounds> islands) {
         if (islands.Count == 0) {
             return true;
         }
