@@ -35,11 +35,11 @@ public class FlyingProjectileHitEffect : BattleHitEffect
 		transform.DOBlendableMoveBy(hitTile.transform.position - transform.position, duration).SetEase(Ease.Linear);
 		
 		// up
-		Tweener upDownMotion = transform.DOBlendableMoveBy(Vector3.up * 2.13f * 1.5f, duration / 2).SetEase(Ease.OutSine);
+		Tweener upDownMotion = transform.DOBlendableMoveBy(Vector3.up * BattleTile.TILE_HEIGHT * 1.5f, duration / 2).SetEase(Ease.OutSine);
 		yield return upDownMotion.WaitForCompletion();
 		
 		// down
-		upDownMotion = transform.DOBlendableMoveBy(Vector3.down * 2.13f * 1.5f, duration / 2).SetEase(Ease.InSine);
+		upDownMotion = transform.DOBlendableMoveBy(Vector3.down * BattleTile.TILE_HEIGHT * 1.5f, duration / 2).SetEase(Ease.InSine);
 		yield return upDownMotion.WaitForCompletion();
 		
 		ProjectileHit();
