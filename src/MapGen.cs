@@ -77,9 +77,8 @@ public class MapGen : MonoBehaviour {
             p => new Coord((p.x - minX) * 10 + 5 + rnd.Next(-2, 3), (p.y - minY) * 10 + 5 + rnd.Next(-2, 3))
         );
 
-        Coord o = points[0];
         // Recalculate bounds
-        minX = o.x;
+        minX = points[0].x;
         minY = points[0].y;
         int maxXC = points[0].x; int maxYC = points[0].y;
         foreach (Coord p in points) {
@@ -95,12 +94,10 @@ public class MapGen : MonoBehaviour {
 
         // Make first and last points be on the edges
         Coord s = points[0] - points[1];
-        Coord o1 = points[0];
-        points[0] = PointToNearestEdge(o1, s, minX, maxXC, minY, maxYC);
+        points[0] = PointToNearestEdge(points[0], s, minX, maxXC, minY, maxYC);
 
         s = points[points.Count - 1] - points[points.Count - 2];
-        Coord l = points[points.Count - 1];
-        points[points.Count - 1] = PointToNearestEdge(l, s, minX, maxXC, minY, maxYC);
+        points[points.Count - 1] = PointToNearestEdge(points[points.Count - 1], s, minX, maxXC, minY, maxYC);
 
         // Move points to the left bottom corner
         points = points.ConvertAll(
@@ -136,8 +133,7 @@ public class MapGen : MonoBehaviour {
                     wayPoints.Add(lerp);
                 }
             } else {
-                Vector3 lerp = Vector3.Lerp(pts[i], pts[i + 1], 0.5f);
-                wayPoints.Add(lerp);
+                wayPoints.Add(Vector3.Lerp(pts[i], pts[i + 1], 0.5f));
             }
         }
         wayPoints.Add(pts[pts.Length - 1]);
@@ -188,7 +184,7 @@ public class MapGen : MonoBehaviour {
                 last3.Enqueue(islandindex);
                 last3.Dequeue();
 
-                go = (GameObject)Instantiate(boardSpec.islands[islandindex], pathpoint, Quaternion.identity);
+                go = Instantiate(boardSpec.islands[islandindex], pathpoint, Quaternion.identity);
                 go.transform.SetParent(IslandContainer);
                 col = go.GetComponent<BoxCollider2D>();
                 island = go.GetComponent<tk2dSprite>();
@@ -207,8 +203,7 @@ public class MapGen : MonoBehaviour {
 
 
 
-                // OverlapsIslands returns true when the spot is free, despite its name.
-                if (OverlapsIslands(go.transform, rectSize, islandsBounds)) {
+                if (IsClearOfIslands(go.transform, rectSize, islandsBounds)) {
                     AddIsland(go, rectSize, islands, islandsBounds);
 
                     next = rnd.Next(3, 5);
@@ -216,7 +211,7 @@ public class MapGen : MonoBehaviour {
             } else if (next < 0) {
                 go.transform.position = pathpoint + randomization;//put island far from the path
 
-                if (OverlapsIslands(go.transform, rectSize, islandsBounds)) {
+                if (IsClearOfIslands(go.transform, rectSize, islandsBounds)) {
                     AddIsland(go, rectSize, islands, islandsBounds);
                     next = rnd.Next(3, 5);
                 }
@@ -242,18 +237,18 @@ public class MapGen : MonoBehaviour {
         }
 
         for (int i = 0; i < curved.Count; i++) {
-            bool lastPath = false;
+            bool onLand = false;
 
             Vector3 point = curved[i];
             foreach (Bounds b in islandsBounds) {
                 if (b.Contains(point)) {
-                    lastPath = true;
+                    onLand = true;
                     break;
                 }
             }
 
             // Points inside an island's bounds get z = 1, others z = 0.
-            curved[i] = new Vector3(point.x, point.y, lastPath ? 1 : 0);
+            curved[i] = new Vector3(point.x, point.y, onLand ? 1 : 0);
         }
 
         //make a path
@@ -290,7 +285,7 @@ public class MapGen : MonoBehaviour {
     /// Returns true when the island does not overlap any placed island, with extents grown by half
     /// for spacing; the first island always fits.
     /// </summary>
-    private static bool OverlapsIslands(Transform spTransform, Bounds spBounds, List<Bounds> islands) {
+    private static bool IsClearOfIslands(Transform spTransform, Bounds spBounds, List<Bounds> islands) {
         if (islands.Count == 0) {
             return true;
         }
@@ -343,8 +338,8 @@ public class MapGen : MonoBehaviour {
         int t = d, rx, ry, s;
         x = y = 0;
         for (s = 1; s < n; s *= 2) {
-            rx = (int)(1 & (t / 2));
-            ry = (int)(1 & (t ^ rx));
+            rx = 1 & (t / 2);
+            ry = 1 & (t ^ rx);
 
             //Rot:
             Rot(s, ref x, ref y, rx, ry);
