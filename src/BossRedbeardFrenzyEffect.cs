@@ -27,7 +27,7 @@ public class BossRedbeardFrenzyEffect : MonoBehaviour
 
         for (int i = 0; i < POOL_SIZE; i++)
         {
-            BossRedbeardFrenzyStar star = (BossRedbeardFrenzyStar)Instantiate(starProjectilePrefab, transform.position, Quaternion.identity);
+            BossRedbeardFrenzyStar star = Instantiate(starProjectilePrefab, transform.position, Quaternion.identity);
             star.gameObject.SetActive(false);
             star.name = starProjectilePrefab.name + "_" + i;
             _pool.Add(star);

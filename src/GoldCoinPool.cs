@@ -18,7 +18,7 @@ public class GoldCoinPool : MonoBehaviour {
 	public BattleGoldCoin SpawnNext(Vector3 pos) {
 		BattleGoldCoin coin = _coins.Find(c => !c.gameObject.activeSelf);
 		if (coin == null) {
-			coin = (BattleGoldCoin)Instantiate(coinPrefab);
+			coin = Instantiate(coinPrefab);
 			coin.transform.SetParent(transform, false);
 			_coins.Add(coin);
 		}

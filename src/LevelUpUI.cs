@@ -138,7 +138,7 @@ public class LevelUpUI : MonoBehaviour {
                 if (!charSpec.skills[skillInd].Unlocked)
                 {
                     // Add to pool
-                    BattleSkillDetailUI skillDetailUI = Instantiate(skillDetailPrefab) as BattleSkillDetailUI;
+                    BattleSkillDetailUI skillDetailUI = Instantiate(skillDetailPrefab);
                     skillDetailUI.rectTransform.pivot = new Vector2(0.5f, 0.5f);
                     skillDetailUI.transform.SetParent(upgradeSelectionGrid, false);
                     skillDetailUI.SetSkillSpec(charSpec.skills[skillInd], charSpec.ScaledPower);
@@ -229,7 +229,7 @@ public class LevelUpUI : MonoBehaviour {
                 int statChoice = choices[choiceInd];
 
                 // Add to pool
-                BattleSkillDetailUI skillDetailUI = Instantiate(skillDetailPrefab) as BattleSkillDetailUI;
+                BattleSkillDetailUI skillDetailUI = Instantiate(skillDetailPrefab);
                 skillDetailUI.rectTransform.pivot = new Vector2(0.5f, 0.5f);
                 skillDetailUI.transform.SetParent(upgradeSelectionGrid, false);
                 skillDetailUI.SetStatSpec(statSpecList[statChoice]);

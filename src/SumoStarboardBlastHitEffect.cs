@@ -32,7 +32,7 @@ public class SumoStarboardBlastHitEffect : BattleHitEffect
 		_stars = new SumoStartboardBlastStar[4];
 		for (int i = 0; i < _stars.Length; ++i)
 		{
-			_stars[i] = (SumoStartboardBlastStar)Instantiate(starPrefab);
+			_stars[i] = Instantiate(starPrefab);
 			_stars[i].gameObject.SetActive(false);
 		}
 	}
