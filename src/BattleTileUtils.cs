@@ -38,7 +38,7 @@ public static class BattleTileUtils
 	public static bool IsValidPos(Coord pos)
 	{
 		if (pos.x < 0 || pos.y < 0) return false;
-		if (pos.x >= 8 || pos.y >= 5) return false;
+		if (pos.x >= Level.WIDTH || pos.y >= Level.HEIGHT) return false;
 		return true;
 	}
 
@@ -193,7 +193,7 @@ public static class BattleTileUtils
 		List<Coord> returnList = new List<Coord>();
 		// Covers the boss's two rows across the whole width, leaving out the boss's own 4x2
 		// footprint.
-		for (int x = -8; x <= 8; x++)
+		for (int x = -Level.WIDTH; x <= Level.WIDTH; x++)
 		{
 			for (int y = 0; y <= 1; y++)
 			{
@@ -212,9 +212,9 @@ public static class BattleTileUtils
 	private static List<Coord> globalPattern(Coord startPos)
 	{
 		List<Coord> returnList = new List<Coord>();
-		for (int x = 0; x < 8; ++x)
+		for (int x = 0; x < Level.WIDTH; ++x)
 		{
-			for (int y = 0; y < 5; ++y)
+			for (int y = 0; y < Level.HEIGHT; ++y)
 			{
 				Coord newPos = new Coord(x, y);
 				returnList.Add(newPos);
@@ -291,7 +291,7 @@ public static class BattleTileUtils
 		// A size of 0 means the cone reaches the board's full width. Column x spans rows y-(x-1)
 		// to y+(x-1), on both sides of startPos.
 		if (size == 0)
-			size = 8;
+			size = Level.WIDTH;
 
 		for (int x = 1; x <= size; x++)
 		{
@@ -320,7 +320,7 @@ public static class BattleTileUtils
 		List<Coord> returnList = new List<Coord>();
 
 		if (size == 0)
-			size = Mathf.Max(8, 5); // Max of largest arena width/height
+			size = Mathf.Max(Level.WIDTH, Level.HEIGHT); // Max of largest arena width/height
 
 		// In this first loop x is the row offset and y the column offset, so the lines run
 		// horizontally.
@@ -357,7 +357,7 @@ public static class BattleTileUtils
 	{
 		List<Coord> returnList = new List<Coord>();
 		if (size == 0)
-			size = Mathf.Max(8, 5); // Max of largest arena width/height
+			size = Mathf.Max(Level.WIDTH, Level.HEIGHT); // Max of largest arena width/height
 
 		for (int w = 1; w <= size; w++)
 		{
