@@ -361,18 +361,18 @@ public static class BattleTileUtils
 
 		for (int w = 1; w <= size; w++)
 		{
-			Coord pos2 = new Coord(startPos.x + w, startPos.y + w);
-			if (IsValidPos(pos2))
-				returnList.Add(pos2);
-			pos2 = new Coord(startPos.x - w, startPos.y + w);
-			if (IsValidPos(pos2))
-				returnList.Add(pos2);
-			pos2 = new Coord(startPos.x + w, startPos.y - w);
-			if (IsValidPos(pos2))
-				returnList.Add(pos2);
-			pos2 = new Coord(startPos.x - w, startPos.y - w);
-			if (IsValidPos(pos2))
-				returnList.Add(pos2);
+			Coord pos = new Coord(startPos.x + w, startPos.y + w);
+			if (IsValidPos(pos))
+				returnList.Add(pos);
+			pos = new Coord(startPos.x - w, startPos.y + w);
+			if (IsValidPos(pos))
+				returnList.Add(pos);
+			pos = new Coord(startPos.x + w, startPos.y - w);
+			if (IsValidPos(pos))
+				returnList.Add(pos);
+			pos = new Coord(startPos.x - w, startPos.y - w);
+			if (IsValidPos(pos))
+				returnList.Add(pos);
 		}
 		return returnList;
 	}
