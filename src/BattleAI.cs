@@ -322,7 +322,7 @@ public class BattleAI : MonoBehaviour, IBattleAI {
                         // the far edge of the footprint; going left it is one behind. For example
                         // anchor x=2 gives columns 6, 7, then stops at 8.
                         Coord tempCoord = currentPos + (dir.x == -1 ? dir : dir * 4);
-                        if (tempCoord.x == -1 || tempCoord.x == 8) {
+                        if (tempCoord.x == -1 || tempCoord.x == Level.WIDTH) {
                             break;
                         }
                         BattleTile topRow = _bm.GetTile(tempCoord);
