@@ -11,7 +11,7 @@ public class BattleGem : MonoBehaviour
     public void Spawn (Action gemCallback)
     {
         var dest = BattleManager.I.battleUI.apIconWorldPos;
-        const float duration = 0.05f;
+        const float durationPerUnit = 0.05f;
             
         Vector3[] path =
         {
@@ -28,7 +28,7 @@ public class BattleGem : MonoBehaviour
             
         var distance = Vector3.Distance(path[0], path[3]);
 
-        transform.DOPath(path, duration * distance, PathType.CatmullRom).SetEase(Ease.Linear).OnComplete(() =>
+        transform.DOPath(path, durationPerUnit * distance, PathType.CatmullRom).SetEase(Ease.Linear).OnComplete(() =>
         {
             gameObject.SetActive(false);
             gemCallback();
