@@ -55,14 +55,14 @@ public class LevelUpUI : MonoBehaviour {
 		foreach (SGCharacter sgCharacter in GM.SG.characters.Values) 
         {
             // Max level?
-            if (sgCharacter.level == 30) continue;
+            if (sgCharacter.level == GM.CHARACTER_MAX_LEVEL) continue;
 
             int oldXP = sgCharacter.xp;
             sgCharacter.xp += xp;
             yield return StartCoroutine(StatusUI.I.UpdateXP(sgCharacter, oldXP));
 
             // LEVEL UP
-            while (sgCharacter.xp >= sgCharacter.NextLevelXP && sgCharacter.level < 30) {
+            while (sgCharacter.xp >= sgCharacter.NextLevelXP && sgCharacter.level < GM.CHARACTER_MAX_LEVEL) {
 
                 // Temporary update the level for all animations to be visible
                 sgCharacter.level++;
@@ -81,7 +81,7 @@ public class LevelUpUI : MonoBehaviour {
                 yield return new WaitForSeconds(0.5f);
 
                 // Update visual but not when max level
-                if (sgCharacter.level != 30) {
+                if (sgCharacter.level != GM.CHARACTER_MAX_LEVEL) {
                     yield return StartCoroutine(StatusUI.I.UpdateXP(sgCharacter));
                 }
                 // Set to max visually
@@ -132,7 +132,7 @@ public class LevelUpUI : MonoBehaviour {
             int skillInd = 0;
             // Scans the first six skills and offers at most the first two still locked; if only
             // one is locked, only one card is shown.
-            while (skillInd < 6)
+            while (skillInd < GM.CHARACTER_SKILL_COUNT)
             {
                 // Not unlocked, add to pool
                 if (!charSpec.skills[skillInd].Unlocked)
