@@ -208,19 +208,19 @@ public class LevelUpUI : MonoBehaviour {
             int[] choices = new int[2];
 
             // Health lowest
-            if (sgCharacter.bonusStats[0] == lowestStat) {
-                choices[0] = 0;
-                choices[1] = Random.value < 0.5f ? 1 : 2;
+            if (sgCharacter.bonusStats[GM.STAT_COURAGE] == lowestStat) {
+                choices[0] = GM.STAT_COURAGE;
+                choices[1] = Random.value < 0.5f ? GM.STAT_POWER : GM.STAT_LUCK;
             }
             // Power lowest
-            else if (sgCharacter.bonusStats[1] == lowestStat) {
-                choices[0] = 1;
-                choices[1] = Random.value < 0.5f ? 0 : 2;
+            else if (sgCharacter.bonusStats[GM.STAT_POWER] == lowestStat) {
+                choices[0] = GM.STAT_POWER;
+                choices[1] = Random.value < 0.5f ? GM.STAT_COURAGE : GM.STAT_LUCK;
             }
             // Luck
-            else if (sgCharacter.bonusStats[2] == lowestStat) {
-                choices[0] = 2;
-                choices[1] = Random.value < 0.5f ? 1 : 0;
+            else if (sgCharacter.bonusStats[GM.STAT_LUCK] == lowestStat) {
+                choices[0] = GM.STAT_LUCK;
+                choices[1] = Random.value < 0.5f ? GM.STAT_POWER : GM.STAT_COURAGE;
             }
 
             int choiceInd = 0;
