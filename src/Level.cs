@@ -68,7 +68,7 @@ public class Level {
 
 	#endregion
 
-	#region Pathfinding5
+	#region PathFinding
 	PathFinderHelper pf;
 	CoordComparer cc = new CoordComparer(new Coord(0, 0), false);
 
