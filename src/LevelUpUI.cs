@@ -55,14 +55,14 @@ public class LevelUpUI : MonoBehaviour {
 		foreach (SGCharacter sgCharacter in GM.SG.characters.Values) 
         {
             // Max level?
-            if (sgCharacter.level == 30) continue;
+            if (sgCharacter.level == GM.CHARACTER_MAX_LEVEL) continue;
 
             int oldXP = sgCharacter.xp;
             sgCharacter.xp += xp;
             yield return StartCoroutine(StatusUI.I.UpdateXP(sgCharacter, oldXP));
 
             // LEVEL UP
-            while (sgCharacter.xp >= sgCharacter.NextLevelXP && sgCharacter.level < 30) {
+            while (sgCharacter.xp >= sgCharacter.NextLevelXP && sgCharacter.level < GM.CHARACTER_MAX_LEVEL) {
 
                 // Temporary update the level for all animations to be visible
                 sgCharacter.level++;
@@ -81,7 +81,7 @@ public class LevelUpUI : MonoBehaviour {
                 yield return new WaitForSeconds(0.5f);
 
                 // Update visual but not when max level
-                if (sgCharacter.level != 30) {
+                if (sgCharacter.level != GM.CHARACTER_MAX_LEVEL) {
                     yield return StartCoroutine(StatusUI.I.UpdateXP(sgCharacter));
                 }
                 // Set to max visually
@@ -132,13 +132,13 @@ public class LevelUpUI : MonoBehaviour {
             int skillInd = 0;
             // Scans the first six skills and offers at most the first two still locked; if only
             // one is locked, only one card is shown.
-            while (skillInd < 6)
+            while (skillInd < GM.CHARACTER_SKILL_COUNT)
             {
                 // Not unlocked, add to pool
                 if (!charSpec.skills[skillInd].Unlocked)
                 {
                     // Add to pool
-                    BattleSkillDetailUI skillDetailUI = Instantiate(skillDetailPrefab) as BattleSkillDetailUI;
+                    BattleSkillDetailUI skillDetailUI = Instantiate(skillDetailPrefab);
                     skillDetailUI.rectTransform.pivot = new Vector2(0.5f, 0.5f);
                     skillDetailUI.transform.SetParent(upgradeSelectionGrid, false);
                     skillDetailUI.SetSkillSpec(charSpec.skills[skillInd], charSpec.ScaledPower);
@@ -208,19 +208,19 @@ public class LevelUpUI : MonoBehaviour {
             int[] choices = new int[2];
 
             // Health lowest
-            if (sgCharacter.bonusStats[0] == lowestStat) {
-                choices[0] = 0;
-                choices[1] = Random.value < 0.5f ? 1 : 2;
+            if (sgCharacter.bonusStats[GM.STAT_COURAGE] == lowestStat) {
+                choices[0] = GM.STAT_COURAGE;
+                choices[1] = Random.value < 0.5f ? GM.STAT_POWER : GM.STAT_LUCK;
             }
             // Power lowest
-            else if (sgCharacter.bonusStats[1] == lowestStat) {
-                choices[0] = 1;
-                choices[1] = Random.value < 0.5f ? 0 : 2;
+            else if (sgCharacter.bonusStats[GM.STAT_POWER] == lowestStat) {
+                choices[0] = GM.STAT_POWER;
+                choices[1] = Random.value < 0.5f ? GM.STAT_COURAGE : GM.STAT_LUCK;
             }
             // Luck
-            else if (sgCharacter.bonusStats[2] == lowestStat) {
-                choices[0] = 2;
-                choices[1] = Random.value < 0.5f ? 1 : 0;
+            else if (sgCharacter.bonusStats[GM.STAT_LUCK] == lowestStat) {
+                choices[0] = GM.STAT_LUCK;
+                choices[1] = Random.value < 0.5f ? GM.STAT_POWER : GM.STAT_COURAGE;
             }
 
             int choiceInd = 0;
@@ -229,7 +229,7 @@ public class LevelUpUI : MonoBehaviour {
                 int statChoice = choices[choiceInd];
 
                 // Add to pool
-                BattleSkillDetailUI skillDetailUI = Instantiate(skillDetailPrefab) as BattleSkillDetailUI;
+                BattleSkillDetailUI skillDetailUI = Instantiate(skillDetailPrefab);
                 skillDetailUI.rectTransform.pivot = new Vector2(0.5f, 0.5f);
                 skillDetailUI.transform.SetParent(upgradeSelectionGrid, false);
                 skillDetailUI.SetStatSpec(statSpecList[statChoice]);
