@@ -248,7 +248,7 @@ public abstract class BattleEntity : MonoBehaviour {
 		GM.S.PlayEffectOnce(entityEffects.barrelBreakSound, 1);
 
 		yield return new WaitForSeconds(WALK_SPEED);
-		GameObject breakFX = (GameObject)Instantiate(BattleManager.I.barrelBreakPrefab);
+		GameObject breakFX = Instantiate(BattleManager.I.barrelBreakPrefab);
 		breakFX.transform.position = transform.position + entityEffects.barrelImmuneFXOffset;
 		breakFX.renderer.sortingOrder = BattleTileUtils.CalcSortingOrder(gridPos, BattleTileUtils.SortingOrderLayer.HitEffect);
 	}
