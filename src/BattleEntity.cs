@@ -147,7 +147,7 @@ public abstract class BattleEntity : MonoBehaviour {
 	protected abstract Vector3 TransformPositionAtTile(BattleTile tile);
 
 	public abstract void Damage(int dmg, bool crit, bool poison = false, bool animate = true);
-	public abstract void Heal(int health);
+	public abstract void Heal(int healAmount);
 	public abstract void Die();
 	public abstract void StatusEffectChanged(BattleEntityStatus.Effect effect, StatusEffectParams effectParams, int applied);
 
