@@ -26,13 +26,13 @@ public class CharacterStatusUI : MonoBehaviour {
 
     public void SetHealth(int currentHealth, int maxHealth) {
         // maxHealth must be above zero for a usable ratio.
-        healthSlider.value = (float)currentHealth / (float)maxHealth;
+        healthSlider.value = (float)currentHealth / maxHealth;
         healthText.text = string.Format("{0}/{1}", currentHealth, maxHealth);
     }
 
     public void SetXP(int currentXP, int maxXP) {
         // maxXP must be above zero. For example, 30 of 120 fills a quarter.
-        xpSlider.value = ((float)currentXP / (float)maxXP);
+        xpSlider.value = ((float)currentXP / maxXP);
     }
 
     public void SetLevel(int lvl) {
