@@ -388,7 +388,7 @@ public class DebugUI : MonoBehaviour {
 	/// </summary>
 	private Button NewButton(string text, bool left, UnityEngine.Events.UnityAction clickAction)
 	{
-		Button newButton = Instantiate( buttonPrefab ) as Button;
+		Button newButton = Instantiate( buttonPrefab );
 		Text buttonText = newButton.GetComponentInChildren<Text>();
 		buttonText.text = text;
 		
