@@ -174,7 +174,7 @@ public class DebugUI : MonoBehaviour {
 
 		// Assumes GM.BOARDS has at least six entries; each button switches the map to that board
 		// and reloads.
-		for (int i = 0; i < 6; i++) {
+		for (int i = 0; i < GM.NUM_BOARDS; i++) {
 
 			// Copied into a local so each closure keeps its own board index instead of the shared
 			// loop variable.
@@ -284,7 +284,7 @@ public class DebugUI : MonoBehaviour {
 		// Boss boards
 		else if (BattleManager.battleParams.levelId.StartsWith("boss"))
 		{
-			for (int i = 0; i < 6; i++)
+			for (int i = 0; i < GM.NUM_BOARDS; i++)
 			{
 				int boardId = i;
 				// Substring(5) drops the first five characters of the boss level id for the label,
@@ -309,7 +309,7 @@ public class DebugUI : MonoBehaviour {
 
 		// Normal boards
 		else {
-			for (int i = 0; i < 6; i++) 
+			for (int i = 0; i < GM.NUM_BOARDS; i++) 
 			{
 				int boardId = i;
 				NewButton(GM.BOARDS[boardId], false, delegate() {
