@@ -33,7 +33,7 @@ public class SGCharacter
         {
             // Grows by 8 per level; with an offset of 0, level 1 needs 20 and level 3 needs 36.
             // name must be a key of both lookup tables.
-            return 20 + GM.CHARACTER_XP_REQ_OFFSET[name] + (level - 1) * 8;
+            return GM.BASE_XP_REQ + GM.CHARACTER_XP_REQ_OFFSET[name] + (level - 1) * GM.PERLEVEL_XP_REQ_INC;
         }
     }
 
