@@ -32,10 +32,10 @@ public class SumoPoopDeckHitEffect : BattleHitEffect
 		transform.position = sourceTile.transform.position;
 		transform.DOBlendableMoveBy(hitTile.transform.position - transform.position, duration).SetEase(Ease.Linear);
 		
-		Tweener upDownMotion = transform.DOBlendableMoveBy(Vector3.up * 2.13f * 1.5f, duration / 2).SetEase(Ease.OutSine);
+		Tweener upDownMotion = transform.DOBlendableMoveBy(Vector3.up * BattleTile.TILE_HEIGHT * 1.5f, duration / 2).SetEase(Ease.OutSine);
 		yield return upDownMotion.WaitForCompletion();
 		
-		upDownMotion = transform.DOBlendableMoveBy(Vector3.down * 2.13f * 1.5f, duration / 2).SetEase(Ease.InSine);
+		upDownMotion = transform.DOBlendableMoveBy(Vector3.down * BattleTile.TILE_HEIGHT * 1.5f, duration / 2).SetEase(Ease.InSine);
 		yield return upDownMotion.WaitForCompletion();
 		
 		ProjectileHit();
