@@ -97,17 +97,17 @@ public class MapPath : MonoBehaviour
         Vector3[] secondControlPoints; // The control points which will be right of the node
 
         // Number of segments; at least two nodes are needed, or the arrays below are empty.
-        int num = nodes.Length - 1;
+        int segmentCount = nodes.Length - 1;
 
         /*Calculate first Bezier control points
         Right hand side values need to be calculated here...
         Deal with first, last and middle knots individually.
          */
 
-        float[] tmpA = new float[num];
-        float[] tmpB = new float[num];
-        float[] tmpC = new float[num];
-        Vector3[] tmpR = new Vector3[num];
+        float[] tmpA = new float[segmentCount];
+        float[] tmpB = new float[segmentCount];
+        float[] tmpC = new float[segmentCount];
+        Vector3[] tmpR = new Vector3[segmentCount];
 
         // Left most segment
         tmpA[0] = 0;
@@ -116,7 +116,7 @@ public class MapPath : MonoBehaviour
         tmpR[0] = nodes[0] + 2 * nodes[1];
 
         // Internal segments
-        for (int i = 1; i < num - 1; i++)
+        for (int i = 1; i < segmentCount - 1; i++)
         {
             tmpA[i] = 1;
             tmpB[i] = 4;
@@ -125,13 +125,13 @@ public class MapPath : MonoBehaviour
         }
 
         // Right most segment
-        tmpA[num - 1] = 2;
-        tmpB[num - 1] = 7;
-        tmpC[num - 1] = 0;
-        tmpR[num - 1] = 8 * nodes[num - 1] + nodes[num];
+        tmpA[segmentCount - 1] = 2;
+        tmpB[segmentCount - 1] = 7;
+        tmpC[segmentCount - 1] = 0;
+        tmpR[segmentCount - 1] = 8 * nodes[segmentCount - 1] + nodes[segmentCount];
 
         // A single segment is a straight line: its first control point lies a third of the way.
-        if (num == 1)
+        if (segmentCount == 1)
         {
             tmpB[0] = 3;
             tmpR[0] = 2 * nodes[0] + nodes[1];
@@ -141,28 +141,28 @@ public class MapPath : MonoBehaviour
         // See http://mathworld.wolfram.com/TridiagonalMatrix.html for more information
 
         // Forward sub
-        for (int i = 1; i < num; i++)
+        for (int i = 1; i < segmentCount; i++)
         {
             float temp = tmpA[i] / tmpB[i - 1];
             tmpB[i] = tmpB[i] - temp * tmpC[i - 1];
             tmpR[i] = tmpR[i] - temp * tmpR[i - 1];
         }
 
-        firstControlPoints = new Vector3[num];
-        firstControlPoints[num - 1] = tmpR[num - 1] / tmpB[num - 1];
-        for (int i = num - 2; i >= 0; --i)
+        firstControlPoints = new Vector3[segmentCount];
+        firstControlPoints[segmentCount - 1] = tmpR[segmentCount - 1] / tmpB[segmentCount - 1];
+        for (int i = segmentCount - 2; i >= 0; --i)
             firstControlPoints[i] = (tmpR[i] - tmpC[i] * firstControlPoints[i + 1]) / tmpB[i];
 
         // Back sub
 
         // Calculate second Bezier control points
         // Right hand side values
-        secondControlPoints = new Vector3[num];
-        for (int i = 0; i < num - 1; i++)
+        secondControlPoints = new Vector3[segmentCount];
+        for (int i = 0; i < segmentCount - 1; i++)
             secondControlPoints[i] = 2 * nodes[i + 1] - firstControlPoints[i + 1];
         // The last segment has no following point, so its second control point is the average of
         // the end node and its first control point.
-        secondControlPoints[num - 1] = 0.5f * (nodes[num] + firstControlPoints[num - 1]);
+        secondControlPoints[segmentCount - 1] = 0.5f * (nodes[segmentCount] + firstControlPoints[segmentCount - 1]);
 
         for (int i = 0; i < nodes.Length - 1; i++)
         {
