@@ -28,12 +28,12 @@ public class MapNode : MonoBehaviour
         if(_typeAlreadyAssigned) return;
 
         // assign random type based on percentages
-        int ver = MapGen.rnd.Next(0, 10);
+        int roll = MapGen.rnd.Next(0, 10);
         // The roll is 0 to 9, giving 20% treasure, 20% battle, 20% repair on land or shark at sea,
         // and 40% normal.
-        if(ver < 2) AssignType(Type.Treasure);
-        else if(ver < 4) AssignType(Type.Battle);
-        else if(ver < 6) AssignType(onLand ? Type.Repair : Type.Shark);
+        if(roll < 2) AssignType(Type.Treasure);
+        else if(roll < 4) AssignType(Type.Battle);
+        else if(roll < 6) AssignType(onLand ? Type.Repair : Type.Shark);
         else AssignType(Type.Normal);
     }
 
