@@ -283,8 +283,8 @@ public class DialogUI : MonoBehaviour {
                         // The character shake is not awaited; only the bubble's shake of the same
                         // length is waited for.
                         currentCharacter.DOPunchAnchorPos(Vector2.right * 30, 0.3f, 20);
-                        Tweener tempTween = dialogBubble.DOPunchAnchorPos(Vector2.right * 30, 0.3f, 20);
-                        if(!line.instant) yield return tempTween.WaitForCompletion();
+                        Tweener bubbleShake = dialogBubble.DOPunchAnchorPos(Vector2.right * 30, 0.3f, 20);
+                        if(!line.instant) yield return bubbleShake.WaitForCompletion();
                     }
                 break;
 
