@@ -246,7 +246,7 @@ public class BattleEnemy : BattleEntity {
 		// Only non-boss enemies spawn the death effect and get destroyed; a boss stays in the
 		// scene in its defeated pose.
 		if( !enemySpec.boss ) {
-			GameObject effect = (GameObject)Instantiate(BattleManager.I.dieEffectPrefab, transform.position + new Vector3(0, 2.5f, 0), Quaternion.identity);
+			GameObject effect = Instantiate(BattleManager.I.dieEffectPrefab, transform.position + new Vector3(0, 2.5f, 0), Quaternion.identity);
 			effect.renderer.sortingOrder = BattleTileUtils.CalcSortingOrder(gridPos, BattleTileUtils.SortingOrderLayer.HitEffect);
 			Destroy(gameObject);
 		}

@@ -134,7 +134,7 @@ public class BattleTile : MonoBehaviour
 	public void SetObjective()
 	{
 		// Each call makes a new marker. CompleteObjective works only on the most recent one.
-		_objectiveMarker = (ParticleSystem)Instantiate(objectiveMarkerPrefab, transform.position, Quaternion.identity);
+		_objectiveMarker = Instantiate(objectiveMarkerPrefab, transform.position, Quaternion.identity);
 	}
 
 	public void CompleteObjective()

@@ -99,14 +99,14 @@ public class DiceManager : StateMachineBehaviour
 
         // The dice start 2 units left and right of the spawn. These positions are reused for every
         // throw.
-        GameObject dg = (GameObject)Instantiate(dicePrefab, diceSpawn.position + (Vector3.left * 2.0f), Quaternion.identity);
+        GameObject dg = Instantiate(dicePrefab, diceSpawn.position + (Vector3.left * 2.0f), Quaternion.identity);
         _dice1 = dg.GetComponent<Rigidbody>();
         _dice1.gameObject.name = dg.name + "_1";
         _d1Pos = _dice1.position;
         _d1Sounds = dg.GetComponent<DiceBounceSounds>();
         _dice1.gameObject.SetActive(false);
 
-        dg = (GameObject)Instantiate(dicePrefab, diceSpawn.position + (Vector3.right * 2.0f), Quaternion.identity);
+        dg = Instantiate(dicePrefab, diceSpawn.position + (Vector3.right * 2.0f), Quaternion.identity);
         _dice2 = dg.GetComponent<Rigidbody>();
         _dice2.gameObject.name = dg.name + "_2";
         _d2Pos = _dice2.position;

@@ -22,7 +22,7 @@ public class PauseUI : MonoBehaviour {
 
 	public void Start() {
 		if (_battle) {
-			_confirmUI = (ConfirmUI)Instantiate(confirmUIPrefab);
+			_confirmUI = Instantiate(confirmUIPrefab);
 			_confirmUI.transform.SetParent(this.transform, false);
 		}
 
