@@ -246,9 +246,9 @@ public class BattleTile : MonoBehaviour
 					// walkable, pos keeps the last tried value.
 					if (!foundPos)
 					{
-						for (int j = 0; j < 8 && !foundPos; j++)
+						for (int j = 0; j < Level.WIDTH && !foundPos; j++)
 						{
-							for (int i = 0; i < 5 && !foundPos; i++)
+							for (int i = 0; i < Level.HEIGHT && !foundPos; i++)
 							{
 								pos = new Coord(j, i);
 								if (BattleTileUtils.IsValidPos(pos) && Lvl.IsWalkable(pos, false))

@@ -10,7 +10,7 @@ public class PuzzleBarrelsAI : MonoBehaviour, IBattleAI {
     /// Ties within a column are broken by distance to this left-middle tile, so barrels nearer the
     /// centre row act first.
     /// </summary>
-    private readonly static Coord _leftCenterCoord = new Coord(0, 2);
+    private readonly static Coord _leftCenterCoord = new Coord(0, Level.CENTER_ROW);
 
     //--Private Variables--
     private Dictionary<string, BattleCharacter> _characters;
@@ -44,7 +44,7 @@ public class PuzzleBarrelsAI : MonoBehaviour, IBattleAI {
         _barrels = enemies;
         // Fill right wall up with barrels if there isn't a barrel already there
         Coord spawnCoord = new Coord(7, 0);
-        for (int i = 0; i < 5; i++) {
+        for (int i = 0; i < Level.HEIGHT; i++) {
             spawnCoord.y = i;
             if (_bm.GetTile(spawnCoord).currentEntity == null) {
                 _bm.SpawnEntity(BARREL_ENEMY_NAME, spawnCoord);
