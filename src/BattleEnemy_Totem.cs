@@ -7,8 +7,8 @@ public class BattleEnemy_Totem : BattleEnemy {
 		base.Awake();
 		// The starting level comes from the last character of the spec name, which must be a digit
 		// or Parse throws.
-		int ind = int.Parse(enemySpec.name[enemySpec.name.Length - 1].ToString());
-		InitTotemLevel(ind);
+		int startLevel = int.Parse(enemySpec.name[enemySpec.name.Length - 1].ToString());
+		InitTotemLevel(startLevel);
 	}
 
 	public void InitTotemLevel(int level) {
