@@ -247,14 +247,14 @@ public class BattleSkillSpec : ScriptableObject
             Coord offset = targetPos - sourcePos;
             result = result.FindAll(hit =>
                 {
-                    Coord res = hit - sourcePos;
-                    if (offset.x > 0 && res.x <= 0) return false;
-                    if (offset.x < 0 && res.x >= 0) return false;
+                    Coord hitOffset = hit - sourcePos;
+                    if (offset.x > 0 && hitOffset.x <= 0) return false;
+                    if (offset.x < 0 && hitOffset.x >= 0) return false;
                     // Horizontal cones filter on x only, so their vertical spread survives. This
                     // checks the unupgraded hitPattern, not the possibly swapped pattern.
                     if (hitPattern == BattleTilePattern.HorizontalConeThree || hitPattern == BattleTilePattern.HorizontalConeFour || hitPattern == BattleTilePattern.HorizontalConeInf) return true;
-                    if (offset.y > 0 && res.y <= 0) return false;
-                    if (offset.y < 0 && res.y >= 0) return false;
+                    if (offset.y > 0 && hitOffset.y <= 0) return false;
+                    if (offset.y < 0 && hitOffset.y >= 0) return false;
                     return true;
                 });
         }
