@@ -134,7 +134,7 @@ public class BattleTile : MonoBehaviour
 	public void SetObjective()
 	{
 		// Each call makes a new marker. CompleteObjective works only on the most recent one.
-		_objectiveMarker = (ParticleSystem)Instantiate(objectiveMarkerPrefab, transform.position, Quaternion.identity);
+		_objectiveMarker = Instantiate(objectiveMarkerPrefab, transform.position, Quaternion.identity);
 	}
 
 	public void CompleteObjective()
@@ -246,9 +246,9 @@ public class BattleTile : MonoBehaviour
 					// walkable, pos keeps the last tried value.
 					if (!foundPos)
 					{
-						for (int j = 0; j < 8 && !foundPos; j++)
+						for (int j = 0; j < Level.WIDTH && !foundPos; j++)
 						{
-							for (int i = 0; i < 5 && !foundPos; i++)
+							for (int i = 0; i < Level.HEIGHT && !foundPos; i++)
 							{
 								pos = new Coord(j, i);
 								if (BattleTileUtils.IsValidPos(pos) && Lvl.IsWalkable(pos, false))
