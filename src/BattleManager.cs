@@ -412,13 +412,13 @@ public class BattleManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Takes the entity off the board. With railDestroy it also leaves the battle's roster: a death
+	/// Takes the entity off the board. With leaveRoster it also leaves the battle's roster: a death
 	/// (an enemy's counts for the rewards) or a paused entity that vanishes until SetEntity brings it
 	/// back; without it only the board forgets it (an obstacle, which the caller destroys).
 	/// </summary>
-	public void RemoveEntity(BattleEntity entity, bool railDestroy = true) {
+	public void RemoveEntity(BattleEntity entity, bool leaveRoster = true) {
 		TakeOffGrid(entity);
-		if( !railDestroy ) {
+		if( !leaveRoster ) {
 			return;
 		}
 		if( entity == _selected ) {

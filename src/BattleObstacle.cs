@@ -72,8 +72,8 @@ public class BattleObstacle : BattleEntity
 
     public override void Die()
     {
-        // railDestroy: false is passed on removal, and the GameObject is destroyed afterward.
-        BattleManager.I.RemoveEntity(this, railDestroy: false);
+        // leaveRoster: false is passed on removal, and the GameObject is destroyed afterward.
+        BattleManager.I.RemoveEntity(this, leaveRoster: false);
         Destroy(gameObject);
     }
 }
