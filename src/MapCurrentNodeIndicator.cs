@@ -28,7 +28,7 @@ public class MapCurrentNodeIndicator : MonoBehaviour
             return;
 
         // True when both x and y are positive or both are not; the icon is mirrored in that case.
-        bool isFacingR2 = (facingDirection.x > 0) == (facingDirection.y > 0);
+        bool mirrored = (facingDirection.x > 0) == (facingDirection.y > 0);
 
         switch (node.type)
         {
@@ -55,8 +55,8 @@ public class MapCurrentNodeIndicator : MonoBehaviour
 
         transform.position = node.transform.position;
 
-        Vector3 currentScale = (isFacingR2) ? new Vector3(-1f, 1f, 1f) : Vector3.one;
-        currentNodeIconSprite.transform.localScale = (isFacingR2) ? new Vector3(-1f, 1f, 1f) : Vector3.one;
+        Vector3 currentScale = (mirrored) ? new Vector3(-1f, 1f, 1f) : Vector3.one;
+        currentNodeIconSprite.transform.localScale = currentScale;
 
         // Sets the shown scale, including the mirror, as the start value, then pops the bubble
         // open from zero.
