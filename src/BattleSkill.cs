@@ -34,8 +34,6 @@ public class BattleSkill: MonoBehaviour {
 
 	readonly List<BattleEntity> _alreadyHit = new List<BattleEntity>();
 
-	static BattleManager.EntityFilter me;
-
 
 
 	public bool CheckTarget( BattleTile targetTile ) {
