@@ -31,7 +31,6 @@ public class MapCardDeckSpec : ScriptableObject
     public MapCardSpec PickRandom(MapCardSpecFilter cardSpecFilter = null)
     {
         List<MapCardSpec> cardSpecsFiltered = new List<MapCardSpec>(_countTotal);
-        int totalCount = 0;
 
         for (int i = 0; i < cards.Count; i++)
         {
@@ -41,7 +40,6 @@ public class MapCardDeckSpec : ScriptableObject
             for (int j = 0; j < count[i]; j++)
             {
                 cardSpecsFiltered.Add(cards[i]);
-                totalCount++;
             }
         }
 
